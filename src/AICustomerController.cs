@@ -415,7 +415,7 @@ public class AICustomerController : MonoBehaviour
                 InformationInstance.NotificationType.Info, 
                 Sprite.Create(painting.source, new Rect(0, 0, painting.source.width, painting.source.height), Vector2.one * 0.5f),
                 painting.isPortrait);
-            instance.StartCoroutine((instance as InformationInstance).PlaySequenceThenDestroyTexture());
+            instance.StartCoroutine((instance as InformationInstance).PlaySequenceThenDestroyTexture(null));
 
             string eventName = "onSoldPainting";
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using MoonSharp.Interpreter;
 using UnityEngine;
-using Sirenix.OdinInspector;
 
 [AddComponentMenu("")]
 public class AICustomerPersona : MonoBehaviour
@@ -22,7 +21,11 @@ public class AICustomerPersona : MonoBehaviour
     Expressionist = 5,
     Designer = 6,
     Aristocrat = 7,
-    End
+    End,
+    Ascetics,
+    Classical,
+    Pagans,
+    Craftsmen
   }
 
   public string paintEvalScriptName = "StrokePleb.lua";

@@ -6,12 +6,7 @@
  * panel; Unpause restores time and pops it.
  */
 using System.Linq;
-using DarkTonic.MasterAudio;
-using I2.Loc;
-using InfimaGames.LowPolyShooterPack;
-using Preferences;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 [RequireComponent(typeof(AIAgentStorage))]
 [RequireComponent(typeof(DayCycle))]

@@ -6,7 +6,6 @@
  * CriticSequence, which prepares the gallery and spawns the named critic. The critic's review
  * event then starts _Progress, which opens the win panel and the progress prompt.
  */
-using Sirenix.OdinInspector;
 using System;
 using System.Collections;
 using System.Linq;

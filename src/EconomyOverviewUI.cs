@@ -1,4 +1,3 @@
-using CustomExtensions;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
 

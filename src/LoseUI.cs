@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// "Lose" scene management - a menu to continue, restart, or return to the main menu.

@@ -6,14 +6,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
 
-using Sirenix.OdinInspector;
-using Steamworks;
 
 using Galaxy.Api;
 using System.Security.Cryptography;
 
 #if UNITY_EDITOR || DEVELOPMENT_BUILD
-using UnityEditor;
 #endif
 
 using System.Runtime.Serialization.Formatters.Binary;

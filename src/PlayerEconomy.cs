@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.Events;
-using Sirenix.OdinInspector;
 
 public class MoneyChangeEvent : UnityEvent<int> { }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Sirenix.OdinInspector;
 
 public class ProgressionHinter : MonoBehaviour
 {

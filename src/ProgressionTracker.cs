@@ -5,7 +5,6 @@
  * look point and pushes it outward when it stands within 1.4 units, with its AgentAnimator
  * disabled while the objective is active.
  */
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -5,7 +5,6 @@ using UnityEngine.AI;
 using UnityEngine.Analytics;
 using UnityEngine.Audio;
 using UnityEngine.CrashLog;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;

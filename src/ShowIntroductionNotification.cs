@@ -19,6 +19,6 @@ public class ShowIntroductionNotification : MonoBehaviour
 		NotificationInstance notificationInstance = UISystem.instance.speechManager.CreateTimedNotification("Introduction", "Click the easel to start painting.", 13,
 			InformationInstance.NotificationType.Info,
 			introductionSprite);
-		notificationInstance.StartCoroutine(notificationInstance.PlaySequence());
+		notificationInstance.StartCoroutine(notificationInstance.PlaySequence(null));
 	}
 }

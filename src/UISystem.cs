@@ -62,6 +62,7 @@ public class UISystem : MonoBehaviour
         WIN_PANEL = 1 << 5,
         LOSE_PANEL = 1<< 6,
         CREDITS = 1 << 7,
+        BACKGROUND = 1 << 8,
         END = CREDITS + 1
     }
 

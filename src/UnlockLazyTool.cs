@@ -74,7 +74,7 @@ public class UnlockLazyTool : MonoBehaviour
 		NotificationInstance notification = UISystem.instance.speechManager.CreateTimedNotification(notificationHeader, notificationText, 10,
 			InformationInstance.NotificationType.Info,
 			notificationImage);
-		yield return notification.StartCoroutine(notification.PlaySequence());
+		yield return notification.StartCoroutine(notification.PlaySequence(null));
 		
 		MonoSingleton<Player>.Instance.OnFameUpdate.RemoveListener(CheckCondition);
 	}

@@ -66,7 +66,7 @@ public class UnlockSprayTool : MonoBehaviour
 		NotificationInstance notification = UISystem.instance.speechManager.CreateTimedNotification(notificationHeader, notificationText, 10,
 			InformationInstance.NotificationType.Info,
 			notificationImage);
-		yield return notification.StartCoroutine(notification.PlaySequence());
+		yield return notification.StartCoroutine(notification.PlaySequence(null));
 		
 		MonoSingleton<Player>.Instance.OnFameUpdate.RemoveListener(CheckCondition);
 	}
