@@ -36,13 +36,26 @@ namespace UnityEngine
         internal static void Register(GameObject go) => all.Add(go);
 
         // Runs build as the editor would: objects are authored into scene (null: prefab assets) and get no play message.
+        // When the outermost build ends, every component it authored gets OnValidate again, as the editor
+        // calls it when the saved scene or prefab loads (so references to components added later are found).
         internal static T Author<T>(SceneData scene, Func<T> build)
         {
             bool wasAuthoring = authoring; var wasScene = authoringScene;
             authoring = true; authoringScene = scene;
             try { return build(); }
-            finally { authoring = wasAuthoring; authoringScene = wasScene; }
+            finally
+            {
+                authoring = wasAuthoring; authoringScene = wasScene;
+                if (!authoring)
+                {
+                    var list = authored.ToArray();
+                    authored.Clear();
+                    foreach (var c in list) if (!c.destroyed) Call(c, "OnValidate");
+                }
+            }
         }
+
+        static readonly List<Component> authored = new List<Component>();
 
         // ---- messages
         internal static MethodInfo FindMethod(Type type, string name, int args = 0)
@@ -163,6 +176,7 @@ namespace UnityEngine
             go.Attach(c);
             if (authoring)
             {
+                authored.Add(c);
                 Call(c, "Reset");
                 Call(c, "OnValidate");
             }

@@ -21,6 +21,9 @@ namespace UnityEngine
 
         public static void RegisterAsset(string resourcesPath, Object asset) => Resources.assets[resourcesPath.Trim('/')] = asset;
 
+        // Registers a prefab that is authored when the game first loads it, as Unity loads assets lazily.
+        public static void RegisterPrefab(string resourcesPath, Func<Object> build) => Resources.lazyAssets[resourcesPath.Trim('/')] = build;
+
         // Authors objects outside any scene, as prefab assets are: they get no play message until instantiated.
         public static T Prefab<T>(Func<T> build) => Engine.Author(null, build);
 

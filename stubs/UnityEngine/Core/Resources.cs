@@ -10,6 +10,7 @@ namespace UnityEngine
     public static class Resources
     {
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, Func<Object>> lazyAssets = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly string[] textExt = { ".xml", ".txt", ".json", ".bytes", ".csv", ".lua" }, imageExt = { ".png", ".jpg", ".jpeg" };
 
@@ -46,6 +47,7 @@ namespace UnityEngine
         static Object Load(string path, Type type)
         {
             path = path.Replace('\\', '/').Trim('/');
+            if (lazyAssets.TryGetValue(path, out var build)) { lazyAssets.Remove(path); assets[path] = Engine.Author(null, build); }
             if (assets.TryGetValue(path, out var registered)) { var a = As(registered, type); if (a != null) return a; }
             foreach (var folder in ResourceFolders())
                 foreach (var ext in textExt.Concat(imageExt))
@@ -76,6 +78,7 @@ namespace UnityEngine
         {
             path = path.Replace('\\', '/').Trim('/');
             var found = new List<T>();
+            foreach (var key in lazyAssets.Keys.ToArray()) Load(key, typeof(Object));
             foreach (var kv in assets.OrderBy(kv => kv.Key, StringComparer.Ordinal))
                 if (path == "" || kv.Key.Equals(path, StringComparison.OrdinalIgnoreCase) || kv.Key.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase))
                     if (As(kv.Value, typeof(T)) is T t) found.Add(t);

@@ -12,7 +12,7 @@ namespace UnityEngine
             if (dest == null) return; // the screen: nothing here shows it
             dest.EnsureCreated();
             if (source is RenderTexture rt) rt.EnsureCreated();
-            if (source == null) source = null; // a destroyed texture samples as none
+            if (!source) source = null; // a destroyed texture reads as none
             if (mat != null) mat.SetTexture("_MainTex", source);
             if (ReferenceEquals(source, dest)) source = dest.Snapshot();
             RenderTexture.active = dest;

@@ -1,0 +1,43 @@
+// Boots the game once per test run, as a player starts it: the engine and the singletons are process-wide.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+    static bool booted;
+    public static string SaveDir { get; private set; }
+    public static bool ContinueAtBoot { get; private set; }
+    public static MainMenuUI Menu { get; private set; }
+
+    public static void Boot()
+    {
+        if (booted) return;
+        booted = true;
+        SaveDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Host.PersistentDataPath = SaveDir;
+        GameScenes.Register();
+        Host.LoadFirstScene("main");
+        Menu = UnityEngine.Object.FindObjectOfType<MainMenuUI>();
+        Host.RunUntil(() => UISystem.instance != null && MonoSingleton<Player>.Instance.HasSaveData(), 10);
+        Host.RunFor(2);
+        ContinueAtBoot = Menu.continueButton.interactable;
+    }
+
+    // Runs the start (example/) in its own process, as a second run of the game on the same save folder.
+    public static string RunExample(string saveDir)
+    {
+        var dll = typeof(Program).Assembly.Location;
+        var psi = new System.Diagnostics.ProcessStartInfo("dotnet", "exec \"" + dll + "\" \"" + saveDir + "\"")
+        { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetDirectoryName(dll) };
+        using (var p = System.Diagnostics.Process.Start(psi))
+        {
+            var output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
+    }
+}
