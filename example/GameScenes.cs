@@ -5,8 +5,20 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 
-public static class GameScenes
+public static partial class GameScenes
 {
+    // Each area of the game authors its own panels, templates, prefabs and scenes in its own file (example/*.cs).
+    static partial void RegisterAreas();
+    static partial void BuildEaselPanel(GameObject panel);
+    static partial void BuildInspectorPanel(GameObject panel);
+    static partial void BuildEconomyPanel(GameObject panel);
+    static partial void BuildGameMenuPanel(GameObject panel);
+    static partial void BuildWinPanel(GameObject panel);
+    static partial void BuildLosePanel(GameObject panel);
+    static partial void BuildCreditsPanel(GameObject panel);
+    static partial void BuildSpeechTemplates(SpeechBubbleManager speech);
+    static partial void BuildMainMenuExtras(GameObject menu3d, MainMenuUI menu);
+
     public static readonly string[] Acts = { "Act1.1", "Act2.1", "Act2.2", "Act3.1", "Act3.2", "Act3.3", "Act3.4" };
 
     public static void Register()
@@ -15,6 +27,7 @@ public static class GameScenes
         Host.RegisterPrefab("Singleton/Wardrobe", WardrobePrefab);
         Host.RegisterPrefab("UI/Canvas", UICanvasPrefab);
         Host.RegisterScene("main", () => MainMenuScene());
+        RegisterAreas();
     }
 
     static GameObject SceneTransitionerPrefab()
@@ -56,6 +69,13 @@ public static class GameScenes
         var ui = root.AddComponent<UISystem>();
         foreach (var panel in new[] { "easel", "paintingInspector", "economyOverviewUI", "mainMenu", "gameMenu", "winPanel", "losePanel", "creditsUI" })
             ui.Set(panel, root.Child(panel, typeof(RectTransform)));
+        BuildEaselPanel((GameObject)ui.Get("easel"));
+        BuildInspectorPanel((GameObject)ui.Get("paintingInspector"));
+        BuildEconomyPanel((GameObject)ui.Get("economyOverviewUI"));
+        BuildGameMenuPanel((GameObject)ui.Get("gameMenu"));
+        BuildWinPanel((GameObject)ui.Get("winPanel"));
+        BuildLosePanel((GameObject)ui.Get("losePanel"));
+        BuildCreditsPanel((GameObject)ui.Get("creditsUI"));
         var speech = root.Add<SpeechBubbleManager>("Speech");
         ui.speechManager = speech;
         speech.Set("speechBubblePrefab", speech.gameObject.Child("SpeechBubble").Inactive().AddComponent<SpeechBubbleInstance>())
@@ -63,6 +83,7 @@ public static class GameScenes
             .Set("hatUnlockPrefab", speech.gameObject.Child("HatUnlock").Inactive().AddComponent<InformationInstance>())
             .Set("bidPrefab", speech.gameObject.Child("Bid").Inactive().AddComponent<BidInstance>())
             .Set("billsPrefab", speech.gameObject.Child("Bills").Inactive().AddComponent<BillsInstance>());
+        BuildSpeechTemplates(speech);
         return root;
     }
 
@@ -102,6 +123,7 @@ public static class GameScenes
             tree.Set(act, tree.gameObject.Button(act, null, null));
         tree.gameObject.Button("Close", menu, "OnOptionTreeClosed");
         menu.Set("endlessOptionTree", tree);
+        BuildMainMenuExtras(menu3d, menu);
         return menu;
     }
 }

@@ -29,6 +29,9 @@ namespace UnityEngine
 
         public static void LoadFirstScene(string name) => SceneManager.Load(name);
 
+        // Loads a scene at once (tests: the scene a job needs), as a finished LoadSceneAsync would.
+        public static void LoadScene(string name) => SceneManager.Load(name);
+
         public static string ActiveScene => SceneManager.GetActiveScene().name;
 
         public static void Step(int frames = 1)
