@@ -25,6 +25,7 @@ public static partial class GameScenes
     {
         Host.RegisterPrefab("Singleton/SceneTransitioner", SceneTransitionerPrefab);
         Host.RegisterPrefab("Singleton/Wardrobe", WardrobePrefab);
+        Host.RegisterPrefab("Singleton/TranslationStore", TranslationStorePrefab);
         Host.RegisterPrefab("UI/Canvas", UICanvasPrefab);
         Host.RegisterScene("main", () => MainMenuScene());
         RegisterAreas();
@@ -59,6 +60,7 @@ public static partial class GameScenes
         wardrobe.hatSounds = wardrobe.hats.Select(h => Host.NewAudioClip(h.name, 1)).ToArray();
         wardrobe.unlockedHats = new bool[wardrobe.hats.Length];
         wardrobe.hatAudio = root.AddComponent<AudioSource>();
+        root.AddComponent<TranslateObjectTreeOnLoad>();
         return root;
     }
 
@@ -83,6 +85,7 @@ public static partial class GameScenes
             .Set("hatUnlockPrefab", speech.gameObject.Child("HatUnlock").Inactive().AddComponent<InformationInstance>())
             .Set("bidPrefab", speech.gameObject.Child("Bid").Inactive().AddComponent<BidInstance>())
             .Set("billsPrefab", speech.gameObject.Child("Bills").Inactive().AddComponent<BillsInstance>());
+        BuildNotificationTemplates(speech);
         BuildSpeechTemplates(speech);
         return root;
     }

@@ -219,6 +219,13 @@ public class CanvasPainter : MonoBehaviour
 
     public void ResetCache()
     {
+        RenderTexture oldRT = RenderTexture.active;
+
+        RenderTexture.active = this.renderTex.Value;
+        canvasCache.ReadPixels(new Rect(0, 0, canvasCache.width, canvasCache.height), 0, 0);
+        canvasCache.Apply();
+
+        RenderTexture.active = oldRT;
     }
 
     public void Clear()

@@ -57,7 +57,7 @@ public class EndGameSequencer : MonoBehaviour
     private void OnDisable()
     {
         if(UISystem.instance != null)
-            UISystem.instance.GetPanel<CreditsUI>(UISystem.Panel.CREDITS).SetDefaults();
+            UISystem.instance.GetPanel<CreditsUI>(UISystem.Panel.CREDITS, false).SetDefaults();
     }
 
     private IEnumerator Sequence()

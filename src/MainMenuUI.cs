@@ -99,7 +99,7 @@ public class MainMenuUI : MonoBehaviour {
 		MonoSingleton<Player>.Instance.Clear ();
 
 		SceneTransitioner.LoadScene(sceneName, 0.35f);
-		UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.DisableExtraBrushes();
+		UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.DisableExtraBrushes();
 		MusicManager.instance.StopMusic();
 	}
 
@@ -121,7 +121,7 @@ public class MainMenuUI : MonoBehaviour {
 		}
 
 		SceneTransitioner.LoadScene(sceneName, 0.35f);
-		UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.DisableExtraBrushes();
+		UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.DisableExtraBrushes();
 		MusicManager.instance.StopMusic();
 	}
 

@@ -257,7 +257,7 @@ public class Painting : MonoBehaviour
 		string dirs = Application.persistentDataPath + "/paintings/";
 		Directory.CreateDirectory(dirs);
 		string file = dirs + fileName;
-		if (File.Exists(file))
+		if (File.Exists(file + ".png"))
 		{
 			int iterator = 2;
 			while (File.Exists(file + " - " + iterator + ".png")) iterator++;

@@ -358,7 +358,7 @@ public class Player : MonoSingleton<Player>
 
             if (FindObjectOfType<InteractableEasel>().painting != null)
             {
-                CanvasPainter painter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>();
+                CanvasPainter painter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>(true);
                 Texture2D canvas = painter.GetCanvasCopy();
 
                 playerSaveData.easelPainting = new SerializedEaselPainting
@@ -453,7 +453,7 @@ public class Player : MonoSingleton<Player>
             {
                 InteractableEasel activeEasel = FindObjectOfType<InteractableEasel>();
                 activeEasel.StartNewPainting();
-                CanvasPainter painter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>();
+                CanvasPainter painter = UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).GetComponentInChildren<CanvasPainter>(true);
                 Debug.Log("Going for: " + activeEasel.painting.GetComponent<MeshRenderer>());
                 painter.NewPainting(activeEasel.painting.GetComponent<MeshRenderer>(), playerSaveData.easelPainting.GetTexture(), new StrokeRecorder(playerSaveData.easelPainting.strokeRecord));
             }

@@ -11,7 +11,7 @@ public class PlayerData : MonoBehaviour
 
     private void Awake()
     {
-        for (int i = 0; i < 9; i++)
+        for (int i = 0; i <= (int)AICustomerPersona.Faction.Craftsmen; i++)
         {
             fame.Add((AICustomerPersona.Faction)i, new ObservableValue<float>());
         }

@@ -205,7 +205,22 @@ public class SteamIntegration : MonoBehaviour
 
     public void WriteScreenshot(Texture2D texture, bool flip = false)
     {
-       
+        Texture2D shot = texture;
+        if (flip)
+        {
+            // Turn the landscape painting upright, as the tweeted picture is
+            Color32[] oldColors = texture.GetPixels32();
+            Color32[] newColors = new Color32[oldColors.Length];
+            for (int i = 0; i < texture.height; i++)
+                for (int j = 0; j < texture.width; j++)
+                    newColors[(j * texture.height) + (texture.height - 1 - i)] = oldColors[(i * texture.width) + j];
+            shot = new Texture2D(texture.height, texture.width);
+            shot.SetPixels32(newColors);
+            shot.Apply();
+        }
+        string dir = Application.persistentDataPath + "/screenshots/";
+        System.IO.Directory.CreateDirectory(dir);
+        System.IO.File.WriteAllBytes(dir + DateTime.Now.ToFileTimeUtc() + ".png", shot.EncodeToPNG());
     }
 
     public bool IncrementRejections()

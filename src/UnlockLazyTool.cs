@@ -40,11 +40,11 @@ public class UnlockLazyTool : MonoBehaviour
 		if (MonoSingleton<Player>.Instance.IsEndlessMode) return;
 		
 
-		if (!UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.IsLazyBrushEnabled)
+		if (!UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.IsLazyBrushEnabled)
 		{
 			unlocked = true;
 				
-			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableLazyBrushTool(true);
+			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableLazyBrushTool(true);
 			StartCoroutine(Sequence());
 		}
 	}
@@ -58,7 +58,7 @@ public class UnlockLazyTool : MonoBehaviour
 			unlocked = true;
 			Debug.Log("Unlock!");
 				
-			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableLazyBrushTool(true);
+			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableLazyBrushTool(true);
 			StartCoroutine(Sequence());
 		}
 	}

@@ -51,7 +51,7 @@ public class UnlockSprayTool : MonoBehaviour
 			unlocked = true;
 			Debug.Log("Unlock!");
 				
-			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).painter.EnableSprayTool(true);
+			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter.EnableSprayTool(true);
 			StartCoroutine(Sequence());
 		}
 	}

@@ -11,6 +11,7 @@ public static class Game
     static bool booted;
     public static string SaveDir { get; private set; }
     public static bool ContinueAtBoot { get; private set; }
+    public static string LanguageAtBoot { get; private set; }
     public static MainMenuUI Menu { get; private set; }
 
     public static void Boot()
@@ -25,6 +26,7 @@ public static class Game
         Host.RunUntil(() => UISystem.instance != null && MonoSingleton<Player>.Instance.HasSaveData(), 10);
         Host.RunFor(2);
         ContinueAtBoot = Menu.continueButton.interactable;
+        LanguageAtBoot = MonoSingleton<TranslationStore>.Instance.currentKey;
     }
 
     // Runs the start (example/) in its own process, as a second run of the game on the same save folder.

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
@@ -12,9 +13,9 @@ public class StartTests
         Assert.True(File.Exists(Path.Combine(Game.SaveDir, "galaxy", "savedata.sav")));
         Assert.False(Game.ContinueAtBoot);
         Assert.NotNull(UISystem.instance);
-        Assert.Equal("en-gb", MonoSingleton<TranslationStore>.Instance.currentKey);
+        Assert.Equal("en-gb", Game.LanguageAtBoot);
         var curtain = (Animator)SceneTransitioner.Instance.Get("lCurtain");
-        Assert.True(curtain.GetBool("Open"));
+        Assert.True(Host.RunUntil(() => curtain.GetBool("Open"), 10));
     }
 
     [Fact]
@@ -32,5 +33,7 @@ public class StartTests
         var output = Game.RunExample(dir);
         Assert.Contains("Save in Galaxy storage: found", output);
         Assert.Contains("Continue enabled: True", output);
+        Assert.Contains("Pressing: Continue\nScene: Act1.1\nMoney: 500\n", output.Replace("\r", ""));
+        Assert.Contains("Money after the 21:00 bills: " + (500 - GameScenes.ActExpenses().Sum(e => e.amount)), output);
     }
 }

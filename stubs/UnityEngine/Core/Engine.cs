@@ -169,7 +169,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && go.GetComponent(r) == null) AddComponent(go, r);
+                    if (r != null && !r.IsAssignableFrom(type) && go.GetComponent(r) == null) AddComponent(go, r);
             if (type.IsDefined(typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null) return go.GetComponent(type);
             var c = (Component)Activator.CreateInstance(type, true);
             ApplyDefaults(c, 0);
@@ -211,7 +211,7 @@ namespace UnityEngine
             {
                 if (fieldCache.TryGetValue(type, out var cached)) return cached;
                 var list = new List<FieldInfo>();
-                for (var t = type; t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
+                for (var t = type; t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour) && t != typeof(Transform); t = t.BaseType)
                 {
                     foreach (var f in t.GetFields(Inst))
                     {
@@ -413,7 +413,8 @@ namespace UnityEngine
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
+                // A CustomYieldInstruction (WaitUntil, WaitWhile...) is checked in the frame's coroutine pass, not at once.
+                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
                 co.wait = y;
                 if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                 return;
@@ -469,7 +470,7 @@ namespace UnityEngine
         {
             foreach (var c in Playing())
             {
-                if (c.destroyed || !Enabled(c) || !c.owner.activeInHierarchy) continue;
+                if (c.destroyed || !c.started || !Enabled(c) || !c.owner.activeInHierarchy) continue; // no update before Start
                 Call(c, message);
             }
         }

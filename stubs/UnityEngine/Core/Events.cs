@@ -34,11 +34,21 @@ namespace UnityEngine.Events
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
             foreach (var d in persistent)
             {
-                if (d.Target is Object target && map.TryGetValue(target, out var mapped))
-                    copy.persistent.Add(Delegate.CreateDelegate(d.GetType(), mapped, d.Method));
-                else copy.persistent.Add(d);
+                var target = Remap(d.Target, map);
+                copy.persistent.Add(ReferenceEquals(target, d.Target) ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method));
             }
             return copy;
+        }
+
+        // A persistent call's target and arguments point at the clones: an Object itself, or the Objects a listener's closure holds.
+        static object Remap(object target, Dictionary<Object, Object> map)
+        {
+            if (target is Object o) return map.TryGetValue(o, out var mapped) ? mapped : target;
+            if (target == null || !target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return target;
+            var clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(target.GetType());
+            foreach (var f in target.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                f.SetValue(clone, Remap(f.GetValue(target), map));
+            return clone;
         }
     }
 

@@ -65,7 +65,18 @@ namespace UnityEngine
         public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        // The object itself is always searched; its children only when active, unless includeInactive.
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            var own = GetComponent<T>();
+            if (own != null) return own;
+            foreach (var child in transformComponent.children.ToArray())
+            {
+                var found = child.gameObject.GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+                if (found != null) return found;
+            }
+            return default(T);
+        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {

@@ -77,7 +77,9 @@ namespace UnityEngine
 
         static object ReadObject(JsonElement e, Type t, object target)
         {
-            target = target ?? Activator.CreateInstance(t, true);
+            // As Unity's serializer, a class without a parameterless constructor is made without running one.
+            target = target ?? (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t));
             foreach (var f in Fields(t))
                 if (e.ValueKind == JsonValueKind.Object && e.TryGetProperty(f.Name, out var value) && Writable(f.FieldType))
                     f.SetValue(target, ReadValue(value, f.FieldType));

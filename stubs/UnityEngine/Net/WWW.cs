@@ -15,11 +15,13 @@ namespace UnityEngine
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        Task sending;
         byte[] data;
         string failure;
 
-        public bool isDone => done;
-        public override bool keepWaiting => !done;
+        // A frame that looks at a pending request lasts a little real time, as a frame of the running game does.
+        public bool isDone { get { if (!done) sending?.Wait(20); return done; } }
+        public override bool keepWaiting => !isDone;
         public string error => done ? failure : null;
         public byte[] bytes => done && data != null ? data : new byte[0];
         public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
@@ -61,7 +63,7 @@ namespace UnityEngine
                         content.Headers.Remove(header.Key);
                         content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }
-            Task.Run(() => Send(request));
+            sending = Task.Run(() => Send(request));
         }
 
         async Task Send(HttpRequestMessage request)

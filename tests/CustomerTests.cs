@@ -1,0 +1,240 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class CustomerTests
+{
+    static readonly string[] OriginalityLines = { "I have seen this one before.", "Is that not a copy of the one next to it?" };
+    static readonly string[] BidLines = { "I like it! Will you take my offer?", "That would look grand in my hallway." };
+
+    static AgentSpawner spawner;
+
+    // An act with the customers' objects, an easel (the save looks for it) and empty wall slots.
+    static InteractablePainting[] LoadAct(string scene, int slots, float spawnInterval = 1000f, int spawnsUntilGhost = 1000, int ghostHat = 1)
+    {
+        Game.Boot();
+        UISystem.instance.speechManager.CancelAll();
+        Host.RunFor(1);
+        GameScenes.RegisterCustomerPrefabs(ghostHat);
+        InteractablePainting[] result = null;
+        Host.RegisterScene(scene, () =>
+        {
+            GameScenes.MainCamera();
+            new GameObject("Easel").AddComponent<InteractableEasel>();
+            spawner = GameScenes.ActCustomerObjects(1500f, spawnInterval, spawnInterval);
+            spawner.GetComponent<GhostSpawner>().Set("spawnsUntilChanceForGhost", spawnsUntilGhost);
+            result = Enumerable.Range(0, slots).Select(i => GameScenes.PaintingSlot(new Vector3(i * 4 - 2, 0, 5))).ToArray();
+        });
+        Host.LoadScene(scene);
+        Host.Step(2);
+        return result;
+    }
+
+    static PaintingScore Score(string name, float originality, float colorComplexity = 0.5f) => new PaintingScore
+    {
+        name = name, valid = true, originality = originality, colorComplexity = colorComplexity,
+        brushStrokes = 20, timeSpent = 200, basePrice = 100, colorDominance = new float[25],
+    };
+
+    static Painting NewPainting(PaintingScore score)
+    {
+        var tex = new Texture2D(16, 12);
+        tex.SetPixels(Enumerable.Repeat(Color.red, 16 * 12).ToArray());
+        tex.Apply();
+        var painting = Painting.Create(new Mesh(), new Material(Shader.Find("Standard")), tex, score);
+        painting.isPortrait = true;
+        return painting;
+    }
+
+    static Painting Hang(InteractablePainting slot, PaintingScore score)
+    {
+        var painting = NewPainting(score);
+        slot.container.PutPainting(painting);
+        slot.UpdateFrame(painting);
+        return painting;
+    }
+
+    static T Live<T>() where T : Component => UISystem.instance.speechManager.GetComponentsInChildren<T>().FirstOrDefault();
+
+    static int Stat(string name)
+    {
+        GalaxyManager.Instance.StatsAndAchievements.GetStatInt(name, out int value);
+        return value;
+    }
+
+    static BidInstance WaitForBid(float seconds = 120)
+    {
+        Assert.True(Host.RunUntil(() => Live<BidInstance>() != null, seconds), "no bid came");
+        Host.Step();
+        return Live<BidInstance>();
+    }
+
+    // Runs with longer frames (customers take in-game seconds to walk and get bored), always back to the usual frame.
+    static void Fast(System.Action run)
+    {
+        var frame = Host.FrameTime;
+        Host.FrameTime = 0.05f;
+        try { run(); } finally { Host.FrameTime = frame; Time.timeScale = 1; }
+    }
+
+    [Fact]
+    public void J16_ACustomerComesAfterTheFirstPaintingWalksInAndLeavesWhenBored() => Fast(() =>
+    {
+        var slots = LoadAct("CustomersJ16", 1);
+        Host.RunFor(2);
+        Assert.Equal(0, spawner.container.childCount);
+        Hang(slots[0], Score("Copy", 0.05f));
+        Assert.True(Host.RunUntil(() => spawner.container.childCount == 1, 2));
+        var customer = spawner.container.GetChild(0).GetComponent<AICustomerController>();
+        Host.Step();
+        Assert.StartsWith("Customer.", customer.qualifiedName);
+        Assert.True(Vector3.Distance(spawner.agentSpawnPoint, customer.transform.position) < 0.5f, "spawned at the door");
+        Assert.True(Host.RunUntil(() => customer.isIdle, 10));
+        Assert.True(customer.transform.position.z > -5f, "walked in along the path");
+        Assert.True(Host.RunUntil(() => !customer, 150), "left and was destroyed");
+    });
+
+    [Fact]
+    public void J17_ACustomerBubblesADislikedPaintingAndBidsForALikedOne() => Fast(() =>
+    {
+        var slots = LoadAct("CustomersJ17", 2, spawnInterval: 10);
+        Hang(slots[0], Score("Copy", 0.05f));
+        Assert.True(Host.RunUntil(() => Live<SpeechBubbleInstance>() != null, 60));
+        var bubble = Live<SpeechBubbleInstance>();
+        var names = spawner.container.GetComponentsInChildren<AICustomerController>().Select(c => c.name).ToArray();
+        Assert.Contains(((Text[])bubble.Get("authorFields"))[0].text, names);
+        Assert.Contains(((Text[])bubble.Get("contentBoxes"))[0].text, OriginalityLines);
+        Hang(slots[1], Score("Sunset", 0.8f));
+        var bid = WaitForBid(60);
+        Assert.Contains(((Text)bid.Get("header")).text, spawner.container.GetComponentsInChildren<AICustomerController>().Select(c => c.name));
+        Assert.Contains(((Text)bid.Get("content")).text, BidLines);
+        Assert.InRange(bid.bidAmount, 333, 407);
+        Assert.Equal(bid.bidAmount + "€", ((Text)bid.Get("bid")).text);
+    });
+
+    [Fact]
+    public void J18_HaggleMovesTheBidAndDenyCountsARejection() => Fast(() =>
+    {
+        var slots = LoadAct("CustomersJ18", 1, spawnInterval: 40);
+        var painting = Hang(slots[0], Score("Sunset", 0.8f));
+        var bid = WaitForBid();
+        int before = bid.bidAmount, rejections = Stat(SteamIntegration.StatBidRejects);
+        Host.Click((Button)bid.Get("haggleButton"));
+        Assert.NotEqual(before, bid.bidAmount);
+        Assert.Equal(bid.bidAmount + "€", ((Text)bid.Get("bid")).text);
+        Assert.True(bid.GetComponent<Animator>().GetBool(bid.bidAmount > before ? "Bid_Raised" : "Bid_Lowered"));
+        Host.Click((Button)bid.Get("denyButton"));
+        Host.RunFor(1);
+        Assert.False(bid.accepted);
+        Assert.False(bid);
+        Assert.Equal(rejections + 1, Stat(SteamIntegration.StatBidRejects));
+        Host.RunFor(3);
+        Assert.Same(painting, slots[0].container.GetPainting());
+    });
+
+    [Fact]
+    public void J18_AnUnansweredBidTimesOutWithoutASale() => Fast(() =>
+    {
+        var slots = LoadAct("CustomersJ18Timeout", 1, spawnInterval: 40);
+        var painting = Hang(slots[0], Score("Sunset", 0.8f));
+        var bid = WaitForBid();
+        Analytics().Clear();
+        Assert.True(Host.RunUntil(() => !bid, 30));
+        Assert.Contains(Analytics(), e => e.name == "bidInteractions" && (string)e.data["bid"] == "missed");
+        Host.RunFor(3);
+        Assert.Same(painting, slots[0].container.GetPainting());
+    });
+
+    static System.Collections.Generic.List<(string name, System.Collections.Generic.Dictionary<string, object> data)> Analytics() =>
+        UnityEngine.Analytics.Analytics.events;
+
+    [Fact]
+    public void J19_AnAcceptedBidSellsThePainting() => Fast(() =>
+    {
+        var slots = LoadAct("CustomersJ19", 1, spawnInterval: 40);
+        var painting = Hang(slots[0], Score("Sunset", 0.8f));
+        var player = MonoSingleton<Player>.Instance;
+        var bid = WaitForBid();
+        var faction = spawner.container.GetComponentsInChildren<AICustomerPersona>().First(c => c.name == ((Text)bid.Get("header")).text).faction;
+        float fame = player.GetFame(faction);
+        int history = player.GetHistoricalPaintings().Length, sold = Stat(SteamIntegration.StatSold);
+        var register = Object.FindObjectOfType<RegisterTrigger>().GetComponent<Animator>();
+        Host.Click((Button)bid.Get("acceptButton"));
+        int price = bid.bidAmount;
+        Assert.True(Host.RunUntil(() => !slots[0].container.hasPainting, 5));
+        Assert.True(register.GetBool("Purchase") || register.GetCurrentAnimatorStateInfo(0).IsName("Purchase"));
+        Assert.Contains(player.economy.PlayerBudget.budgetItems[player.economy.PaintingsSalesCategoryName], i => i.amount == price && i.name == "Sunset");
+        Assert.True(player.GetFame(faction) > fame);
+        Assert.Equal(history + 1, player.GetHistoricalPaintings().Length);
+        Assert.Equal(sold + 1, Stat(SteamIntegration.StatSold));
+        Assert.Contains(Analytics(), e => e.name == "onSoldPainting");
+        Host.RunFor(1);
+        Assert.False(painting);
+        Assert.True(Host.RunUntil(() => !player.IsSaving, 5));
+        SaveData save;
+        using (var f = File.OpenRead(Path.Combine(Game.SaveDir, "galaxy", "savedata.sav"))) save = (SaveData)new BinaryFormatter().Deserialize(f);
+        Assert.Equal(history + 1, save.historicalPaintings.Length);
+        Assert.Equal("Sunset", save.historicalPaintings.Last().score.name);
+    });
+
+    [Fact]
+    public void J20_AGhostsPurchaseUnlocksItsHatAndTheGhostFades() => Fast(() =>
+    {
+        Game.Boot();
+        var wardrobe = MonoSingleton<Wardrobe>.Instance;
+        int hat = Enumerable.Range(1, wardrobe.hats.Length - 1).First(h => !wardrobe.IsHatUnlocked(h));
+        var slots = LoadAct("CustomersJ20", 1, spawnsUntilGhost: 1, ghostHat: hat);
+        Hang(slots[0], Score("Sunset", 0.8f));
+        var bid = WaitForBid();
+        var ghost = spawner.container.GetChild(0).gameObject;
+        Assert.Equal("Special.Ghost_Act1.Ghost", ghost.GetComponent<AICustomerController>().qualifiedName);
+        Host.Click((Button)bid.Get("acceptButton"));
+        Assert.True(Host.RunUntil(() => wardrobe.IsHatUnlocked(hat), 10));
+        Assert.NotNull(Live<NotificationPutOnHatTrigger>());
+        Assert.True(Host.RunUntil(() => !ghost, 5), "the ghost faded out");
+        Assert.NotNull(Object.FindObjectOfType<ParticleSystem>());
+    });
+
+    // The persona's rules: Lua criteria fail a painting with their lines; a liked one gets
+    // basePrice * (1 + mean criteria distance / (criteria * 0.1)), times the fame price curve and, in Chinese, x3 money and x2 fame.
+    [Fact]
+    public void J17_PersonaCriteriaBidFormulaFameCurveAndChineseMultipliers()
+    {
+        LoadAct("CustomersRules", 0);
+        var persona = new GameObject("Judge").AddComponent<AICustomerPersona>();
+        persona.faction = AICustomerPersona.Faction.Designer;
+        Host.Step();
+        var disliked = persona.EvaluatePainting(NewPainting(Score("Copy", 0.1f)));
+        Assert.False(disliked.buying);
+        Assert.Contains(disliked.dialogue, OriginalityLines);
+        Assert.Equal(0, disliked.bid);
+        Assert.Contains(persona.EvaluatePainting(NewPainting(Score("Grey", 0.8f, 0.01f))).dialogue, new[] { "A bit dull, is it not?", "It needs some colour." });
+
+        var liked = NewPainting(Score("Sunset", 0.8f));
+        var result = persona.EvaluatePainting(liked);
+        Assert.True(result.buying);
+        Assert.Contains(result.dialogue, BidLines);
+        Assert.InRange(result.bid, 369, 370); // 100 * (1 + (0.6 + 0.48) / 2 / 0.2)
+        Assert.Equal(0.05f * 1.05f, result.fameGain, 4);
+
+        var player = MonoSingleton<Player>.Instance;
+        float fame = player.GetFame(persona.faction);
+        player.AddFame(persona.faction, 0.5f - fame);
+        try { Assert.InRange(persona.EvaluatePainting(liked).bid, 369 * 1.5f - 2, 370 * 1.5f); }
+        finally { player.AddFame(persona.faction, fame - 0.5f); }
+
+        var store = MonoSingleton<TranslationStore>.Instance;
+        var key = typeof(TranslationStore).GetProperty("currentKey");
+        key.SetValue(store, "zh-cn");
+        try
+        {
+            var chinese = persona.EvaluatePainting(liked);
+            Assert.InRange(chinese.bid, 369 * 3, 370 * 3);
+            Assert.Equal(result.fameGain * 2, chinese.fameGain, 4);
+        }
+        finally { key.SetValue(store, "en-gb"); }
+    }
+}

@@ -1,0 +1,337 @@
+// Main menu, scene transitions, saves, the pause menu and endless mode (J02–J07), and the rules they rest on.
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests
+{
+    static Player Player => MonoSingleton<Player>.Instance;
+    static CanvasPainter Painter => UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter;
+
+    // A save that throws (one taken with a painting on the closed easel, or in a scene without an easel) keeps Player.lockRoutine set, and
+    // no later save of the process runs; a new run of the game starts without it.
+    static void Boot()
+    {
+        Game.Boot();
+        if (!Player.IsSaving) Player.Set("lockRoutine", null);
+    }
+
+    static MainMenuUI MainMenu()
+    {
+        Boot();
+        Time.timeScale = 1;
+        if (Host.ActiveScene != "main") Host.LoadScene("main");
+        Host.Step(3);
+        return UnityEngine.Object.FindObjectOfType<MainMenuUI>();
+    }
+
+    static Button MenuButton(Component root, string name) => root.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+
+    // Loads an act at once (as a finished transition would) and lets its save on load end.
+    static ActManager Act()
+    {
+        Boot();
+        Time.timeScale = 1;
+        Host.LoadScene("Act1.1");
+        Host.RunUntil(() => ActManager.inst != null && !Player.IsSaving, 5);
+        return ActManager.inst;
+    }
+
+    static bool Transitioned(string scene, float seconds = 30) =>
+        Host.RunUntil(() => Host.ActiveScene == scene && ActManager.inst != null && ActManager.inst.gameObject.scene.name == scene && !Player.IsSaving
+            && ((Animator)SceneTransitioner.Instance.Get("rCurtain")).GetBool("Open"), seconds);
+
+    static SaveData SavedData()
+    {
+        var storage = Galaxy.Api.GalaxyInstance.Storage();
+        uint size = storage.GetFileSize(Player.GoGSaveFileName);
+        var data = new byte[size];
+        storage.FileRead(Player.GoGSaveFileName, data, size);
+        using (var stream = new MemoryStream(data)) return (SaveData)new BinaryFormatter().Deserialize(stream);
+    }
+
+    static Texture2D Filled(int w, int h, Color c)
+    {
+        var t = new Texture2D(w, h);
+        t.SetPixels(Enumerable.Repeat(c, w * h).ToArray());
+        t.Apply();
+        return t;
+    }
+
+    static void SaveNow() { Player.SaveGame(); Host.RunUntil(() => !Player.IsSaving, 5); }
+
+    [Fact]
+    public void J02_NewGameAsksFirstThenResetsAndStartsAct1()
+    {
+        Act();
+        Player.economy.money = 999;
+        Player.AddFame(AICustomerPersona.Faction.Punk, 0.5f);
+        Painter.EnableSprayTool(false);
+        SaveNow();
+        var menu = MainMenu();
+        Assert.True(menu.continueButton.interactable);
+
+        Assert.True(Host.Click(MenuButton(menu, "Start")));
+        Assert.True(menu.confirmStartPanel.gameObject.activeSelf);
+        Assert.Equal("main", Host.ActiveScene);
+        MusicManager.instance.PlayMusic(Host.NewAudioClip("Theme", 60), 1);
+        Host.Click(MenuButton(menu, "Confirm"));
+        Assert.False(MusicManager.instance.GetComponent<AudioSource>().isPlaying);
+        Assert.False(menu.confirmStartPanel.gameObject.activeSelf);
+        Assert.Equal(Player.economy.StartMoney, Player.economy.money);
+        Assert.Equal(0, Player.GetFame(AICustomerPersona.Faction.Punk));
+        Assert.False(Painter.IsSprayBrushEnabled);
+        Assert.False(Painter.IsLazyBrushEnabled);
+
+        Assert.True(Transitioned("Act1.1"));
+        Assert.Equal(Player.economy.StartMoney, Player.economy.money);
+        Assert.False(Painter.IsSprayBrushEnabled);
+    }
+
+    [Fact]
+    public void J03_LoadSceneShowsTheActTitleWaitsForTheSaveAndReopens()
+    {
+        Act();
+        ThemeKeeper.instance.halloween = true;
+        try
+        {
+            var transitioner = SceneTransitioner.Instance;
+            Player.LockSaving();
+            Player.SaveGame();
+            Time.timeScale = 0.5f;
+            SceneTransitioner.LoadScene("Act2.1");
+            Host.RunFor(12);
+            Assert.False(((Animator)transitioner.Get("lCurtain")).GetBool("Open"));
+            Assert.Equal("Act1.1", Host.ActiveScene);
+            Assert.True(Player.IsSaving);
+
+            Player.UnlockSaving();
+            var title = (Text)transitioner.Get("transitionTextTitle");
+            Assert.True(Host.RunUntil(() => title.canvasRenderer.GetAlpha() > 0.9f, 5));
+            Assert.Equal("Act2.1", title.text);
+            Assert.Equal("Act1.1", Host.ActiveScene);
+            Assert.True(Transitioned("Act2.1_spook"));
+            Assert.Equal(1, Time.timeScale);
+            Assert.Equal("Act2.1", Player.scene);
+        }
+        finally { ThemeKeeper.instance.halloween = false; Time.timeScale = 1; }
+    }
+
+    [Fact]
+    public void J04_ASaveComesBackAfterContinue()
+    {
+        Act();
+        var easel = UnityEngine.Object.FindObjectOfType<InteractableEasel>();
+        var slots = UnityEngine.Object.FindObjectOfType<PaintingSlotIndexer>().containers;
+        var hung = Painting.Create(easel.CanvasMesh, easel.CanvasMaterial, Filled(240, 320, Color.blue), new PaintingScore { name = "Blue", colorDominance = new float[9] });
+        slots[1].container.PutPainting(hung);
+        easel.StartNewPainting();
+        Painter.NewPainting(easel.painting.GetComponent<MeshRenderer>(), Filled(240, 320, Color.red), new StrokeRecorder());
+        int history = Player.GetHistoricalPaintings().Length;
+        Player.AddHistoricalPainting(hung);
+        Player.economy.money = 1234;
+        Player.AddFame(AICustomerPersona.Faction.Mats, 0.25f);
+        Painter.EnableSprayTool(false);
+        UISystem.instance.PushPanelState(UISystem.Panel.EASEL); // saved while painting (the 21:00 bills): the painter is found then
+        SaveNow();
+        UISystem.instance.PopPanelState();
+
+        var menu = MainMenu();
+        Player.economy.money = 0;
+        Painter.DisableExtraBrushes();
+        Assert.True(Host.Click(menu.continueButton));
+        Assert.True(Transitioned("Act1.1"));
+
+        slots = UnityEngine.Object.FindObjectOfType<PaintingSlotIndexer>().containers;
+        Assert.NotSame(hung, slots[1].container.GetPainting());
+        Assert.False(slots[0].container.hasPainting);
+        Assert.Equal(Color.blue, (Color)slots[1].container.GetPainting().source.GetPixel(5, 5));
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InteractableEasel>().painting);
+        Assert.Equal(Color.red, (Color)Painter.GetCanvasCopy().GetPixel(5, 5));
+        Assert.Equal(1234, Player.economy.money);
+        Assert.Equal(0.25f, Player.GetFame(AICustomerPersona.Faction.Mats));
+        Assert.True(Painter.IsSprayBrushEnabled);
+        Assert.Equal(history + 1, Player.GetHistoricalPaintings().Length);
+    }
+
+    [Fact]
+    public void J05_CancelPausesAndTheGameMenuResumesLeavesAndQuits()
+    {
+        var act = Act();
+        var stamp = SavedData().timeStamp;
+        Host.PressButton("Cancel");
+        Assert.True(act.paused);
+        Assert.Equal(0, Time.timeScale);
+        Assert.True(Host.RunUntil(() => !Player.IsSaving, 2));
+        Assert.True(SavedData().timeStamp > stamp);
+        var panel = UISystem.instance.GetPanelObject(UISystem.Panel.GAME_MENU);
+        Assert.NotNull(panel);
+
+        Host.Click(MenuButton(panel.transform, "Resume"));
+        Assert.False(act.paused);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Null(UISystem.instance.GetPanelObject(UISystem.Panel.GAME_MENU));
+
+        act.Pause();
+        Host.Click(MenuButton(panel.transform, "MainMenu"));
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(Host.RunUntil(() => Host.ActiveScene == "main", 30));
+        Host.Step(2);
+        var menu3d = GameObject.Find("3DMainMenu");
+        Assert.True(menu3d.GetComponent<GraphicRaycaster>().enabled);
+        Assert.Same(Camera.main, menu3d.GetComponent<Canvas>().worldCamera);
+
+        act = Act();
+        act.Pause();
+        int quits = Host.QuitCount;
+        stamp = SavedData().timeStamp;
+        Host.Click(MenuButton(panel.transform, "Exit"));
+        Assert.True(Host.RunUntil(() => Host.QuitCount > quits, 2));
+        Assert.True(SavedData().timeStamp > stamp);
+        act.Unpause();
+    }
+
+    [Fact]
+    public void J06_SettingsApplyShowsTheHatButtonOnlyWithAnotherHatAndExitQuits()
+    {
+        var menu = MainMenu();
+        var wardrobe = MonoSingleton<Wardrobe>.Instance;
+        Host.Click(MenuButton(menu, "Settings"));
+        Assert.True(menu.settingsPanel.gameObject.activeSelf);
+        Assert.False(menu.buttonsPanel.gameObject.activeSelf);
+
+        for (int i = 0; i < wardrobe.unlockedHats.Length; i++) wardrobe.unlockedHats[i] = i == wardrobe.currentHat;
+        PlayerPrefs.SetInt("J06_Option", 7);
+        Host.Click(MenuButton(menu, "Apply"));
+        Assert.Contains("J06_Option", File.ReadAllText(Path.Combine(Game.SaveDir, "PlayerPrefs.txt")));
+        Assert.False(menu.settingsPanel.gameObject.activeSelf);
+        Assert.True(menu.buttonsPanel.gameObject.activeSelf);
+        Assert.False(menu.nextHatButton.gameObject.activeSelf);
+
+        wardrobe.UnlockHat((wardrobe.currentHat + 1) % wardrobe.hats.Length);
+        Host.Click(MenuButton(menu, "Settings"));
+        Host.Click(MenuButton(menu, "Apply"));
+        Assert.True(menu.nextHatButton.gameObject.activeSelf);
+
+        int quits = Host.QuitCount;
+        Host.Click(MenuButton(menu, "Exit"));
+        Assert.Equal(quits + 1, Host.QuitCount);
+    }
+
+    [Fact]
+    public void J07_EndlessModeOffersUnlockedActsAndRunsWithoutBillsOrSaves()
+    {
+        var menu = MainMenu();
+        PlayerPrefs.DeleteKey(EndlessOptionTree.PrefsString);
+        EndlessOptionTree.UnlockAct("Act2.1");
+        Player.steam.SetUserAchievement(SteamIntegration.Achivement.CompleteAct3_1);
+        Host.Click(MenuButton(menu, "Endless"));
+        var tree = menu.GetComponentInChildren<EndlessOptionTree>();
+        Assert.NotNull(tree);
+        Assert.False(menu.buttonsPanel.gameObject.activeSelf);
+        Assert.True(MenuButton(tree, "Act1_1").interactable);
+        Assert.True(MenuButton(tree, "Act2_1").interactable);
+        Assert.True(MenuButton(tree, "Act3_1").interactable);
+        Assert.Equal(Player.steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct2_2, out var a) && a, MenuButton(tree, "Act2_2").interactable);
+
+        var stamp = SavedData().timeStamp;
+        try
+        {
+            Assert.True(Host.Click(MenuButton(tree, "Act2_1")));
+            Assert.True(Player.IsEndlessMode);
+            Assert.True(Host.RunUntil(() => Host.ActiveScene == "Act2.1" && ActManager.inst != null && ActManager.inst.gameObject.scene.name == "Act2.1", 30));
+            Host.Step(3);
+            var spawner = ActManager.inst.GetComponent<AgentSpawner>();
+            Assert.Equal(-GameScenes.ActExpenses().Sum(e => e.amount), spawner.playerExpenses.Last().amount);
+            Assert.Equal(0, Player.economy.PlayerBudget.budgetItems.Sum(b => b.Value.Sum(i => i.amount)));
+            Assert.Equal(1f, Player.EndlessFame);
+            Player.SaveGame();
+            Host.Step(5);
+            Assert.False(Player.IsSaving);
+            Assert.Equal(stamp, SavedData().timeStamp);
+        }
+        finally { Player.IsEndlessMode = false; }
+    }
+
+    [Fact]
+    public void Rules_EndlessOptionTreeFlagsFromPrefsAndAchievements()
+    {
+        Game.Boot();
+        PlayerPrefs.DeleteKey(EndlessOptionTree.PrefsString);
+        EndlessOptionTree.UnlockAct("Act3.2");
+        Assert.Equal(0b100010010, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
+        EndlessOptionTree.UnlockAct("ActWin3.4");
+        EndlessOptionTree.UnlockAct("main");
+        Assert.Equal(0b100010010, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
+        PlayerPrefs.SetInt(EndlessOptionTree.PrefsString, 0);
+        EndlessOptionTree.UnlockAct("ActWin3.1");
+        Assert.Equal(0b10, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
+
+        // Opening the tree marks that achievements were checked and adds the acts they unlock.
+        var menu = MainMenu();
+        Player.steam.SetUserAchievement(SteamIntegration.Achivement.CompleteAct3_3);
+        var tree = (EndlessOptionTree)menu.Get("endlessOptionTree");
+        tree.gameObject.SetActive(true);
+        var flags = PlayerPrefs.GetInt(EndlessOptionTree.PrefsString);
+        Assert.Equal(0b1000000011, flags & 0b1000000011);
+        Assert.True(MenuButton(tree, "Act3_3").interactable);
+        tree.gameObject.SetActive(false);
+    }
+
+    [Fact]
+    public void Rules_ThemeKeeperSeasonalSceneNames()
+    {
+        Game.Boot();
+        var keeper = MonoSingleton<ThemeKeeper>.Instance;
+        bool was = keeper.halloween;
+        keeper.halloween = true;
+        Assert.Equal("Act1.1_spook", ThemeKeeper.SeasonalizeSceneName("Act1.1"));
+        Assert.Equal("ActWin3.2_spook", ThemeKeeper.SeasonalizeSceneName("ActWin3.2"));
+        Assert.Equal("main", ThemeKeeper.SeasonalizeSceneName("main"));
+        keeper.halloween = false;
+        Assert.Equal("Act3.4", ThemeKeeper.SeasonalizeSceneName("Act3.4"));
+        Assert.Equal("Act2.2", ThemeKeeper.UnSeasonalizeSceneName("Act2.2_spook"));
+        Assert.Equal("ActWin3.1", ThemeKeeper.UnSeasonalizeSceneName("ActWin3.1_spook"));
+        Assert.Equal("main", ThemeKeeper.UnSeasonalizeSceneName("main"));
+        keeper.halloween = was;
+    }
+
+    [Fact]
+    public void Rules_SaveDataRoundTripsThroughGalaxyStorageAndHintsJoinByGuid()
+    {
+        Act();
+        var tutorials = MonoSingleton<ProgressionTutorials>.Instance;
+        var definitions = tutorials.Get("Hints");
+        var hints = tutorials.HintData;
+        Assert.Equal("5f0c3a4e-0000-4000-8000-000000000000", hints[0].guid);
+        hints[0].hasTriggered = true;
+        var slot = UnityEngine.Object.FindObjectOfType<PaintingSlotIndexer>().containers[0];
+        var easel = UnityEngine.Object.FindObjectOfType<InteractableEasel>();
+        slot.container.PutPainting(Painting.Create(easel.CanvasMesh, easel.CanvasMaterial, Filled(320, 240, Color.green), new PaintingScore { name = "Green", colorDominance = new float[9] }));
+        Player.economy.money = 77;
+        SaveNow();
+
+        var save = SavedData();
+        Assert.True(save.CanContinue);
+        Assert.Equal("Act1.1", save.sceneName);
+        Assert.Equal(77, save.money);
+        Assert.Equal(0, save.scenePaintings[0].index);
+        Assert.Equal(Color.green, (Color)save.scenePaintings[0].GetTexture().GetPixel(3, 3));
+        Assert.Equal(320, save.scenePaintings[0].GetTexture().width);
+        Assert.Equal(hints.Select(h => h.guid), save.Hints.Select(h => h.guid));
+        Assert.True(save.Hints[0].hasTriggered);
+
+        // Saved hints join the prefab's hints by GUID: an unknown GUID drops the hint.
+        tutorials.SetHints(new[] { new SingleFireNotification { guid = hints[1].guid, hasTriggered = true } });
+        Assert.Single(tutorials.HintData);
+        Assert.True(tutorials.HintData[0].hasTriggered);
+        tutorials.SetHints(new SingleFireNotification[0]);
+        Assert.Empty(tutorials.HintData);
+        tutorials.Set("Hints", definitions);
+        tutorials.Clear();
+    }
+}
