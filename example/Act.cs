@@ -8,6 +8,7 @@ public static partial class GameScenes
     {
         Host.RegisterPrefab("Singleton/ProgressionTutorials", ProgressionTutorialsWithFixedGuids);
         RegisterCustomerPrefabs();
+        RegisterEndings();
         foreach (var act in Acts)
         {
             Host.RegisterScene(act, () => ActScene());

@@ -94,6 +94,7 @@ public static partial class GameScenes
     {
         var cam = new GameObject("Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
+        cam.AddComponent<CameraWaver>();
         cam.AddComponent<CameraController>();
         return cam;
     }

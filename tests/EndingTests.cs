@@ -11,7 +11,6 @@ using Object = UnityEngine.Object;
 
 public class EndingTests : IDisposable
 {
-    static bool registered;
     // Trackers keep listening to the player's fame and money after their act is gone, as in the game; the acts that
     // earlier tests of this process left behind are retired, as a fresh start of the game would not have them.
     static readonly List<ProgressionTracker> trackers = new List<ProgressionTracker>();
@@ -21,7 +20,6 @@ public class EndingTests : IDisposable
     public EndingTests()
     {
         Game.Boot();
-        if (!registered) { GameScenes.RegisterEndings(); registered = true; }
         foreach (var t in trackers)
             foreach (var flag in t is BasicProgressionTracker ? new[] { "lost", "hasWon", "hasWonAdditional" } : new[] { "lost", "won" })
                 t.Set(flag, true);
