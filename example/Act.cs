@@ -32,12 +32,7 @@ public static partial class GameScenes
         spawner.playerExpenses = ActExpenses();
         spawner.Set("taxIcon", Resources.Load<Sprite>("UI/TaxIcon"));
         spawner.gameObject.AddComponent<SaveOnSceneLoad>();
-        ActCamera(new Vector3(0, 1.6f, -6), Quaternion.identity, new Vector3(0, 4, -3));
-        Floor(30);
-        Easel(new Vector3(2, 0, 0), Quaternion.identity);
-        WallSlots(new Vector3(-3, 1.5f, 4), new Vector3(-1, 1.5f, 4));
-        PlacementBounds(new Vector3(-4, 0, -4), new Vector3(4, 0, -4), new Vector3(4, 0, 4), new Vector3(-4, 0, 4));
-        PlayerCharacter(new Vector3(0, 0, -2));
+        GalleryRoom();
         BuildBed(new Vector3(-5, 0, 0));
         return spawner.GetComponent<ActManager>();
     }

@@ -212,6 +212,12 @@ public static partial class GameScenes
     public static void PaintingGallery()
     {
         BuildGameManager();
+        GalleryRoom();
+    }
+
+    // The gallery room without its game manager: camera, floor, easel, wall slots, placement bounds and the player.
+    public static void GalleryRoom()
+    {
         ActCamera(new Vector3(0, 1.6f, -6), Quaternion.identity, new Vector3(0, 4, -3));
         Floor(30);
         Easel(new Vector3(2, 0, 0), Quaternion.identity);
