@@ -18,6 +18,8 @@ public class CustomerTests
         Game.Boot();
         UISystem.instance.speechManager.CancelAll();
         Host.RunFor(1);
+        // Fame is the player's and outlives acts: bids (fame price curve) and fame gains count from none, whatever earlier tests left.
+        foreach (var fame in MonoSingleton<Player>.Instance.GetComponent<PlayerData>().fame.Values) fame.Value = 0;
         GameScenes.RegisterCustomerPrefabs(ghostHat);
         InteractablePainting[] result = null;
         Host.RegisterScene(scene, () =>

@@ -97,9 +97,11 @@ public class DayTests
         Economy.AddTransaction(-30, "Upgrades", "frame");
         Assert.Equal(300, Economy.money);
 
-        var seen = Watch(25, () => UISystem.instance.speechManager.GetComponentInChildren<BillsInstance>() != null);
+        var earlier = known.ToArray(); // the bills of an earlier act may still show
+        Func<BillsInstance> newBills = () => UISystem.instance.speechManager.GetComponentsInChildren<BillsInstance>().FirstOrDefault(b => !earlier.Contains(b));
+        var seen = Watch(25, () => newBills() != null);
         Assert.Equal(new[] { "Economy", "Economy" }, seen); // the 19:00 warning, then the bills
-        var bills = UISystem.instance.speechManager.GetComponentInChildren<BillsInstance>();
+        var bills = newBills();
         Assert.NotNull(bills);
         Assert.Equal(21, DayCycle.instance.currentDateTime.Hour);
         Assert.Equal(300 + 250 - 100 - 40 - 30, Economy.money);

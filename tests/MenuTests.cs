@@ -134,6 +134,7 @@ public class MenuTests
         int history = Player.GetHistoricalPaintings().Length;
         Player.AddHistoricalPainting(hung);
         Player.economy.money = 1234;
+        Player.GetComponent<PlayerData>().fame[AICustomerPersona.Faction.Mats].Value = 0; // whatever fame earlier tests left
         Player.AddFame(AICustomerPersona.Faction.Mats, 0.25f);
         Painter.EnableSprayTool(false);
         UISystem.instance.PushPanelState(UISystem.Panel.EASEL); // saved while painting (the 21:00 bills): the painter is found then
