@@ -314,7 +314,7 @@ namespace UnityEngine
             var go = Author(null, () => new GameObject(sgo.name));
             if (source is RectTransform) ReplaceTransform(go);
             go.tag = sgo.tag; go.layer = sgo.layer;
-            if (!sgo.activeSelf) typeof(GameObject).GetField("active", Inst).SetValue(go, false);
+            go.active = sgo.activeSelf;
             var t = go.transform;
             t.localPosition = source.localPosition; t.localRotation = source.localRotation; t.localScale = source.localScale;
             if (parent != null) { t.parentTransform = parent; parent.children.Add(t); }

@@ -11,7 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal Transform transformComponent;
         internal SceneData ownScene;
-        bool active = true;
+        internal bool active = true;
         string objectTag = "Untagged";
 
         public GameObject() : this("New Game Object") { }

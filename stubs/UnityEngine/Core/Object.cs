@@ -8,7 +8,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        readonly int id = ++nextId;
+        int id = ++nextId;
         internal bool destroyed;
         string objectName = "";
 
@@ -70,7 +70,7 @@ namespace UnityEngine
         internal virtual Object CloneAsset()
         {
             var copy = (Object)MemberwiseClone();
-            typeof(Object).GetField("id", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(copy, ++nextId);
+            copy.id = ++nextId;
             copy.name = name + "(Clone)";
             return copy;
         }
