@@ -57,7 +57,6 @@ namespace UnityEngine
         public static void ReleaseButton(string button) => Input.heldButtons.Remove(button);
         public static void HoldKey(KeyCode key) => Input.heldKeys.Add(key);
         public static void ReleaseKey(KeyCode key) => Input.heldKeys.Remove(key);
-        public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
         public static void Scroll(Vector2 delta) => Input.scroll = delta;
         public static void Type(string text) => Input.typed += text;
 

@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         internal static readonly HashSet<string> heldButtons = new HashSet<string>(), wasButtons = new HashSet<string>();
         internal static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>(), wasKeys = new HashSet<KeyCode>();
-        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static Vector2 scroll;
         internal static string typed = "";
 
@@ -27,7 +26,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => heldKeys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => heldKeys.Contains(key) && !wasKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !heldKeys.Contains(key) && wasKeys.Contains(key);
-        public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
+        public static float GetAxisRaw(string axisName) => 0; // the host moves no axis
 
         internal static void EndFrame()
         {

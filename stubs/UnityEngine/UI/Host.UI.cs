@@ -1,4 +1,4 @@
-// The engine stand-in's host hooks for the UI: a pointer click on a Selectable and the pointer entering or leaving an object.
+// The engine stand-in's host hook for the UI: a pointer click on a Selectable.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -22,9 +22,6 @@ namespace UnityEngine
             Trigger(s.gameObject, EventTriggerType.PointerClick);
             return did;
         }
-
-        // The pointer enters (or leaves) the object: its EventTriggers' PointerEnter (PointerExit) entries run.
-        public static void Hover(GameObject go, bool enter) => Trigger(go, enter ? EventTriggerType.PointerEnter : EventTriggerType.PointerExit);
 
         static void Trigger(GameObject go, EventTriggerType type)
         {

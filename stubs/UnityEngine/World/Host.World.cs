@@ -1,5 +1,5 @@
 // The engine stand-in's host API for the world part: clicking into the 3D scene, animator state behaviours, and
-// reading what the game set on the cursor, quality level and audio mixers.
+// reading what the game set on the audio mixers.
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -30,10 +30,5 @@ namespace UnityEngine
         public static float? MixerValue(AudioMixer mixer, string name) => mixer.values.TryGetValue(name, out var v) ? v : (float?)null;
         public static AudioMixerSnapshot LastMixerSnapshot => AudioMixerSnapshot.last;
         public static float LastMixerTransitionTime => AudioMixerSnapshot.lastTime;
-
-        public static Texture2D CursorTexture => Cursor.texture;
-        public static Vector2 CursorHotspot => Cursor.hotspot;
-        public static CursorMode CursorMode => Cursor.mode;
-        public static int QualityLevel { get => QualitySettings.level; set => QualitySettings.level = value; }
     }
 }
