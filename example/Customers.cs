@@ -7,11 +7,13 @@ using UnityEngine.UI;
 
 public static partial class GameScenes
 {
-    // The customers the acts use: category (Pleb, Mats, Punk...) and faction per name.
+    // The customers the acts use: category (Pleb, Mats, Punk...) and faction per name (ActPlans names each act's categories).
     public static readonly (string category, string name, AICustomerPersona.Faction faction)[] Customers =
     {
         ("Pleb", "Bob", AICustomerPersona.Faction.None), ("Pleb", "Alice", AICustomerPersona.Faction.None),
         ("Mats", "Mats", AICustomerPersona.Faction.Mats), ("Punk", "Sid", AICustomerPersona.Faction.Punk),
+        ("Ascetic", "Agathe", AICustomerPersona.Faction.Ascetics), ("Classical", "Cyprien", AICustomerPersona.Faction.Classical),
+        ("Pagan", "Perrine", AICustomerPersona.Faction.Pagans), ("Craftsman", "Corentin", AICustomerPersona.Faction.Craftsmen),
     };
 
     // Registers the customer prefabs and the Act 1 ghost (it gives the hat with this id) under Resources "AIAgents/".
@@ -79,8 +81,9 @@ public static partial class GameScenes
         var exit = new GameObject("Exit") { tag = "Exit" };
         exit.AddComponent<Exit>();
         exit.transform.position = new Vector3(0, 0, -4);
-        var register = new GameObject("RegisterDesk").Add<InteractableRegister>("Register");
-        register.transform.position = new Vector3(4, 0, 0);
+        var register = new GameObject("RegisterDesk").Child("Register", typeof(BoxCollider)).AddComponent<InteractableRegister>();
+        register.transform.position = new Vector3(4, 0.5f, 0);
+        register.gameObject.layer = LayerMask.NameToLayer("Interactable");
         var drawer = register.gameObject.Child("Drawer");
         drawer.AddComponent<RegisterTrigger>();
         return spawner;

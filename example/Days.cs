@@ -21,8 +21,9 @@ public static partial class GameScenes
         return input;
     }
 
-    // PaintingInspectorUI: name field, OK (rename), trash, frame upgrade, save PNG, screenshot, tweet, close; the Twitter
-    // sharer and setup windows (closed) and the WeChat QR share.
+    // PaintingInspectorUI: name field, OK (rename), trash, frame upgrade, save PNG, screenshot, tweet (English only, hidden when
+    // the player hides Twitter), close; the Twitter sharer and setup windows (closed) and the WeChat QR share (Chinese only),
+    // whose wraps frame the easel's canvas with a 57-pixel banner below it.
     static partial void BuildInspectorPanel(GameObject panel)
     {
         var inspector = panel.AddComponent<PaintingInspectorUI>();
@@ -32,7 +33,9 @@ public static partial class GameScenes
         panel.Button("Upgrade", inspector, "OnUpgradeButtonPressed");
         panel.Button("Save", inspector, "OnSaveButtonPressed");
         panel.Button("Screenshot", inspector, "OnSaveScreenshotButtonPressed");
-        panel.Button("Tweet", inspector, "OnTweetButtonPressed");
+        var tweet = panel.Button("Tweet", inspector, "OnTweetButtonPressed");
+        tweet.gameObject.AddComponent<IxsaBex.VisibleBaseonLang>().languageLimit = IxsaBex.ELanguage.English;
+        panel.AddComponent<HideIfNoTwitter>().Set("objects", new[] { tweet.gameObject });
         panel.Button("Close", inspector, "OnCloseButtonPressed");
 
         var sharerGo = panel.Child("TwitterSharer", typeof(RectTransform)).Inactive();
@@ -56,8 +59,8 @@ public static partial class GameScenes
             .Set("success", wechat.gameObject.Child("Success").Inactive()).Set("failure", wechat.gameObject.Child("Failure").Inactive());
         qr.Set("request", qrGo.AddComponent<IxsaBex.SharePictureRequest>()).Set("panel", wechat)
             .Set("uploading", qrGo.Child("Uploading").Inactive())
-            .Set("imageWrap", new Texture2D(600, 800)).Set("imageWrapLandscape", new Texture2D(800, 600));
-        qrGo.Button("Share", qr, "ClickShare");
+            .Set("imageWrap", new Texture2D(EaselCanvasWidth, EaselCanvasHeight + 57)).Set("imageWrapLandscape", new Texture2D(EaselCanvasHeight, EaselCanvasWidth + 57));
+        qrGo.Button("Share", qr, "ClickShare").gameObject.AddComponent<IxsaBex.VisibleBaseonLang>().languageLimit = IxsaBex.ELanguage.Chinese;
 
         inspector.Set("nameText", name).Set("paintingSharer", sharer).Set("paintingSharerQR", qr)
             .Set("twitterSetupWindow", setupGo.GetComponent<TwitterSetupWindow>()).Set("qrCodeShare", qr);
@@ -141,7 +144,7 @@ public static partial class GameScenes
 
     public static NewsArticles BuildNewsArticles(string title, params string[] content)
     {
-        var news = new GameObject("NewsArticles").AddComponent<NewsArticles>();
+        var news = new GameObject("NewsArticles", typeof(TranslateObjectTreeOnLoad)).AddComponent<NewsArticles>();
         news.title = title;
         news.content = content;
         news.image = Resources.Load<Sprite>("UI/News");
@@ -149,7 +152,7 @@ public static partial class GameScenes
     }
 
     public static GameIntroductor BuildGameIntroductor(IntroductionInfo easel, IntroductionInfo register, IntroductionInfo scroll) =>
-        new GameObject("GameIntroductor").AddComponent<GameIntroductor>()
+        new GameObject("GameIntroductor", typeof(TranslateObjectTreeOnLoad)).AddComponent<GameIntroductor>()
             .Set("easelIntroduction", easel).Set("registerIntroduction", register).Set("scrollHint", scroll);
 
     public static ShowIntroductionNotification BuildIntroductionNotification(int hoursUntilAppearance) =>
@@ -158,7 +161,7 @@ public static partial class GameScenes
     // The tool unlocks of an act: the steady-pen (lazy) brush and the spray can, each at a fame level of some factions.
     public static GameObject BuildToolUnlocks(float lazyFame, float sprayFame, params AICustomerPersona.Faction[] factions)
     {
-        var go = new GameObject("ToolUnlocks");
+        var go = new GameObject("ToolUnlocks", typeof(TranslateObjectTreeOnLoad));
         go.AddComponent<UnlockLazyTool>().Set("fameToUnlockAt", lazyFame).Set("forFactions", factions);
         go.AddComponent<UnlockSprayTool>().Set("fameToUnlockAt", sprayFame).Set("forFactions", factions);
         return go;
@@ -168,7 +171,7 @@ public static partial class GameScenes
     public static ProgressionTutorials ProgressionTutorialsPrefab()
     {
         var factions = new[] { AICustomerPersona.Faction.Hipster, AICustomerPersona.Faction.Punk, AICustomerPersona.Faction.Mats };
-        return new GameObject("ProgressionTutorials").AddComponent<ProgressionTutorials>().Set("Hints", new[]
+        return new GameObject("ProgressionTutorials", typeof(TranslateObjectTreeOnLoad)).AddComponent<ProgressionTutorials>().Set("Hints", new[]
         {
             new ProgressionHintDefinition { title = "Getting known", text = "People start to talk about your paintings.", fame = 0.1f, factions = factions, acts = new string[0], hintData = new SingleFireNotification() },
             new ProgressionHintDefinition { title = "Rising star", text = "Your fame grows: customers will pay more.", fame = 0.4f, factions = factions, acts = new string[0], hintData = new SingleFireNotification() },

@@ -16,8 +16,10 @@ public static partial class GameScenes
     // The critics (Special.<name>), the visitors of the endings, the ending scenes and the lose scene.
     public static void RegisterEndings()
     {
-        Host.RegisterPrefab("AIAgents/Special.Narcisse", () => CriticPrefab("Narcisse", "Act2.1"));
-        Host.RegisterPrefab("AIAgents/Special.Aurelie", () => CriticPrefab("Aurelie", "Act2.2"));
+        Host.RegisterPrefab("AIAgents/Special.Narcisse", () => CriticPrefab("Narcisse", SteamIntegration.Achivement.CompleteAct1, "Act2.1"));
+        Host.RegisterPrefab("AIAgents/Special.Aurelie", () => CriticPrefab("Aurelie", SteamIntegration.Achivement.CompleteAct1, "Act2.2"));
+        Host.RegisterPrefab("AIAgents/Special.Bastien", () => CriticPrefab("Bastien", SteamIntegration.Achivement.CompleteAct2_1, "Act3.1", "Act3.2"));
+        Host.RegisterPrefab("AIAgents/Special.Colette", () => CriticPrefab("Colette", SteamIntegration.Achivement.CompleteAct2_2, "Act3.3", "Act3.4"));
         foreach (var v in Visitors) { var name = v; Host.RegisterPrefab("AIAgents/Visitor." + name, () => VisitorPrefab(name)); }
         foreach (var e in Endings) Host.RegisterScene(e, () => EndingScene(2, "The gallery closes its doors.", "Your paintings live on."));
         Host.RegisterScene("ActLoseBroke", LoseScene);
@@ -86,41 +88,28 @@ public static partial class GameScenes
             .Set("overlayImage", overlay).Set("epilogueText", panel.Label("Epilogue"));
     }
 
-    // The critic: walks in along the act's NavPath, looks at a painting, leaves, then reviews it with its Lua script.
-    public static GameObject CriticPrefab(string agentName, string nextLevel, string luaFile = "Critic.lua")
+    // The critic: walks in along the act's NavPath, looks at a painting, leaves, then reviews it with its Lua script; its review
+    // leads to the next act, or offers two (each open once its faction's fame is reached).
+    public static GameObject CriticPrefab(string agentName, SteamIntegration.Achivement achievement, string nextLevel, string secondaryNextLevel = null)
     {
         var root = new GameObject("Special." + agentName, typeof(NavMeshAgent));
         root.GetComponent<NavMeshAgent>().speed = 3.5f;
         root.Add<Animator>("Model");
         var critic = root.AddComponent<ProgressionAgentController>();
         critic.criticVoiceSource = root.AddComponent<AudioSource>();
-        critic.Set("luaFile", luaFile).Set("nextLevel", nextLevel).Set("sprite", Resources.Load<Sprite>("UI/Portraits/" + agentName))
-            .Set("achievementToTrigger", SteamIntegration.Achivement.CompleteAct1)
-            .Set("uiNextLevelButtonText", "Next act")
+        critic.Set("luaFile", "Critic.lua").Set("nextLevel", nextLevel).Set("sprite", Resources.Load<Sprite>("UI/Portraits/" + agentName))
+            .Set("achievementToTrigger", achievement).Set("uiNextLevelButtonText", "Next act")
             .Set("uiStyle", new WinUIConfiguration { title = "The critic has spoken", imageText = agentName + " reviewed", imageIndex = 0 });
+        if (secondaryNextLevel != null)
+            critic.Set("twoOptions", true).Set("secondaryNextLevel", secondaryNextLevel)
+                .Set("uiNextLevelButtonText", ActTitles[System.Array.IndexOf(Acts, nextLevel)].subTitle)
+                .Set("uiSecondaryNextLevelButtonText", ActTitles[System.Array.IndexOf(Acts, secondaryNextLevel)].subTitle);
+        root.AddComponent<TranslateObjectTreeOnLoad>();
         return root;
     }
 
-    // An act that a BasicProgressionTracker (critic at fameForProgression of either faction) or a WinProgressionTracker
-    // (Act 3: euphoria, then the win scene) ends: the customers' act objects, the camera with its effects, floor, easel,
-    // two wall slots, the player. Day length is short so the bills come soon.
-    public static ActManager ProgressionAct(float secondsPerDay, System.Action<GameObject> tracker)
-    {
-        var spawner = ActCustomerObjects(secondsPerDay, 1, 2);
-        spawner.playerExpenses = ActExpenses();
-        var cam = ActCamera(new Vector3(0, 1.6f, -6), Quaternion.identity, new Vector3(0, 4, -3));
-        var effects = cam.gameObject.AddComponent<CameraEffects>();
-        effects.bloom = cam.gameObject.AddComponent<Bloom>();
-        effects.waver = cam.GetComponent<CameraWaver>();
-        cam.gameObject.AddComponent<ColorCorrectionCurves>();
-        Floor(30);
-        Easel(new Vector3(2, 0, 0), Quaternion.identity);
-        WallSlots(new Vector3(-3, 1.5f, 4), new Vector3(-1, 1.5f, 4));
-        PlayerCharacter(new Vector3(0, 0, -2));
-        tracker(spawner.gameObject);
-        return spawner.GetComponent<ActManager>();
-    }
-
+    // The tracker of an Act 1 or 2: the critic comes at 0.6 fame of either faction (with two agents, each faction sends its
+    // own); money running out loses the act.
     public static BasicProgressionTracker CriticTracker(GameObject act, AICustomerPersona.Faction faction1, AICustomerPersona.Faction faction2,
         string agentName = "Narcisse", string agentNameAdditional = "Aurelie", bool useTwoAgents = false) =>
         act.AddComponent<BasicProgressionTracker>().Set("fameForProgression", 0.6f).Set("loseSceneName", "ActLoseBroke")
@@ -128,9 +117,9 @@ public static partial class GameScenes
             .Set("faction1", faction1).Set("faction2", faction2)
             .Set("progressSprite", Resources.Load<Sprite>("UI/Progress"));
 
-    public static WinProgressionTracker EuphoriaTracker(GameObject act, AICustomerPersona.Faction faction, string winLevel, float wackynessTime = 20f) =>
-        act.AddComponent<WinProgressionTracker>().Set("faction", faction).Set("winLevelName", winLevel)
-            .Set("achievementToTrigger", SteamIntegration.Achivement.CompleteAct3_1).Set("wackynessTime", wackynessTime);
+    // The tracker of an Act 3: euphoria past 0.9 fame of the faction, then the win scene at full fame.
+    public static WinProgressionTracker EuphoriaTracker(GameObject act, AICustomerPersona.Faction faction, string winLevel, SteamIntegration.Achivement achievement) =>
+        act.AddComponent<WinProgressionTracker>().Set("faction", faction).Set("winLevelName", winLevel).Set("achievementToTrigger", achievement);
 
     // The lose scene: a camera and the lose screen.
     public static void LoseScene()
@@ -167,8 +156,10 @@ public static partial class GameScenes
         filler.Set("paintingMesh", new Mesh()).Set("paintingMaterial", new Material(Shader.Find("Standard")));
         var spawner = new GameObject("EndGameAgentSpawner").AddComponent<EndGameAgentSpawner>();
         spawner.Set("agentSpawnLocation", navPath.path[0]).Set("agentSpawnOrder", new[] { "Visitor." }).Set("agentSpawnInterval", 0.2f);
-        return new GameObject("EndGameSequencer").AddComponent<EndGameSequencer>()
+        var sequencer = new GameObject("EndGameSequencer").AddComponent<EndGameSequencer>()
             .Set("epilogueText", epilogue.Select(t => new EndScreenTextSequencePart { text = t, duration = 1 }).ToArray())
             .Set("autoTransition", true).Set("autoTransitionWaitTime", autoTransitionWaitTime);
+        sequencer.gameObject.AddComponent<TranslateObjectTreeOnLoad>();
+        return sequencer;
     }
 }

@@ -17,9 +17,16 @@ public static partial class GameScenes
     static partial void BuildLosePanel(GameObject panel);
     static partial void BuildCreditsPanel(GameObject panel);
     static partial void BuildSpeechTemplates(SpeechBubbleManager speech);
-    static partial void BuildMainMenuExtras(GameObject menu3d, MainMenuUI menu);
+    static partial void BuildMainMenuExtras(GameObject camera, GameObject menu3d, MainMenuUI menu);
 
     public static readonly string[] Acts = { "Act1.1", "Act2.1", "Act2.2", "Act3.1", "Act3.2", "Act3.3", "Act3.4" };
+
+    // The title and subtitle that the curtains show before each act.
+    public static readonly (string title, string subTitle)[] ActTitles =
+    {
+        ("Act I", "An empty gallery"), ("Act II", "The quiet ones"), ("Act II", "The old ways"), ("Act III", "Less is more"),
+        ("Act III", "The masters"), ("Act III", "Around the fire"), ("Act III", "Made by hand"),
+    };
 
     public static void Register()
     {
@@ -48,8 +55,8 @@ public static partial class GameScenes
             .Set("actTextPanel", panel.transform)
             .Set("transitionTextTitle", panel.Add<Text>("Title"))
             .Set("transitionTextSubtitle", panel.Add<Text>("Subtitle"))
-            .Set("transitionText", Acts.Select(a => new TransitionText { actName = a, title = a, subTitle = "" }).ToArray())
-            .gameObject;
+            .Set("transitionText", Acts.Zip(ActTitles, (a, t) => new TransitionText { actName = a, title = t.title, subTitle = t.subTitle }).ToArray())
+            .gameObject.AddComponent<TranslateObjectTreeOnLoad>().gameObject;
     }
 
     static GameObject WardrobePrefab()
@@ -68,6 +75,7 @@ public static partial class GameScenes
     {
         var root = new GameObject("Canvas");
         root.AddComponent<Canvas>();
+        root.AddComponent<TranslateObjectTreeOnLoad>();
         var ui = root.AddComponent<UISystem>();
         foreach (var panel in new[] { "easel", "paintingInspector", "economyOverviewUI", "mainMenu", "gameMenu", "winPanel", "losePanel", "creditsUI" })
             ui.Set(panel, root.Child(panel, typeof(RectTransform)));
@@ -101,7 +109,7 @@ public static partial class GameScenes
 
     public static MainMenuUI MainMenuScene()
     {
-        MainCamera();
+        var camera = MainCamera();
         var menu3d = new GameObject("3DMainMenu", typeof(Canvas), typeof(GraphicRaycaster));
         menu3d.layer = LayerMask.NameToLayer("3D UI");
         menu3d.AddComponent<bl_UMGOptions>();
@@ -127,7 +135,7 @@ public static partial class GameScenes
             tree.Set(act, tree.gameObject.Button(act, null, null));
         tree.gameObject.Button("Close", menu, "OnOptionTreeClosed");
         menu.Set("endlessOptionTree", tree);
-        BuildMainMenuExtras(menu3d, menu);
+        BuildMainMenuExtras(camera, menu3d, menu);
         return menu;
     }
 }

@@ -1,6 +1,8 @@
 // Options, languages, looks and hats: the TranslationStore prefab with the game's languages, the options panel (audio
-// sliders on the game's mixer, graphics toggles, language dropdown), the main camera's image effects, the music starter,
-// the guest codes, the themed looks and the hat objects of a scene (head, hat pickup, pirate dress).
+// sliders on the game's mixer, graphics toggles, language dropdown), a camera's image effects, the music starter and the
+// ambience, the guest codes, the themed looks, the main menu's extras and the hat objects of a scene (head, hat pickup).
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -10,7 +12,8 @@ public static partial class GameScenes
 {
     public static readonly AudioMixer Mixer = new AudioMixer { name = "Master" };
 
-    // The languages the dropdown offers; each key names a file under Resources/Translation/.
+    // Every language key that the game's code names, each a file under Resources/Translation/: the dropdown offers them
+    // all, and the guests' keys (typed codes switch to them) must be there for the dropdown to find the current one.
     static TranslationStore TranslationStorePrefab()
     {
         var store = new GameObject("TranslationStore").AddComponent<TranslationStore>();
@@ -18,19 +21,25 @@ public static partial class GameScenes
         {
             new Translation { primary = true, key = "en-gb", name = "English" },
             new Translation { key = "pi-to", name = "Pirate" },
+            new Translation { key = "ja-jp", name = "日本語" },
+            new Translation { key = "zh", name = "简体中文" },
+            new Translation { key = "zh-td", name = "繁體中文" },
+            new Translation { key = "ko", name = "한국어" },
+            new Translation { key = "garvivik", name = "Garvivik" },
+            new Translation { key = "matt", name = "Velrevia" },
         };
         return store;
     }
 
-    // The main camera with the image effects that the graphics options switch.
-    public static CameraEffects EffectsCamera()
+    // The image effects on a camera that the graphics options switch (and the colour curves that the Act 3 euphoria turns).
+    public static CameraEffects CameraEffects(GameObject cam)
     {
-        var cam = MainCamera();
         var fx = cam.AddComponent<CameraEffects>();
         fx.bloom = cam.AddComponent<Bloom>();
         fx.sessao = cam.AddComponent<SESSAO>();
-        fx.waver = cam.AddComponent<CameraWaver>();
+        fx.waver = cam.GetComponent<CameraWaver>();
         fx.frustumJitter = cam.AddComponent<FrustumJitter>();
+        cam.AddComponent<ColorCorrectionCurves>();
         return fx;
     }
 
@@ -53,13 +62,10 @@ public static partial class GameScenes
         var language = panel.Add<Dropdown>("Language");
         language.captionText = language.gameObject.Add<Text>("Label");
         language.gameObject.AddComponent<LanguageDropdown>();
+        var twitter = panel.Child("Twitter", typeof(RectTransform));
+        twitter.Add<TwitterDisconnectButton>("Disconnect");
+        twitter.Add<TwitterVisibilityCheckbox>("TwitterVisible");
         return panel;
-    }
-
-    public static void OptionsScene()
-    {
-        EffectsCamera();
-        OptionsPanel(new GameObject("Menu", typeof(Canvas)));
     }
 
     public static MusicControl MusicStarter(AudioClip song, params AudioClip[] intro)
@@ -69,6 +75,16 @@ public static partial class GameScenes
         control.intro = intro;
         control.musicVolume = 0.8f;
         return control;
+    }
+
+    // The act's ambience: a street loop and three sources for the one-shot sounds around it.
+    public static AmbienceGenerator Ambience()
+    {
+        var go = new GameObject("Ambience");
+        AudioSource Source(string name) => go.Add<AudioSource>(name);
+        return go.AddComponent<AmbienceGenerator>().Set("loopSource", Source("Loop")).Set("clipSource1", Source("Clip1"))
+            .Set("clipSource2", Source("Clip2")).Set("clipSource3", Source("Clip3")).Set("loop", Host.NewAudioClip("StreetLoop", 30))
+            .Set("oneShots", new[] { Host.NewAudioClip("Bicycle", 2), Host.NewAudioClip("Pigeons", 3) }).Set("intensity", 60);
     }
 
     // Typing "sillypainter" switches to the first guest, then "wisward" to the second (its enabler starts disabled).
@@ -91,16 +107,55 @@ public static partial class GameScenes
         return looks;
     }
 
-    // A scene's hat objects: the character's head (the Wardrobe puts hats on "head_joint"), a hat pickup in front of
-    // the camera (a click unlocks its hat) and the pirate dress.
-    public static void HatScene(int pickupHat)
+    // A character model's head: the Wardrobe puts the worn hat on "head_joint".
+    static void CharacterModel(GameObject model) => model.Child("Head").Child("head_joint");
+
+    // A hat lying in the scene: a click unlocks it (it is gone once that hat is unlocked).
+    public static TestHatUnlocker HatPickup(Wardrobe.HatCode hat, Vector3 position)
     {
-        MainCamera();
-        new GameObject("Character").Child("Head").Child("head_joint");
         var pickup = new GameObject("HatPickup", typeof(BoxCollider)).AddComponent<TestHatUnlocker>();
-        pickup.transform.position = new Vector3(0, 0, 5);
-        pickup.hatID = pickupHat;
-        var dresser = new GameObject("PirateDresser").AddComponent<PirateDresser>();
-        dresser.pirateStuff = dresser.gameObject.Child("PirateStuff");
+        pickup.transform.position = position;
+        pickup.hatID = (int)hat;
+        return pickup.Set("hatImage", Resources.Load<Sprite>("UI/Hats/" + (int)hat));
     }
+
+    // The main menu's camera effects, options (in the settings panel), music, guest codes, themed looks, title (an image per
+    // language that TitleJazzer picks), the character (the guests' models beside the default one, wearing the hat), the
+    // painting of the week, the website buttons and the buttons' translated labels.
+    static partial void BuildMainMenuExtras(GameObject camera, GameObject menu3d, MainMenuUI menu)
+    {
+        CameraEffects(camera);
+        OptionsPanel(menu.settingsPanel.gameObject);
+        MusicStarter(Host.NewAudioClip("MenuTheme", 120), Host.NewAudioClip("MenuIntro", 4));
+        GuestCodes();
+        ThemedLooks();
+        var title = menu3d.Add<TitleJazzer>("Title").Set("hatButton", menu.nextHatButton.gameObject);
+        foreach (var field in new[] { "garvivikImage", "velreviaImage", "japaneseImage", "chineseImage", "chineseTnImage", "koreanImage" })
+            title.Set(field, title.gameObject.Add<Image>(field.Replace("Image", "")));
+
+        var character = new GameObject("Character").AddComponent<CharacterJazzer>();
+        var models = new[] { "Default", "Garvivik", "Matt" }.Select(n => character.gameObject.Child(n)).ToArray();
+        CharacterModel(models[0]); // the guests wear no hats
+        // The default model's field is the first GameObject field; the guests' are named after them.
+        typeof(CharacterJazzer).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).First(f => f.FieldType == typeof(GameObject)).SetValue(character, models[0]);
+        character.Set("garvivik", models[1]).Set("matt", models[2]);
+
+        Platform.PaintingOfTheWeek(menu3d);
+        Platform.WebsiteButtons(menu3d, "https://studio-site.example/");
+
+        // The buttons' labels, translated by their ids as the menu's translator walks it.
+        foreach (var button in menu3d.GetComponentsInChildren<Button>(true).Where(b => MenuLabels.ContainsKey(b.name)))
+        {
+            var label = button.gameObject.Child("Label", typeof(Text), typeof(TranslateableUIText));
+            label.GetComponent<Text>().text = MenuLabels[button.name];
+            label.GetComponent<TranslateableUIText>().xmlName = "MainMenu." + button.name;
+        }
+        menu3d.AddComponent<TranslateObjectTreeOnLoad>();
+    }
+
+    static readonly System.Collections.Generic.Dictionary<string, string> MenuLabels = new System.Collections.Generic.Dictionary<string, string>
+    {
+        ["Continue"] = "Continue", ["Start"] = "New Game", ["Settings"] = "Settings", ["Endless"] = "Endless", ["Exit"] = "Exit",
+        ["Confirm"] = "Start over", ["Cancel"] = "Cancel", ["Apply"] = "Apply", ["Close"] = "Close", ["Website"] = "Our website",
+    };
 }

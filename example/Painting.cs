@@ -1,6 +1,6 @@
 // Painting (J08–J15): the easel panel of the UI canvas, and builders for the painting objects of an act scene (the easel,
-// the wall slots, the player, the camera on its rail, the floor and the placement bounds). Build the game manager
-// (BuildGameManager, with its DayCycle) before the player: the player's controller waits on DayCycle.instance.
+// the wall slots, the player, the camera on its rail, the floor and the placement bounds). Build the act's ActManager
+// (with its DayCycle) before the player: the player's controller waits on DayCycle.instance.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
@@ -19,6 +19,9 @@ public static partial class GameScenes
         return new Color(Channel(Mathf.Abs(h * 6f - 3f) - 1f), Channel(2f - Mathf.Abs(h * 6f - 2f)), Channel(2f - Mathf.Abs(h * 6f - 4f)));
     }
 
+    // The painted canvas's size in pixels, standing portrait.
+    public const int EaselCanvasWidth = 240, EaselCanvasHeight = 320;
+
     // The easel panel: CanvasPainterUI on the panel; the painted canvas (RawImage, CanvasPainter and the three brush tools,
     // 240 x 320 pixels, bottom left at the screen's centre less (120, 160)) under its portrait anchor, a landscape anchor
     // turned a quarter; tool toggles with highlights, colour buttons with Outline (and their sound), the size slider (1–20) and
@@ -34,7 +37,7 @@ public static partial class GameScenes
 
         var canvasGo = portrait.Child("Canvas", typeof(RectTransform), typeof(RawImage));
         var rt = (RectTransform)canvasGo.transform;
-        rt.sizeDelta = new Vector2(240, 320);
+        rt.sizeDelta = new Vector2(EaselCanvasWidth, EaselCanvasHeight);
         rt.pivot = Vector2.zero;
         var painter = canvasGo.AddComponent<CanvasPainter>();
         var basic = canvasGo.AddComponent<BasicBrushTool>();
@@ -140,14 +143,16 @@ public static partial class GameScenes
     }
 
     // Returns the player (tag Player): MainCharacterController with its AgentActionSystem, NavMeshAgent and NavMeshObstacle
-    // (off), and the character model's Animator as a child.
+    // (off), the character model's Animator as a child (its head holding the hats) and the pirate dress PirateDresser shows.
     public static MainCharacterController PlayerCharacter(Vector3 position)
     {
         var go = new GameObject("Player", typeof(NavMeshAgent), typeof(NavMeshObstacle));
         go.tag = "Player";
         go.transform.position = position;
         go.GetComponent<NavMeshObstacle>().enabled = false;
-        go.Add<Animator>("Model");
+        CharacterModel(go.Add<Animator>("Model").gameObject);
+        var dresser = go.AddComponent<PirateDresser>();
+        dresser.pirateStuff = go.transform.Find("Model").gameObject.Child("PirateStuff");
         return go.AddComponent<MainCharacterController>();
     }
 
@@ -207,18 +212,12 @@ public static partial class GameScenes
         return go.AddComponent<PaintingPlacementBoundingBox>();
     }
 
-    // A gallery to paint in: game manager, camera (at (0, 1.6, -6), facing +z) on a rail over the room, floor, easel at
-    // (2, 0, 0), two wall slots at z = 4, placement bounds, and the player at (0, 0, -2).
-    public static void PaintingGallery()
-    {
-        BuildGameManager();
-        GalleryRoom();
-    }
-
-    // The gallery room without its game manager: camera, floor, easel, wall slots, placement bounds and the player.
+    // The gallery room of an act (build its game manager first): the camera (at (0, 1.6, -6), facing +z) with its image
+    // effects on a rail over the room, floor, easel at (2, 0, 0), two wall slots at z = 4, placement bounds, and the player at
+    // (0, 0, -2).
     public static void GalleryRoom()
     {
-        ActCamera(new Vector3(0, 1.6f, -6), Quaternion.identity, new Vector3(0, 4, -3));
+        CameraEffects(ActCamera(new Vector3(0, 1.6f, -6), Quaternion.identity, new Vector3(0, 4, -3)).gameObject);
         Floor(30);
         Easel(new Vector3(2, 0, 0), Quaternion.identity);
         WallSlots(new Vector3(-3, 1.5f, 4), new Vector3(-1, 1.5f, 4));

@@ -1,5 +1,5 @@
 // Builders for the platform and sharing jobs (J36-J41): the web server stand-in pointed at by the game's addresses, and
-// the objects the scenes would hold (painting of the week, WeChat share, Twitter windows, website buttons).
+// the main menu's painting of the week and website buttons.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +24,11 @@ public static class Platform
         return server;
     }
 
+    // The web services as the game runs with them: the painting of the week from the art that ships beside the server
+    // (stubs/WebServer/art), shared pictures kept under the save folder.
+    public static LocalWebServer StartGameServices() =>
+        StartWebServer(System.IO.Path.Combine(AppContext.BaseDirectory, "WebServer", "art"), System.IO.Path.Combine(Host.PersistentDataPath, "shared"));
+
     // Runs a component's [ContextMenu] item, as the editor's context menu does.
     public static void RunContextMenu(Component target, string item)
     {
@@ -32,65 +37,26 @@ public static class Platform
     }
 
     // The main menu's painting of the week: the canvas mesh with its material and cloth texture, the author, message and link.
-    public static MainMenuPainting MainMenuPaintingScene()
+    public static MainMenuPainting PaintingOfTheWeek(GameObject menu)
     {
-        GameScenes.MainCamera();
-        var canvas = new GameObject("MenuCanvas", typeof(Canvas));
         var cloth = new Texture2D(48, 64);
+        var texts = menu.Child("PaintingOfTheWeek", typeof(RectTransform));
         return new GameObject("PaintingOfTheWeek").AddComponent<MainMenuPainting>()
             .Set("canvasMat", new Material(Shader.Find("Standard")) { mainTexture = cloth })
             .Set("canvasTex", cloth)
-            .Set("authorText", canvas.Add<Text>("Author"))
-            .Set("artButton", canvas.Add<Button>("ArtButton"))
-            .Set("artText", canvas.Add<Text>("ArtText"));
+            .Set("authorText", texts.Add<Text>("Author"))
+            .Set("artButton", texts.Add<Button>("ArtButton"))
+            .Set("artText", texts.Add<Text>("ArtText"));
     }
 
-    // The painting inspector's WeChat share: the request, the panel (painting, QR code, success and failure) and the
-    // uploading notice; the wraps frame the picture with a 57-pixel banner below it.
-    public static IxsaBex.QRCodeShare QRCodeSharePrefab(Texture2D wrapPortrait, Texture2D wrapLandscape) => Host.Prefab(() =>
+    // The "visit our website" button (its persistent call passes the address) and the Greenlight button.
+    public static void WebsiteButtons(GameObject menu, string address)
     {
-        var root = new GameObject("QRCodeShare", typeof(RectTransform));
-        var panel = root.Child("WechatPanel", typeof(RectTransform)).Inactive();
-        return root.AddComponent<IxsaBex.QRCodeShare>()
-            .Set("imageWrap", wrapPortrait).Set("imageWrapLandscape", wrapLandscape)
-            .Set("request", root.AddComponent<IxsaBex.SharePictureRequest>())
-            .Set("uploading", root.Child("Uploading").Inactive())
-            .Set("panel", panel.AddComponent<IxsaBex.WechatPanel>().Set("painting", panel.Add<RawImage>("Painting"))
-                .Set("qrCode", panel.Add<RawImage>("QRCode")).Set("success", panel.Child("Success")).Set("failure", panel.Child("Failure")));
-    });
-
-    // The painting inspector's Twitter parts: the setup window (Get Code, PIN, Apply, Close) opening the painting sharer,
-    // and the settings' disconnect button, visibility checkbox and the tweet button that HideIfNoTwitter hides.
-    public static GameObject TwitterPrefab() => Host.Prefab(() =>
-    {
-        var root = new GameObject("Twitter", typeof(RectTransform));
-        var sharer = root.Child("Sharer", typeof(RectTransform)).Inactive();
-        var panel = sharer.Child("Panel", typeof(RectTransform));
-        ((RectTransform)panel.transform).sizeDelta = new Vector2(400, 300);
-        var input = panel.Add<InputField>("Text");
-        ((RectTransform)input.transform).sizeDelta = new Vector2(380, 120);
-        sharer.AddComponent<TwitterPaintingSharer>().Set("input", input).Set("paintingNameInput", root.Add<InputField>("PaintingName"))
-            .Set("paintingImage", panel.Add<RawImage>("Painting")).Set("closeButton", panel.Add<Button>("Close"))
-            .Set("tweetButton", panel.Add<Button>("Tweet")).Set("panel", panel.transform);
-        var window = root.Child("Setup", typeof(RectTransform)).Inactive();
-        window.AddComponent<TwitterSetupWindow>().Set("getCodeButton", window.Add<Button>("GetCode")).Set("applyButton", window.Add<Button>("Apply"))
-            .Set("closeButton", window.Add<Button>("Close")).Set("codeInput", window.Add<InputField>("Pin")).Set("sharer", sharer.GetComponent<TwitterPaintingSharer>());
-        var settings = root.Child("Settings", typeof(RectTransform)).Inactive();
-        settings.Add<TwitterDisconnectButton>("Disconnect");
-        settings.Add<TwitterVisibilityCheckbox>("TwitterVisible");
-        var buttons = root.Child("InspectorButtons", typeof(RectTransform)).Inactive();
-        buttons.AddComponent<HideIfNoTwitter>().Set("objects", new[] { buttons.Child("TweetButton", typeof(Button)) });
-        return root;
-    });
-
-    // A "visit our website" button (its persistent call passes the address) and the Greenlight button.
-    public static Button[] WebsiteButtonsScene(string address)
-    {
-        var canvas = new GameObject("Canvas", typeof(Canvas));
-        var opener = canvas.AddComponent<WebsiteOpener>().Set("source", address);
-        var website = canvas.Add<Button>("Website");
+        var links = menu.Child("Links", typeof(RectTransform));
+        var website = links.Add<Button>("Website");
+        var opener = website.gameObject.AddComponent<WebsiteOpener>().Set("source", address);
         website.onClick.AddListener(() => opener.OpenWebsite(address));
-        var greenlight = canvas.Add<GreenlightWebsiteOpener>("Greenlight");
-        return new[] { website, greenlight.gameObject.Button("GreenlightButton", greenlight, "OpenWebsite") };
+        var greenlight = links.Add<GreenlightWebsiteOpener>("Greenlight");
+        greenlight.gameObject.AddComponent<Button>().onClick.AddListener(greenlight.OpenWebsite);
     }
 }

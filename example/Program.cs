@@ -1,6 +1,6 @@
-// The start: points the engine stand-in at the game's assets and a save folder, registers the builders,
-// loads the main menu, presses New Game (or Continue when the save can continue), plays the act through
-// its 21:00 bills and prints what the game did.
+// The start: points the engine stand-in at the game's assets and a save folder, starts the web services and points the
+// game's addresses at them, registers the builders, loads the main menu, presses New Game (or Continue when the save can
+// continue), plays the act through its 21:00 bills and prints what the game did.
 using System;
 using System.IO;
 using System.Linq;
@@ -15,6 +15,7 @@ public static class Program
         Host.PersistentDataPath = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SAVE_DIR")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "game");
         bool hadSave = File.Exists(Path.Combine(Host.PersistentDataPath, "galaxy", "savedata.sav"));
+        using var services = Platform.StartGameServices();
         GameScenes.Register();
         Host.LoadFirstScene("main");
         var menu = UnityEngine.Object.FindObjectOfType<MainMenuUI>();

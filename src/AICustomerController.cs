@@ -408,6 +408,7 @@ public class AICustomerController : MonoBehaviour
             if (price() > 9000)
                 MonoSingleton<Player>.Instance.steam.SetUserAchievement(SteamIntegration.Achivement.Earn9000OnPainting);
             Painting painting = target.GetComponent<InteractablePainting>().container.TakePainting();
+            target.SendMessage("OnAgentEndInteract");
             NotificationInstance instance = UISystem.instance.speechManager.CreateTimedNotification(
                 UISystem.instance.speechManager.transactionTitle, 
                 string.Format(UISystem.instance.speechManager.transactionText, painting.score.name, price()), 

@@ -64,7 +64,7 @@ public class ActManager : MonoBehaviour
         MonoSingleton<Player>.Instance.economy.AddDailyExpenses(agentSpawner.playerExpenses);
         
         
-        EndlessOptionTree.UnlockAct(gameObject.scene.name);
+        EndlessOptionTree.UnlockAct(ThemeKeeper.UnSeasonalizeSceneName(gameObject.scene.name));
     }
 
     private void Update()

@@ -29,7 +29,7 @@ public class EndGameSequencer : MonoBehaviour
 
     private void Start()
     {
-        EndlessOptionTree.UnlockAct(gameObject.scene.name);
+        EndlessOptionTree.UnlockAct(ThemeKeeper.UnSeasonalizeSceneName(gameObject.scene.name));
 
         var steam = MonoSingleton<Player>.Instance.steam;
         if(steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct3_1, out bool act1) &&

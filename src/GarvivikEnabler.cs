@@ -5,7 +5,7 @@ public class GarvivikEnabler : MonoBehaviour
     [SerializeField]
     string code = "sillypainter";
     [SerializeField]
-    string translationName = "guestone";
+    string translationName = "garvivik";
     [ShowInInspector]
     int codeIter = 0;
     System.Collections.Generic.IEnumerator<char> codeEnum;

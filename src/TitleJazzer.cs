@@ -2,7 +2,7 @@
  * Shows exactly one title image for the current language key and hides the others, and repeats
  * this each time the store raises onLanguageChanged. Awake caches the Image on this object and
  * applies the current key once. It then subscribes, so the title is already correct before any
- * language change. The "garvivik" and "cohost" keys also reset Wardrobe.instance.currentHat to 0
+ * language change. The "garvivik" and "matt" keys also reset Wardrobe.instance.currentHat to 0
  * and show hatButton. The four other named keys hide hatButton, and any other key shows this
  * object's own Image.
  */
@@ -42,7 +42,7 @@ public class TitleJazzer : MonoBehaviour
         switch (MonoSingleton<TranslationStore>.Instance.currentKey)
         {
             case "garvivik":
-                // Both this key and "cohost" put currentHat back to 0 before the hat button is
+                // Both this key and "matt" put currentHat back to 0 before the hat button is
                 // shown.
                 Wardrobe.instance.currentHat = 0;
                 garvivikImage.enabled = true;
@@ -54,7 +54,7 @@ public class TitleJazzer : MonoBehaviour
                 koreanImage.enabled = false;
                 hatButton.SetActive(true);
                 break;
-            case "cohost":
+            case "matt":
                 Wardrobe.instance.currentHat = 0;
                 garvivikImage.enabled = false;
                 velreviaImage.enabled = true;

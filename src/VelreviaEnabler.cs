@@ -5,7 +5,7 @@ public class VelreviaEnabler : MonoBehaviour
     [SerializeField]
     string code = "wisward";
     [SerializeField]
-    string translationName = "guesttwo";
+    string translationName = "matt";
     [ShowInInspector]
     int codeIter = 0;
     System.Collections.Generic.IEnumerator<char> codeEnum;

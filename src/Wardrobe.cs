@@ -4,7 +4,7 @@
  * loads the disk save and asks for the cloud copy, Start forces hat 0 unlocked and applies it, and
  * the cloud callback merges its flags in and reapplies. SetHat and UnlockHat both save right away,
  * so every visible change is written to disk and cloud. hats, unlockedHats and hatSounds are
- * indexed in parallel by hat id, and the "pi-to", "guest-one" and "guest-two" language keys change
+ * indexed in parallel by hat id, and the "pi-to", "garvivik" and "matt" language keys change
  * what SetHat does.
  */
 using System.Collections.Generic;
@@ -143,7 +143,7 @@ public class Wardrobe : MonoSingleton<Wardrobe>
     public void SetHat()
     {
         //no hats :(
-        if(TranslationStore.Instance.currentKey.Equals("guest-one") || TranslationStore.Instance.currentKey.Equals("guest-two"))
+        if(TranslationStore.Instance.currentKey.Equals("garvivik") || TranslationStore.Instance.currentKey.Equals("matt"))
         {
             // Guest modes return before anything is destroyed or saved, so no hat is shown and
             // nothing is written.
