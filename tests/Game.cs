@@ -20,6 +20,7 @@ public static class Game
         booted = true;
         SaveDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Host.PersistentDataPath = SaveDir;
+        Platform.StartGameServices(); // as the start runs them, for the rest of the process
         GameScenes.Register();
         Host.LoadFirstScene("main");
         Menu = UnityEngine.Object.FindObjectOfType<MainMenuUI>();
