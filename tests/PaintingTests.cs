@@ -22,8 +22,7 @@ public class PaintingTests
         Host.ReleaseButton("Fire1");
         UISystem.instance.Clear();
         Painter.DisableExtraBrushes();
-        Host.RegisterScene("PaintingGallery", () => { GameScenes.PaintingGallery(); extras?.Invoke(); });
-        Host.LoadScene("PaintingGallery");
+        Host.LoadScene("Act1.1");
         Host.RunFor(2.5f);
     }
 
