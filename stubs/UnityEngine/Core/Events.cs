@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Events (engine stand-in): listeners invoked at once; listeners added while a scene or
-// prefab is authored are its persistent ones, copied (and pointed at the clones) by Instantiate.
+// Stand-in for UnityEngine.Events (engine stand-in): listeners invoked at once (but for those of destroyed Objects);
+// listeners added while a scene or prefab is authored are its persistent ones, copied (and pointed at the clones) by Instantiate.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +24,7 @@ namespace UnityEngine.Events
         {
             foreach (var d in persistent.Concat(runtime).ToArray())
             {
+                if (d.Target is Object o && o == null) continue; // a destroyed Object's listener is skipped, as in Unity
                 try { d.DynamicInvoke(args); }
                 catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
