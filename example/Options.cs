@@ -61,7 +61,6 @@ public static partial class GameScenes
         fx.FrustumJitterButton = fx.gameObject.Add<Toggle>("FrustumJitter");
         var language = panel.Add<Dropdown>("Language");
         language.captionText = language.gameObject.Add<Text>("Label");
-        language.captionText.gameObject.AddComponent<LanguageAwareTextFont>(); // the languages' own names: the Japanese font under ja-jp
         language.gameObject.AddComponent<LanguageDropdown>();
         var twitter = panel.Child("Twitter", typeof(RectTransform));
         twitter.Add<TwitterDisconnectButton>("Disconnect");

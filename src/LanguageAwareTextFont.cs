@@ -20,11 +20,6 @@ public class LanguageAwareTextFont : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// OnDisable stops listening: listen again on each later enable.
-		if (initialized)
-		{
-			MonoSingleton<TranslationStore>.Instance.onLanguageChanged.AddListener(OnLanguageChanged);
-		}
 		OnLanguageChanged();
 	}
 

@@ -145,14 +145,12 @@ public class OptionsTests
             var japanese = Resources.Load<Font>("Translation/ja-jp-font");
             Assert.Equal("ニューゲーム", start.text);
             Assert.Same(japanese, start.font);
-            Assert.Same(japanese, dropdown.captionText.font);
             Assert.False(share.activeSelf);
 
             choose("English");
             Assert.Equal("New Game", start.text);
             Assert.Equal("New Hat", wardrobe.Get("unlockHatNotifactionTitle"));
             Assert.Same(englishFont, start.font);
-            Assert.Same(englishFont, dropdown.captionText.font);
             Assert.True(title.GetComponent<Image>().enabled);
         }
         finally { BackToEnglish(); }
