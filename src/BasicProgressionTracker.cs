@@ -62,7 +62,7 @@ public class BasicProgressionTracker : ProgressionTracker
         {
             // For example, a balance of 0 triggers Lose; a later change to -5 finds lost already
             // set and does nothing.
-            if(this && !lost && m <= 0)
+            if(!lost && m <= 0)
             {
                 lost = true;
                 Lose();

@@ -1,9 +1,9 @@
 /*
  * Abstract base for act win and lose rules. Start caches the required ActManager and subscribes
- * the subclass's OnFameUpdate to the player's fame event (heard while the tracker exists), so
- * subclasses that override Start must call base.Start. PauseAllAgents gives every agent a custom
- * objective that turns it to face a look point and pushes it outward when it stands within 1.4
- * units, with its AgentAnimator disabled while the objective is active.
+ * the subclass's OnFameUpdate to the player's fame event, so subclasses that override Start must
+ * call base.Start. PauseAllAgents gives every agent a custom objective that turns it to face a
+ * look point and pushes it outward when it stands within 1.4 units, with its AgentAnimator
+ * disabled while the objective is active.
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -22,7 +22,7 @@ public abstract class ProgressionTracker : MonoBehaviour
     {
         actManager = GetComponent<ActManager>();
 
-        MonoSingleton<Player>.Instance.OnFameUpdate.AddListener(() => { if (this) OnFameUpdate(); });
+        MonoSingleton<Player>.Instance.OnFameUpdate.AddListener(OnFameUpdate);
     }
 
     protected virtual void Update()

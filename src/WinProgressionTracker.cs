@@ -50,7 +50,7 @@ public class WinProgressionTracker : ProgressionTracker
 
 		MonoSingleton<Player>.Instance.economy.OnMoneyChange.AddListener((int m) =>
 		{
-			if (this && !lost && m <= 0)
+			if (!lost && m <= 0)
 			{
 				lost = true;
 				Lose();
