@@ -1,6 +1,6 @@
 // The day, the economy and the gallery (J21–J26): the painting inspector and economy overview panels, the notification
-// templates of the speech manager, and builders for the day objects of an act scene (the game manager with its
-// DayCycle and AgentSpawner, the bed, the register, a gallery slot, hints, news, the introduction and the tool unlocks).
+// templates of the speech manager, and builders for the day objects of an act scene (the bed, a gallery slot, hints, news,
+// the introduction and the tool unlocks).
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -98,33 +98,12 @@ public static partial class GameScenes
         }
     }
 
-    public static DayCycle BuildDayCycle(float secondsPerDay = 300) =>
-        new GameObject("DayCycle").AddComponent<DayCycle>().Set("secondsPerDay", secondsPerDay);
-
-    // The acts' "Game Manager": ActManager with its DayCycle, AIAgentStorage and AgentSpawner (the day's expenses).
-    public static ActManager BuildGameManager(float secondsPerDay = 300, params PlayerExpense[] expenses)
-    {
-        var go = new GameObject("Game Manager", typeof(AgentSpawner));
-        go.GetComponent<DayCycle>().Set("secondsPerDay", secondsPerDay);
-        go.GetComponent<AgentSpawner>().playerExpenses = expenses;
-        go.GetComponent<AgentSpawner>().Set("taxIcon", Resources.Load<Sprite>("UI/TaxIcon"));
-        return go.AddComponent<ActManager>();
-    }
-
     public static InteractableBed BuildBed(Vector3 position)
     {
         var go = new GameObject("Bed");
         go.transform.position = position;
         go.layer = LayerMask.NameToLayer("Interactable");
         return go.AddComponent<InteractableBed>();
-    }
-
-    public static InteractableRegister BuildRegister(Vector3 position)
-    {
-        var go = new GameObject("Register", typeof(BoxCollider));
-        go.transform.position = position;
-        go.layer = LayerMask.NameToLayer("Interactable");
-        return go.AddComponent<InteractableRegister>();
     }
 
     // A wall slot: a frame holding the InteractablePainting that paintings hang in, with the camera's view point.

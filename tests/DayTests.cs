@@ -2,68 +2,70 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 // J21–J26: the game clock and the bed, the daily bills, the economy overview, the painting inspector, the timed
-// notifications and the tool unlocks, in act scenes built from the day builders (example/Days.cs).
+// notifications and the tool unlocks, in Act 1.1 as a new game starts it.
 public class DayTests
 {
     static Player Player => MonoSingleton<Player>.Instance;
     static PlayerEconomy Economy => Player.economy;
+    static CanvasPainter Painter => UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter;
 
-    static readonly AICustomerPersona.Faction[] Factions = { AICustomerPersona.Faction.Hipster, AICustomerPersona.Faction.Punk };
-
-    // A fresh game (as New Game clears it) and an act scene: camera, easel and what the test adds.
-    static void Scene(string name, Action build)
+    // Act 1.1 on a new game, as the menu's New Game leaves the player (fame, money, history, hints and extra brushes reset).
+    static ActManager NewAct()
     {
         Game.Boot();
         Time.timeScale = 1;
+        if (!Player.IsSaving) Player.Set("lockRoutine", null); // a save that threw in an earlier test (outside an act) blocks later saves
         Player.IsEndlessMode = false;
+        Player.ShouldInitializeFromSave = false;
         Player.Clear();
         MonoSingleton<ProgressionTutorials>.Instance.Clear();
-        Host.RegisterScene(name, () =>
-        {
-            GameScenes.ActCamera(new Vector3(0, 1.6f, -6), Quaternion.identity, new Vector3(0, 4, -3));
-            new GameObject("Easel").AddComponent<InteractableEasel>();
-            build();
-        });
-        Host.LoadScene(name);
-        UISystem.instance.Clear(); // as SceneTransitioner does on a scene load
+        Painter.DisableExtraBrushes();
+        UISystem.instance.speechManager.CancelAll(); // as SceneTransitioner does on a scene load
+        UISystem.instance.Clear();
+        Host.LoadScene("Act1.1");
         known.Clear();
         known.UnionWith(UISystem.instance.speechManager.GetComponentsInChildren<NotificationInstance>()); // bubbles of earlier scenes
         Host.Step(2);
+        return ActManager.inst;
     }
-
-    // The floor and the player, built after the day cycle (the player's controller starts on DayCycle.instance).
-    static void FloorAndPlayer() { GameScenes.Floor(30); GameScenes.PlayerCharacter(new Vector3(0, 0, -2)); }
 
     // The player clicks the interactable (once the controller's first ten in-game minutes have passed) and walks to it;
     // on arrival the interaction runs.
     static void Interact(AgentInteractable target, Func<bool> started)
     {
+        Host.RunUntil(() => DayCycle.instance.currentDateTime.TimeOfDay > new TimeSpan(6, 11, 0), 10);
         var cam = Camera.main.transform;
         var local = Quaternion.Inverse(cam.rotation) * (target.transform.position + Vector3.up * 0.3f - cam.position);
         float halfH = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad), halfW = halfH * Camera.main.aspect;
         Host.SetMouse(new Vector2((local.x / local.z / halfW + 1) / 2 * Host.ScreenWidth, (local.y / local.z / halfH + 1) / 2 * Host.ScreenHeight));
-        Host.RunUntil(() => DayCycle.instance.currentDateTime.TimeOfDay > new TimeSpan(6, 11, 0), 10);
         Host.PressButton("Fire1");
         Assert.True(Host.RunUntil(started, 10));
     }
 
     static readonly HashSet<object> known = new HashSet<object>(ReferenceEqualityComparer.Instance);
 
-    // Steps frames, recording the header of each notification bubble that shows, until the condition holds.
-    static List<string> Watch(float seconds, Func<bool> until = null)
+    // Steps frames (at the time scale, restored after), recording the header of each notification bubble that shows, until
+    // the condition holds (asserted).
+    static List<string> Watch(float seconds, Func<bool> until = null, float timeScale = 1)
     {
         var seen = new List<string>();
-        Host.RunUntil(() =>
+        Time.timeScale = timeScale;
+        try
         {
-            foreach (var n in UISystem.instance.speechManager.GetComponentsInChildren<NotificationInstance>())
-                if (known.Add(n)) seen.Add(((Text)n.Get("header")).text);
-            return until != null && until();
-        }, seconds);
+            Assert.True(Host.RunUntil(() =>
+            {
+                foreach (var n in UISystem.instance.speechManager.GetComponentsInChildren<NotificationInstance>())
+                    if (known.Add(n)) seen.Add(((Text)n.Get("header")).text);
+                return until == null ? false : until();
+            }, seconds) || until == null);
+        }
+        finally { Time.timeScale = 1; }
         return seen;
     }
 
@@ -71,71 +73,85 @@ public class DayTests
     static Button PanelButton(Component panel, string name) => panel.transform.Find(name).GetComponent<Button>();
     static string Field(Component c, string field) => ((Text)c.Get(field)).text;
 
+    static SaveData SavedData()
+    {
+        var storage = Galaxy.Api.GalaxyInstance.Storage();
+        var data = new byte[storage.GetFileSize(Player.GoGSaveFileName)];
+        storage.FileRead(Player.GoGSaveFileName, data, (uint)data.Length);
+        using (var stream = new MemoryStream(data)) return (SaveData)new BinaryFormatter().Deserialize(stream);
+    }
+
     [Fact]
     public void J21_TheClockFiresScheduledEventsAndTheBedSleepsSixHours()
     {
-        InteractableBed bed = null;
-        Scene("DayJ21", () => { GameScenes.BuildDayCycle(120); bed = GameScenes.BuildBed(new Vector3(3, 0, 0)); FloorAndPlayer(); });
-        var fired = new List<DateTime>();
-        DayCycle.instance.AddScheduledDailyEvent(c => fired.Add(c.currentDate), new TimeSpan(10, 0, 0));
-        Assert.True(Host.RunUntil(() => fired.Count > 0, 30));
-        Assert.Equal(10, fired[0].Hour);
-        Assert.Single(fired);
+        NewAct();
+        var day = DayCycle.instance;
+        var daily = new List<DateTime>();
+        var delayed = new List<DateTime>();
+        day.AddScheduledDailyEvent(c => daily.Add(c.currentDate), new TimeSpan(7, 0, 0));
+        day.AddDelayedEvent(c => delayed.Add(c.currentDate), new TimeSpan(2, 0, 0));
+        day.paused = true; // as the critic's visit holds the day
+        var held = day.currentDateTime;
+        Host.RunFor(1);
+        Assert.Equal(held, day.currentDateTime);
+        day.paused = false;
 
         var before = DateTime.MinValue;
-        Interact(bed, () => { if (Time.timeScale == 1) before = DayCycle.instance.currentDateTime; return Time.timeScale == 25; });
+        Interact(UnityEngine.Object.FindObjectOfType<InteractableBed>(), () => { if (Time.timeScale == 1) before = day.currentDateTime; return Time.timeScale == 25; });
         Assert.True(Host.RunUntil(() => Time.timeScale == 1, 10));
-        Assert.InRange((DayCycle.instance.currentDateTime - before).TotalMinutes, 360, 380);
+        Assert.InRange((day.currentDateTime - before).TotalMinutes, 360, 380);
+        Assert.Equal(new[] { 7 }, daily.Select(d => d.Hour));
+        Assert.Single(delayed);
+        Assert.Equal(held.AddHours(2), delayed[0], TimeSpan.FromMinutes(1));
+
+        Watch(60, () => daily.Count == 2, 50);
+        Assert.Equal(held.Date.AddDays(1).AddHours(7), daily[1], TimeSpan.FromMinutes(1));
+        Assert.Single(delayed);
     }
 
     [Fact]
     public void J22_AtNineInTheEveningTheLedgerFlushesAndTheBillsShowTheDayAndTheMoneyLeft()
     {
-        Scene("DayJ22", () => GameScenes.BuildGameManager(30,
-            new PlayerExpense { name = "Rent", amount = 100 }, new PlayerExpense { name = "Wine", amount = 40 }));
+        NewAct();
+        int expenses = GameScenes.ActExpenses().Sum(e => e.amount);
         Economy.AddTransaction(250, Economy.PaintingsSalesCategoryName, "Sunset");
         Economy.AddTransaction(-30, "Upgrades", "frame");
-        Assert.Equal(300, Economy.money);
+        Assert.Equal(Economy.StartMoney, Economy.money);
 
         var earlier = known.ToArray(); // the bills of an earlier act may still show
         Func<BillsInstance> newBills = () => UISystem.instance.speechManager.GetComponentsInChildren<BillsInstance>().FirstOrDefault(b => !earlier.Contains(b));
-        var seen = Watch(25, () => newBills() != null);
-        Assert.Equal(new[] { "Economy", "Economy" }, seen); // the 19:00 warning, then the bills
+        var seen = Watch(60, () => newBills() != null, 20);
         var bills = newBills();
-        Assert.NotNull(bills);
+        Assert.Equal(2, seen.Count(h => h == "Economy")); // the 19:00 warning, then the bills
         Assert.Equal(21, DayCycle.instance.currentDateTime.Hour);
-        Assert.Equal(300 + 250 - 100 - 40 - 30, Economy.money);
-        Assert.Equal("-170", Field(bills, "balanceText"));
-        Assert.Equal("380", Field(bills, "moneyLeftText"));
+        int left = Economy.StartMoney + 250 - expenses - 30;
+        Assert.Equal(left, Economy.money);
+        Assert.Equal((-expenses - 30).ToString(), Field(bills, "balanceText"));
+        Assert.Equal(left.ToString(), Field(bills, "moneyLeftText"));
         // The next day's expenses are booked, last week's ledger holds the flushed day.
-        Assert.Equal(new[] { "Rent", "Wine" }, Economy.PlayerBudget.budgetItems.Keys.ToArray());
+        Assert.Equal(GameScenes.ActExpenses().Select(e => e.name), Economy.PlayerBudget.budgetItems.Keys);
         Assert.Equal(250, Economy.LastWeekBudget.budgetItems["Sales"].Sum(b => b.amount));
 
         Assert.True(Host.RunUntil(() => !Player.IsSaving, 5));
-        var save = (SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter()
-            .Deserialize(new MemoryStream(File.ReadAllBytes(Path.Combine(Game.SaveDir, "galaxy", "savedata.sav"))));
-        Assert.Equal(380, save.money);
+        Assert.Equal(left, SavedData().money);
     }
 
     [Fact]
     public void J23_TheRegisterShowsThisAndLastWeeksBudgetByCategory()
     {
-        InteractableRegister register = null;
-        Scene("DayJ23", () =>
-        {
-            GameScenes.BuildGameManager(300, new PlayerExpense { name = "Rent", amount = 100 });
-            register = GameScenes.BuildRegister(new Vector3(-3, 0.5f, 0));
-            FloorAndPlayer();
-        });
+        NewAct();
         Economy.AddTransaction(250, Economy.PaintingsSalesCategoryName, "Sunset");
+        var register = GameObject.Find("RegisterDesk/Register").GetComponent<InteractableRegister>();
 
         Interact(register, () => UISystem.instance.panelStates == UISystem.Panel.ECONOMY_OVERVIEW);
         var ui = UISystem.instance.GetPanel<EconomyOverviewUI>(UISystem.Panel.ECONOMY_OVERVIEW);
         string[] Column(string parent) => ((RectTransform)ui.Get(parent)).Cast<Transform>().Select(t => t.GetComponent<Text>().text).ToArray();
-        Assert.Equal(new[] { "Rent", "Sales" }, Column("categoriesParent"));
-        Assert.Equal(new[] { "<color=#ff0000>-100</color>", "-" }, Column("lastWeekParent"));
-        Assert.Equal(new[] { "-", "<color=#00ff00>250</color>" }, Column("currentWeekParent"));
-        Assert.Equal("<color=#00ff00>550</color>", Field(ui, "cashField"));
+        // The act's daily expenses were booked as it started (into last week too, which was empty); this week shows income only.
+        var expenses = GameScenes.ActExpenses();
+        Assert.Equal(expenses.Select(e => e.name).Append("Sales"), Column("categoriesParent"));
+        Assert.Equal(expenses.Select(e => "<color=#ff0000>-" + e.amount + "</color>").Append("-"), Column("lastWeekParent"));
+        Assert.Equal(expenses.Select(e => "-").Append("<color=#00ff00>250</color>"), Column("currentWeekParent"));
+        Assert.Equal("<color=#00ff00>" + (Economy.StartMoney + 250) + "</color>", Field(ui, "cashField"));
 
         Host.Click(PanelButton(ui, "Close"));
         Host.Step(8);
@@ -145,16 +161,17 @@ public class DayTests
     [Fact]
     public void J24_TheInspectorRenamesUpgradesSavesScreenshotsAndTrashesAHungPainting()
     {
-        InteractablePainting slot = null;
-        Scene("DayJ24", () => { GameScenes.BuildDayCycle(300); slot = GameScenes.BuildGallerySlot(new Vector3(0, 1.5f, 4)); FloorAndPlayer(); });
+        NewAct();
+        var slot = UnityEngine.Object.FindObjectOfType<PaintingSlotIndexer>().containers[0];
+        var easel = UnityEngine.Object.FindObjectOfType<InteractableEasel>();
         var source = new Texture2D(30, 20);
         var pixels = source.GetPixels32();
         pixels[0] = new Color32(255, 0, 0, 255); // bottom left
         source.SetPixels32(pixels);
-        var painting = Painting.Create(new Mesh(), new Material(Shader.Find("Standard")), source,
-            new PaintingScore { name = "Sunset", colorDominance = new float[25] });
+        var painting = Painting.Create(easel.CanvasMesh, easel.CanvasMaterial, source, new PaintingScore { name = "Sunset", colorDominance = new float[25] });
         painting.isPortrait = false;
         slot.container.PutPainting(painting);
+        ActManager.inst.GetComponent<AgentSpawner>().StopCustomerSpawning(); // no customer comes to look at it meanwhile
         var ui = Panel<PaintingInspectorUI>(UISystem.Panel.PAINTING_INSPECTOR);
         var name = (InputField)ui.Get("nameText");
 
@@ -197,58 +214,42 @@ public class DayTests
     [Fact]
     public void J25_TheIntroductionTutorialsAndNewsShowOnTheirSchedule()
     {
-        Player.ShouldInitializeFromSave = false;
-        Scene("DayJ25", () =>
-        {
-            GameScenes.BuildDayCycle(30);
-            GameScenes.BuildRegister(new Vector3(4, 0, 0));
-            GameScenes.BuildIntroductionNotification(1);
-            GameScenes.BuildNewsArticles("Le Journal", "Art is dead", "Art lives");
-            GameScenes.BuildGameIntroductor(new IntroductionInfo { title = "Easel", text = "Click the easel." },
-                new IntroductionInfo { title = "Register", text = "Check the register." }, new IntroductionInfo { title = "Scroll", text = "Scroll to zoom." });
-        });
-        Time.timeScale = 4;
-        var start = Time.time;
-        var seen = Watch(20, () => Time.time - start > 68);
-        Time.timeScale = 1;
-        // Day 1 06:00 + 1 h: introduction; 7 s: easel; half a day later: register; 45 s later: scroll. News at 06:00 of days 2 and 3.
-        Assert.Equal(new[] { "Introduction", "Easel", "Register", "Le Journal", "Le Journal", "Scroll" }, seen);
-        Assert.Equal(5, DayCycle.instance.currentDateTime.Day);
+        NewAct();
+        var seen = Watch(60, () => DayCycle.instance.currentDateTime >= new DateTime(2007, 6, 4, 7, 0, 0), 20);
+        // 3 s: the steady-pen brush; 7 s: easel; 06:00 + 1 h (12.5 s): introduction; half a day later: register; 45 s later: scroll;
+        // the 19:00 warning and 21:00 bills between; news at 06:00 of the next day.
+        Assert.Equal(new[] { "Tool Unlocked", "The easel", "Introduction", "The register", "Economy", "Economy", "Brush size", "Le Journal" }, seen);
     }
 
     [Fact]
     public void J25_FameHintsShowOnceWhenTheHighestFactionReachesTheirThreshold()
     {
-        Scene("DayJ25b", () => GameScenes.BuildProgressionHinter(Factions,
-            new Hint { requiredFame = 0.5f, hintHeader = "Half way", hintText = "Half of Paris knows you." },
-            new Hint { requiredFame = 0.2f, hintHeader = "Noticed", hintText = "Some people know you." }));
-        var seen = new List<string>();
-        Player.AddFame(AICustomerPersona.Faction.Mats, 0.6f); // not one of the hinter's factions; the tutorials count it
-        seen.AddRange(Watch(0.5f));
+        NewAct();
+        Player.AddFame(AICustomerPersona.Faction.Hipster, 0.6f); // a tutorials' faction, not one of the act's hinter
+        Assert.Equal(new[] { "Getting known", "Rising star" }, Watch(0.5f));
         Player.AddFame(AICustomerPersona.Faction.Punk, 0.25f);
-        seen.AddRange(Watch(0.5f));
-        Player.AddFame(AICustomerPersona.Faction.Hipster, 0.1f);
-        seen.AddRange(Watch(0.5f));
-        Player.AddFame(AICustomerPersona.Faction.Hipster, 0.45f);
-        seen.AddRange(Watch(0.5f));
-        Assert.Equal(new[] { "Getting known", "Rising star", "Noticed", "Half way" }, seen);
+        Assert.Equal(new[] { "Noticed" }, Watch(0.5f));
+        Player.AddFame(AICustomerPersona.Faction.Mats, 0.1f);
+        Assert.Empty(Watch(0.5f));
+        Player.AddFame(AICustomerPersona.Faction.Mats, 0.45f); // the spray can unlocks at 0.3 too
+        Assert.Equal(new[] { "Tool Unlocked", "Half way" }, Watch(0.5f));
+        Player.AddFame(AICustomerPersona.Faction.Punk, 0.4f);
+        Assert.Empty(Watch(0.5f));
     }
 
     [Fact]
     public void J26_ToolsUnlockWithANotification()
     {
-        Game.Boot();
-        var painter = Panel<CanvasPainterUI>(UISystem.Panel.EASEL).painter;
-        painter.DisableExtraBrushes();
-        Scene("DayJ26", () => GameScenes.BuildToolUnlocks(0.2f, 0.3f, AICustomerPersona.Faction.Minimalist));
+        NewAct();
         // The steady-pen brush unlocks as the act starts (when it is not yet usable); its notification follows 3 s later.
-        Assert.True(painter.IsLazyBrushEnabled);
-        Assert.False(painter.IsSprayBrushEnabled);
+        Assert.True(Painter.IsLazyBrushEnabled);
+        Assert.False(Painter.IsSprayBrushEnabled);
         Assert.Equal(new[] { "Tool Unlocked" }, Watch(4));
-        Player.AddFame(AICustomerPersona.Faction.Minimalist, 0.25f);
-        Assert.False(painter.IsSprayBrushEnabled);
-        Player.AddFame(AICustomerPersona.Faction.Minimalist, 0.1f);
-        Assert.True(painter.IsSprayBrushEnabled);
+        Player.AddFame(AICustomerPersona.Faction.Punk, 0.25f);
+        Watch(0.5f); // the fame hints
+        Assert.False(Painter.IsSprayBrushEnabled);
+        Player.AddFame(AICustomerPersona.Faction.Punk, 0.1f);
+        Assert.True(Painter.IsSprayBrushEnabled);
         Assert.Equal(new[] { "Tool Unlocked" }, Watch(1));
     }
 
@@ -276,28 +277,9 @@ public class DayTests
     }
 
     [Fact]
-    public void DayCycle_DailyEventsRepeatAndDelayedEventsFireOnce()
-    {
-        Scene("DayCycleRules", () => GameScenes.BuildDayCycle(30));
-        var daily = new List<int>();
-        var delayed = new List<int>();
-        DayCycle.instance.AddScheduledDailyEvent(c => daily.Add(c.currentDate.Day), new TimeSpan(8, 0, 0));
-        DayCycle.instance.AddDelayedEvent(c => delayed.Add(c.currentDate.Hour), new TimeSpan(3, 0, 0));
-        DayCycle.instance.paused = true;
-        Host.RunFor(1);
-        Assert.Empty(daily);
-        DayCycle.instance.paused = false;
-        Time.timeScale = 5;
-        Host.RunUntil(() => daily.Count == 3, 20);
-        Time.timeScale = 1;
-        Assert.Equal(new[] { 3, 4, 5 }, daily);
-        Assert.Equal(new[] { 9 }, delayed);
-    }
-
-    [Fact]
     public void UISystem_PanelStatesStackAndOpenOnlyNewPanels()
     {
-        Scene("PanelRules", () => { });
+        NewAct();
         var ui = UISystem.instance;
         var easel = ui.GetPanelObject(UISystem.Panel.EASEL, false);
         ui.PushPanelState(UISystem.Panel.EASEL);

@@ -12,8 +12,8 @@ public class MenuTests
     static Player Player => MonoSingleton<Player>.Instance;
     static CanvasPainter Painter => UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter;
 
-    // A save that throws (one taken with a painting on the closed easel, or in a scene without an easel) keeps Player.lockRoutine set, and
-    // no later save of the process runs; a new run of the game starts without it.
+    // A save that throws (one taken in a scene without an easel, as a test may leave it) keeps Player.lockRoutine set, and no
+    // later save of the process runs; a new run of the game starts without it.
     static void Boot()
     {
         Game.Boot();
@@ -73,6 +73,9 @@ public class MenuTests
         Painter.EnableSprayTool(false);
         SaveNow();
         var menu = MainMenu();
+        Player.AddHistoricalPainting(Painting.Create(new Mesh(), new Material(Shader.Find("Standard")), Filled(4, 4, Color.red), new PaintingScore()));
+        var hint = MonoSingleton<ProgressionTutorials>.Instance.HintData[0];
+        hint.hasTriggered = true;
         Assert.True(menu.continueButton.interactable);
 
         Assert.True(Host.Click(MenuButton(menu, "Start")));
@@ -84,6 +87,8 @@ public class MenuTests
         Assert.False(menu.confirmStartPanel.gameObject.activeSelf);
         Assert.Equal(Player.economy.StartMoney, Player.economy.money);
         Assert.Equal(0, Player.GetFame(AICustomerPersona.Faction.Punk));
+        Assert.Empty(Player.GetHistoricalPaintings());
+        Assert.False(hint.hasTriggered);
         Assert.False(Painter.IsSprayBrushEnabled);
         Assert.False(Painter.IsLazyBrushEnabled);
 
@@ -111,8 +116,10 @@ public class MenuTests
 
             Player.UnlockSaving();
             var title = (Text)transitioner.Get("transitionTextTitle");
-            Assert.True(Host.RunUntil(() => title.canvasRenderer.GetAlpha() > 0.9f, 5));
-            Assert.Equal("Act2.1", title.text);
+            var subtitle = (Text)transitioner.Get("transitionTextSubtitle");
+            Assert.True(Host.RunUntil(() => subtitle.canvasRenderer.GetAlpha() > 0.9f, 5));
+            Assert.True(title.canvasRenderer.GetAlpha() > 0.9f);
+            Assert.Equal(("Act II", "The quiet ones"), (title.text, subtitle.text));
             Assert.Equal("Act1.1", Host.ActiveScene);
             Assert.True(Transitioned("Act2.1_spook"));
             Assert.Equal(1, Time.timeScale);
@@ -137,13 +144,15 @@ public class MenuTests
         Player.GetComponent<PlayerData>().fame[AICustomerPersona.Faction.Mats].Value = 0; // whatever fame earlier tests left
         Player.AddFame(AICustomerPersona.Faction.Mats, 0.25f);
         Painter.EnableSprayTool(false);
-        UISystem.instance.PushPanelState(UISystem.Panel.EASEL); // saved while painting (the 21:00 bills): the painter is found then
+        MonoSingleton<ProgressionTutorials>.Instance.Clear();
+        MonoSingleton<ProgressionTutorials>.Instance.HintData[1].hasTriggered = true;
         SaveNow();
-        UISystem.instance.PopPanelState();
 
         var menu = MainMenu();
-        Player.economy.money = 0;
+        Player.economy.money = 1; // not 0: the trackers of the acts played earlier still hear the money and would lose
         Painter.DisableExtraBrushes();
+        var tutorials = MonoSingleton<ProgressionTutorials>.Instance;
+        tutorials.SetHints(tutorials.HintData.Select(h => new SingleFireNotification { guid = h.guid }).ToArray()); // none triggered
         Assert.True(Host.Click(menu.continueButton));
         Assert.True(Transitioned("Act1.1"));
 
@@ -157,6 +166,7 @@ public class MenuTests
         Assert.Equal(0.25f, Player.GetFame(AICustomerPersona.Faction.Mats));
         Assert.True(Painter.IsSprayBrushEnabled);
         Assert.Equal(history + 1, Player.GetHistoricalPaintings().Length);
+        Assert.Equal(new[] { false, true }, tutorials.HintData.Select(h => h.hasTriggered)); // joined to the prefab's hints by GUID
     }
 
     [Fact]
@@ -197,26 +207,32 @@ public class MenuTests
     }
 
     [Fact]
-    public void J06_SettingsApplyShowsTheHatButtonOnlyWithAnotherHatAndExitQuits()
+    public void J06_SettingsHoldTheOptionsApplyShowsTheHatButtonOnlyWithAnotherHatAndExitQuits()
     {
         var menu = MainMenu();
         var wardrobe = MonoSingleton<Wardrobe>.Instance;
         Host.Click(MenuButton(menu, "Settings"));
         Assert.True(menu.settingsPanel.gameObject.activeSelf);
         Assert.False(menu.buttonsPanel.gameObject.activeSelf);
+        var music = menu.settingsPanel.Find("Options/Audio/MusicVolume/Slider").GetComponent<Slider>();
+        Assert.True(music.gameObject.activeInHierarchy);
+        float volume = music.value;
+        try
+        {
+            music.value = -20;
+            for (int i = 0; i < wardrobe.unlockedHats.Length; i++) wardrobe.unlockedHats[i] = i == wardrobe.currentHat;
+            Host.Click(MenuButton(menu, "Apply"));
+            Assert.Contains("f\tMusicVolume\t-20", File.ReadAllLines(Path.Combine(Game.SaveDir, "PlayerPrefs.txt")));
+            Assert.False(menu.settingsPanel.gameObject.activeSelf);
+            Assert.True(menu.buttonsPanel.gameObject.activeSelf);
+            Assert.False(menu.nextHatButton.gameObject.activeSelf);
 
-        for (int i = 0; i < wardrobe.unlockedHats.Length; i++) wardrobe.unlockedHats[i] = i == wardrobe.currentHat;
-        PlayerPrefs.SetInt("J06_Option", 7);
-        Host.Click(MenuButton(menu, "Apply"));
-        Assert.Contains("J06_Option", File.ReadAllText(Path.Combine(Game.SaveDir, "PlayerPrefs.txt")));
-        Assert.False(menu.settingsPanel.gameObject.activeSelf);
-        Assert.True(menu.buttonsPanel.gameObject.activeSelf);
-        Assert.False(menu.nextHatButton.gameObject.activeSelf);
-
-        wardrobe.UnlockHat((wardrobe.currentHat + 1) % wardrobe.hats.Length);
-        Host.Click(MenuButton(menu, "Settings"));
-        Host.Click(MenuButton(menu, "Apply"));
-        Assert.True(menu.nextHatButton.gameObject.activeSelf);
+            wardrobe.UnlockHat((wardrobe.currentHat + 1) % wardrobe.hats.Length);
+            Host.Click(MenuButton(menu, "Settings"));
+            Host.Click(MenuButton(menu, "Apply"));
+            Assert.True(menu.nextHatButton.gameObject.activeSelf);
+        }
+        finally { music.value = volume; }
 
         int quits = Host.QuitCount;
         Host.Click(MenuButton(menu, "Exit"));
@@ -226,9 +242,19 @@ public class MenuTests
     [Fact]
     public void J07_EndlessModeOffersUnlockedActsAndRunsWithoutBillsOrSaves()
     {
-        var menu = MainMenu();
+        MainMenu();
         PlayerPrefs.DeleteKey(EndlessOptionTree.PrefsString);
-        EndlessOptionTree.UnlockAct("Act2.1");
+        Player.ShouldInitializeFromSave = false;
+        Player.IsEndlessMode = false;
+        ThemeKeeper.instance.halloween = true;
+        try
+        {
+            SceneTransitioner.LoadScene("Act2.1"); // played at Halloween: its scene is "Act2.1_spook"
+            Assert.True(Transitioned("Act2.1_spook"));
+        }
+        finally { ThemeKeeper.instance.halloween = false; }
+
+        var menu = MainMenu();
         Player.steam.SetUserAchievement(SteamIntegration.Achivement.CompleteAct3_1);
         Host.Click(MenuButton(menu, "Endless"));
         var tree = menu.GetComponentInChildren<EndlessOptionTree>();
@@ -238,14 +264,17 @@ public class MenuTests
         Assert.True(MenuButton(tree, "Act2_1").interactable);
         Assert.True(MenuButton(tree, "Act3_1").interactable);
         Assert.Equal(Player.steam.GetUserAchievement(SteamIntegration.Achivement.CompleteAct2_2, out var a) && a, MenuButton(tree, "Act2_2").interactable);
+        Host.Click(MenuButton(tree, "Close"));
+        Assert.False(tree.gameObject.activeSelf);
+        Assert.True(menu.buttonsPanel.gameObject.activeSelf);
 
         var stamp = SavedData().timeStamp;
         try
         {
+            Host.Click(MenuButton(menu, "Endless"));
             Assert.True(Host.Click(MenuButton(tree, "Act2_1")));
             Assert.True(Player.IsEndlessMode);
-            Assert.True(Host.RunUntil(() => Host.ActiveScene == "Act2.1" && ActManager.inst != null && ActManager.inst.gameObject.scene.name == "Act2.1", 30));
-            Host.Step(3);
+            Assert.True(Transitioned("Act2.1"));
             var spawner = ActManager.inst.GetComponent<AgentSpawner>();
             Assert.Equal(-GameScenes.ActExpenses().Sum(e => e.amount), spawner.playerExpenses.Last().amount);
             Assert.Equal(0, Player.economy.PlayerBudget.budgetItems.Sum(b => b.Value.Sum(i => i.amount)));
@@ -259,28 +288,17 @@ public class MenuTests
     }
 
     [Fact]
-    public void Rules_EndlessOptionTreeFlagsFromPrefsAndAchievements()
+    public void Rules_EndlessUnlocksOnlyActsAndEndingsByTheirPlainNames()
     {
         Game.Boot();
-        PlayerPrefs.DeleteKey(EndlessOptionTree.PrefsString);
-        EndlessOptionTree.UnlockAct("Act3.2");
-        Assert.Equal(0b100010010, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
-        EndlessOptionTree.UnlockAct("ActWin3.4");
-        EndlessOptionTree.UnlockAct("main");
-        Assert.Equal(0b100010010, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
         PlayerPrefs.SetInt(EndlessOptionTree.PrefsString, 0);
-        EndlessOptionTree.UnlockAct("ActWin3.1");
-        Assert.Equal(0b10, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
-
-        // Opening the tree marks that achievements were checked and adds the acts they unlock.
-        var menu = MainMenu();
-        Player.steam.SetUserAchievement(SteamIntegration.Achivement.CompleteAct3_3);
-        var tree = (EndlessOptionTree)menu.Get("endlessOptionTree");
-        tree.gameObject.SetActive(true);
-        var flags = PlayerPrefs.GetInt(EndlessOptionTree.PrefsString);
-        Assert.Equal(0b1000000011, flags & 0b1000000011);
-        Assert.True(MenuButton(tree, "Act3_3").interactable);
-        tree.gameObject.SetActive(false);
+        EndlessOptionTree.UnlockAct("Act3.2");
+        EndlessOptionTree.UnlockAct("Act3.3_spook");
+        EndlessOptionTree.UnlockAct("main");
+        Assert.Equal(0b100000000, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
+        EndlessOptionTree.UnlockAct("ActWin3.4"); // an ending unlocks endless mode itself
+        Assert.Equal(0b100000010, PlayerPrefs.GetInt(EndlessOptionTree.PrefsString));
+        PlayerPrefs.DeleteKey(EndlessOptionTree.PrefsString);
     }
 
     [Fact]
@@ -288,51 +306,15 @@ public class MenuTests
     {
         Game.Boot();
         var keeper = MonoSingleton<ThemeKeeper>.Instance;
-        bool was = keeper.halloween;
         keeper.halloween = true;
-        Assert.Equal("Act1.1_spook", ThemeKeeper.SeasonalizeSceneName("Act1.1"));
-        Assert.Equal("ActWin3.2_spook", ThemeKeeper.SeasonalizeSceneName("ActWin3.2"));
-        Assert.Equal("main", ThemeKeeper.SeasonalizeSceneName("main"));
-        keeper.halloween = false;
+        try
+        {
+            Assert.Equal("ActWin3.2_spook", ThemeKeeper.SeasonalizeSceneName("ActWin3.2"));
+            Assert.Equal("main", ThemeKeeper.SeasonalizeSceneName("main"));
+        }
+        finally { keeper.halloween = false; }
         Assert.Equal("Act3.4", ThemeKeeper.SeasonalizeSceneName("Act3.4"));
-        Assert.Equal("Act2.2", ThemeKeeper.UnSeasonalizeSceneName("Act2.2_spook"));
         Assert.Equal("ActWin3.1", ThemeKeeper.UnSeasonalizeSceneName("ActWin3.1_spook"));
         Assert.Equal("main", ThemeKeeper.UnSeasonalizeSceneName("main"));
-        keeper.halloween = was;
-    }
-
-    [Fact]
-    public void Rules_SaveDataRoundTripsThroughGalaxyStorageAndHintsJoinByGuid()
-    {
-        Act();
-        var tutorials = MonoSingleton<ProgressionTutorials>.Instance;
-        var definitions = tutorials.Get("Hints");
-        var hints = tutorials.HintData;
-        Assert.Equal("5f0c3a4e-0000-4000-8000-000000000000", hints[0].guid);
-        hints[0].hasTriggered = true;
-        var slot = UnityEngine.Object.FindObjectOfType<PaintingSlotIndexer>().containers[0];
-        var easel = UnityEngine.Object.FindObjectOfType<InteractableEasel>();
-        slot.container.PutPainting(Painting.Create(easel.CanvasMesh, easel.CanvasMaterial, Filled(320, 240, Color.green), new PaintingScore { name = "Green", colorDominance = new float[9] }));
-        Player.economy.money = 77;
-        SaveNow();
-
-        var save = SavedData();
-        Assert.True(save.CanContinue);
-        Assert.Equal("Act1.1", save.sceneName);
-        Assert.Equal(77, save.money);
-        Assert.Equal(0, save.scenePaintings[0].index);
-        Assert.Equal(Color.green, (Color)save.scenePaintings[0].GetTexture().GetPixel(3, 3));
-        Assert.Equal(320, save.scenePaintings[0].GetTexture().width);
-        Assert.Equal(hints.Select(h => h.guid), save.Hints.Select(h => h.guid));
-        Assert.True(save.Hints[0].hasTriggered);
-
-        // Saved hints join the prefab's hints by GUID: an unknown GUID drops the hint.
-        tutorials.SetHints(new[] { new SingleFireNotification { guid = hints[1].guid, hasTriggered = true } });
-        Assert.Single(tutorials.HintData);
-        Assert.True(tutorials.HintData[0].hasTriggered);
-        tutorials.SetHints(new SingleFireNotification[0]);
-        Assert.Empty(tutorials.HintData);
-        tutorials.Set("Hints", definitions);
-        tutorials.Clear();
     }
 }
