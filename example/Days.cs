@@ -141,8 +141,8 @@ public static partial class GameScenes
     public static GameObject BuildToolUnlocks(float lazyFame, float sprayFame, params AICustomerPersona.Faction[] factions)
     {
         var go = new GameObject("ToolUnlocks", typeof(TranslateObjectTreeOnLoad));
-        go.AddComponent<UnlockLazyTool>().Set("fameToUnlockAt", lazyFame).Set("forFactions", factions);
-        go.AddComponent<UnlockSprayTool>().Set("fameToUnlockAt", sprayFame).Set("forFactions", factions);
+        go.AddComponent<UnlockLazyTool>().Set("fameToUnlockAt", lazyFame).Set("forFactions", factions).Set("notificationText", "You have unlocked the steady pen.");
+        go.AddComponent<UnlockSprayTool>().Set("fameToUnlockAt", sprayFame).Set("forFactions", factions).Set("notificationText", "You have unlocked the spray can.");
         return go;
     }
 

@@ -19,12 +19,10 @@ public class ProgressionHinter : MonoBehaviour
 
         orderedHints = hints.hints.OrderBy(v => v.requiredFame).ToArray();
 
-        MonoSingleton<Player>.Instance.OnFameUpdate.AddListener(UpdateHints);
-    }
-
-    void OnDestroy()
-    {
-        MonoSingleton<Player>.Instance.OnFameUpdate.RemoveListener(UpdateHints);
+        MonoSingleton<Player>.Instance.OnFameUpdate.AddListener(() =>
+        {
+            UpdateHints();
+        });
     }
 
     void UpdateHints()

@@ -149,7 +149,7 @@ public class MenuTests
         SaveNow();
 
         var menu = MainMenu();
-        Player.economy.money = 1; // not 0: the trackers of the acts played earlier still hear the money and would lose
+        Player.economy.money = 0;
         Painter.DisableExtraBrushes();
         var tutorials = MonoSingleton<ProgressionTutorials>.Instance;
         tutorials.SetHints(tutorials.HintData.Select(h => new SingleFireNotification { guid = h.guid }).ToArray()); // none triggered
