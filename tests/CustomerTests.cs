@@ -1,3 +1,5 @@
+// Customers and sales (J16–J20) in Act 1.1, where a new game starts: its AgentSpawner and GhostSpawner, and the gallery's
+// two wall slots (PaintingSlotIndexer.containers).
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -12,28 +14,30 @@ public class CustomerTests
 
     static AgentSpawner spawner;
 
-    // An act with the customers' objects, an easel (the save looks for it) and empty wall slots.
-    static InteractablePainting[] LoadAct(string scene, int slots, float spawnInterval = 1000f, int spawnsUntilGhost = 1000, int ghostHat = 1)
+    // Loads Act 1.1 as a new game enters it (no save to restore), with the English personas and no fame (bids follow the
+    // fame price curve, whatever earlier tests left), once the bubbles and bids of earlier tests have gone. Returns the
+    // gallery's wall slots.
+    static InteractablePainting[] LoadAct()
     {
         Game.Boot();
         UISystem.instance.speechManager.CancelAll();
-        Host.RunFor(1);
-        // Fame is the player's and outlives acts: bids (fame price curve) and fame gains count from none, whatever earlier tests left.
-        foreach (var fame in MonoSingleton<Player>.Instance.GetComponent<PlayerData>().fame.Values) fame.Value = 0;
-        GameScenes.RegisterCustomerPrefabs(ghostHat);
-        InteractablePainting[] result = null;
-        Host.RegisterScene(scene, () =>
-        {
-            GameScenes.MainCamera();
-            new GameObject("Easel").AddComponent<InteractableEasel>();
-            spawner = GameScenes.ActCustomerObjects(1500f, spawnInterval, spawnInterval);
-            spawner.GetComponent<GhostSpawner>().Set("spawnsUntilChanceForGhost", spawnsUntilGhost);
-            result = Enumerable.Range(0, slots).Select(i => GameScenes.PaintingSlot(new Vector3(i * 4 - 2, 0, 5))).ToArray();
-        });
-        Host.LoadScene(scene);
+        Assert.True(Host.RunUntil(() => Live<SpeechBubbleInstance>() == null && Live<BidInstance>() == null, 5));
+        UISystem.instance.Clear();
+        var player = MonoSingleton<Player>.Instance;
+        player.IsEndlessMode = false;
+        player.ShouldInitializeFromSave = false;
+        foreach (var fame in player.GetComponent<PlayerData>().fame.Values) fame.Value = 0;
+        var store = MonoSingleton<TranslationStore>.Instance;
+        if (store.currentKey != "en-gb") store.LoadTranslation("en-gb");
+        MonoSingleton<SceneTransitioner>.Instance.StopAllCoroutines(); // no scene change that an earlier test left pending
+        Host.LoadScene("Act1.1");
         Host.Step(2);
-        return result;
+        spawner = Object.FindObjectOfType<AgentSpawner>();
+        return Object.FindObjectOfType<PaintingSlotIndexer>().containers;
     }
+
+    // The act sends a customer every 15–35 s; a test that needs them at another pace sets its own.
+    static void SpawnEvery(float seconds) => spawner.Set("minSpawnInterval", seconds).Set("maxSpawnInterval", seconds);
 
     static PaintingScore Score(string name, float originality, float colorComplexity = 0.5f) => new PaintingScore
     {
@@ -51,6 +55,7 @@ public class CustomerTests
         return painting;
     }
 
+    // Hangs a scored painting in the slot as the easel's placing does (the first one starts the customers).
     static Painting Hang(InteractablePainting slot, PaintingScore score)
     {
         var painting = NewPainting(score);
@@ -60,6 +65,10 @@ public class CustomerTests
     }
 
     static T Live<T>() where T : Component => UISystem.instance.speechManager.GetComponentsInChildren<T>().FirstOrDefault();
+
+    // Whether a customer's speech bubble or bid on screen shows the painting.
+    static bool Judged(Painting painting) => UISystem.instance.speechManager.GetComponentsInChildren<NotificationInstance>()
+        .Where(n => n is SpeechBubbleInstance || n is BidInstance).Any(n => ((RawImage)n.Get("paintingImage")).texture == painting.source);
 
     static int Stat(string name)
     {
@@ -79,13 +88,14 @@ public class CustomerTests
     {
         var frame = Host.FrameTime;
         Host.FrameTime = 0.05f;
+        Time.timeScale = 1;
         try { run(); } finally { Host.FrameTime = frame; Time.timeScale = 1; }
     }
 
     [Fact]
     public void J16_ACustomerComesAfterTheFirstPaintingWalksInAndLeavesWhenBored() => Fast(() =>
     {
-        var slots = LoadAct("CustomersJ16", 1);
+        var slots = LoadAct();
         Host.RunFor(2);
         Assert.Equal(0, spawner.container.childCount);
         Hang(slots[0], Score("Copy", 0.05f));
@@ -102,7 +112,8 @@ public class CustomerTests
     [Fact]
     public void J17_ACustomerBubblesADislikedPaintingAndBidsForALikedOne() => Fast(() =>
     {
-        var slots = LoadAct("CustomersJ17", 2, spawnInterval: 10);
+        var slots = LoadAct();
+        SpawnEvery(10); // more customers sooner, to judge both paintings within the test's time
         Hang(slots[0], Score("Copy", 0.05f));
         Assert.True(Host.RunUntil(() => Live<SpeechBubbleInstance>() != null, 60));
         var bubble = Live<SpeechBubbleInstance>();
@@ -113,14 +124,14 @@ public class CustomerTests
         var bid = WaitForBid(60);
         Assert.Contains(((Text)bid.Get("header")).text, spawner.container.GetComponentsInChildren<AICustomerController>().Select(c => c.name));
         Assert.Contains(((Text)bid.Get("content")).text, BidLines);
-        Assert.InRange(bid.bidAmount, 333, 407);
+        Assert.InRange(bid.bidAmount, 333, 407); // the persona's 369 (see below), give or take the bid's 10 %
         Assert.Equal(bid.bidAmount + "€", ((Text)bid.Get("bid")).text);
     });
 
     [Fact]
     public void J18_HaggleMovesTheBidAndDenyCountsARejection() => Fast(() =>
     {
-        var slots = LoadAct("CustomersJ18", 1, spawnInterval: 40);
+        var slots = LoadAct();
         var painting = Hang(slots[0], Score("Sunset", 0.8f));
         var bid = WaitForBid();
         int before = bid.bidAmount, rejections = Stat(SteamIntegration.StatBidRejects);
@@ -140,7 +151,7 @@ public class CustomerTests
     [Fact]
     public void J18_AnUnansweredBidTimesOutWithoutASale() => Fast(() =>
     {
-        var slots = LoadAct("CustomersJ18Timeout", 1, spawnInterval: 40);
+        var slots = LoadAct();
         var painting = Hang(slots[0], Score("Sunset", 0.8f));
         var bid = WaitForBid();
         Analytics().Clear();
@@ -156,7 +167,7 @@ public class CustomerTests
     [Fact]
     public void J19_AnAcceptedBidSellsThePainting() => Fast(() =>
     {
-        var slots = LoadAct("CustomersJ19", 1, spawnInterval: 40);
+        var slots = LoadAct();
         var painting = Hang(slots[0], Score("Sunset", 0.8f));
         var player = MonoSingleton<Player>.Instance;
         var bid = WaitForBid();
@@ -182,22 +193,38 @@ public class CustomerTests
         Assert.Equal("Sunset", save.historicalPaintings.Last().score.name);
     });
 
+    // The ghost buys, gives its hat and fades out; the slot it bought from is free again, so the next painting hung there is
+    // judged by the next customer.
     [Fact]
-    public void J20_AGhostsPurchaseUnlocksItsHatAndTheGhostFades() => Fast(() =>
+    public void J20_AGhostsPurchaseUnlocksItsHatAndItsSlotTakesANewPaintingThatIsJudged() => Fast(() =>
     {
-        Game.Boot();
+        var slots = LoadAct();
         var wardrobe = MonoSingleton<Wardrobe>.Instance;
-        int hat = Enumerable.Range(1, wardrobe.hats.Length - 1).First(h => !wardrobe.IsHatUnlocked(h));
-        var slots = LoadAct("CustomersJ20", 1, spawnsUntilGhost: 1, ghostHat: hat);
-        Hang(slots[0], Score("Sunset", 0.8f));
-        var bid = WaitForBid();
-        var ghost = spawner.container.GetChild(0).gameObject;
-        Assert.Equal("Special.Ghost_Act1.Ghost", ghost.GetComponent<AICustomerController>().qualifiedName);
-        Host.Click((Button)bid.Get("acceptButton"));
-        Assert.True(Host.RunUntil(() => wardrobe.IsHatUnlocked(hat), 10));
-        Assert.NotNull(Live<NotificationPutOnHatTrigger>());
-        Assert.True(Host.RunUntil(() => !ghost, 5), "the ghost faded out");
-        Assert.NotNull(Object.FindObjectOfType<ParticleSystem>());
+        int hat = Resources.Load<CustomerGiveHatOnBuy>("AIAgents/Special.Ghost_Act1.Ghost").Hat;
+        bool unlocked = wardrobe.IsHatUnlocked(hat);
+        wardrobe.unlockedHats[hat] = false; // a ghost comes only while its hat is locked
+        try
+        {
+            // Act 1's first chance of a ghost always sends it: that chance comes with the first customer rather than the fifth,
+            // and the next customer 30 s later, so that the ghost is the first to see the painting.
+            spawner.GetComponent<GhostSpawner>().Set("spawnsUntilChanceForGhost", 1);
+            SpawnEvery(30);
+            Hang(slots[0], Score("Sunset", 0.8f));
+            var bid = WaitForBid(30);
+            var ghost = spawner.container.GetChild(0).gameObject;
+            Assert.Equal("Special.Ghost_Act1.Ghost", ghost.GetComponent<AICustomerController>().qualifiedName);
+            Host.Click((Button)bid.Get("acceptButton"));
+            Assert.True(Host.RunUntil(() => wardrobe.IsHatUnlocked(hat), 10));
+            Assert.NotNull(Live<NotificationPutOnHatTrigger>());
+            Assert.True(Host.RunUntil(() => !ghost, 5), "the ghost faded out");
+            Assert.NotNull(Object.FindObjectOfType<ParticleSystem>());
+
+            Assert.False(slots[0].container.hasPainting);
+            var next = Hang(slots[0], Score("Sunrise", 0.8f));
+            Assert.True(slots[0].IsInteractable());
+            Assert.True(Host.RunUntil(() => Judged(next), 90), "a customer judged the new painting");
+        }
+        finally { wardrobe.unlockedHats[hat] = unlocked; }
     });
 
     // The persona's rules: Lua criteria fail a painting with their lines; a liked one gets
@@ -205,7 +232,7 @@ public class CustomerTests
     [Fact]
     public void J17_PersonaCriteriaBidFormulaFameCurveAndChineseMultipliers()
     {
-        LoadAct("CustomersRules", 0);
+        LoadAct();
         var persona = new GameObject("Judge").AddComponent<AICustomerPersona>();
         persona.faction = AICustomerPersona.Faction.Designer;
         Host.Step();
@@ -223,20 +250,18 @@ public class CustomerTests
         Assert.Equal(0.05f * 1.05f, result.fameGain, 4);
 
         var player = MonoSingleton<Player>.Instance;
-        float fame = player.GetFame(persona.faction);
-        player.AddFame(persona.faction, 0.5f - fame);
-        try { Assert.InRange(persona.EvaluatePainting(liked).bid, 369 * 1.5f - 2, 370 * 1.5f); }
-        finally { player.AddFame(persona.faction, fame - 0.5f); }
+        player.AddFame(persona.faction, 0.5f);
+        Assert.InRange(persona.EvaluatePainting(liked).bid, 369 * 1.5f - 2, 370 * 1.5f);
+        player.AddFame(persona.faction, -0.5f);
 
         var store = MonoSingleton<TranslationStore>.Instance;
-        var key = typeof(TranslationStore).GetProperty("currentKey");
-        key.SetValue(store, "zh-cn");
+        store.LoadTranslation("zh");
         try
         {
             var chinese = persona.EvaluatePainting(liked);
             Assert.InRange(chinese.bid, 369 * 3, 370 * 3);
             Assert.Equal(result.fameGain * 2, chinese.fameGain, 4);
         }
-        finally { key.SetValue(store, "en-gb"); }
+        finally { store.LoadTranslation("en-gb"); }
     }
 }
