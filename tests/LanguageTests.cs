@@ -85,4 +85,29 @@ public class LanguageTests
             Host.Step();
         }
     }
+    // Customers and critics read their Lua scripts from StreamingAssets/CES/<language>/: each shipped language has them, and a
+    // customer judging a copy says its line in that language.
+    [Fact]
+    public void EveryShippedLanguageHasItsCustomersAndCriticsScripts()
+    {
+        Game.Boot();
+        var copy = Painting.Create(new Mesh(), new Material(Shader.Find("Standard")), new Texture2D(8, 8),
+            new PaintingScore { name = "Copy", originality = 0.1f, colorComplexity = 0.5f, colorDominance = new float[25] });
+        var lines = new Dictionary<string, string>();
+        try
+        {
+            foreach (var key in Store.translations.Select(t => t.key))
+            {
+                Store.LoadTranslation(key);
+                Assert.True(System.IO.File.Exists(Application.streamingAssetsPath + "/CES/" + key + "/Critic.lua"), key);
+                var persona = new GameObject("Judge").AddComponent<AICustomerPersona>();
+                Host.Step();
+                lines[key] = persona.EvaluatePainting(copy).dialogue;
+                Object.Destroy(persona.gameObject);
+            }
+        }
+        finally { Store.LoadTranslation("en-gb"); Object.Destroy(copy.gameObject); Host.Step(); }
+        Assert.All(lines, l => Assert.False(string.IsNullOrWhiteSpace(l.Value), l.Key));
+        Assert.Equal(lines.Count, lines.Values.Distinct().Count());
+    }
 }
