@@ -65,14 +65,13 @@ public static partial class GameScenes
 
     // The act objects customers need: ActManager with AIAgentStorage, DayCycle, AgentSpawner (spawn location at the
     // path's start) and GhostSpawner, the NavPath from the door into the gallery, the Exit and the register.
-    public static AgentSpawner ActCustomerObjects(float secondsPerDay = 300f, float minSpawnInterval = 15f, float maxSpawnInterval = 35f)
+    // (A 300-second day and a customer every 15 to 35 seconds: the components' own defaults.)
+    public static AgentSpawner ActCustomerObjects()
     {
         IdleSpotSelector.areaSize = 8f; // the gallery floor customers idle on (the stand-in's NavMesh has no walls)
         var act = new GameObject("ActManager");
         act.AddComponent<ActManager>();
-        act.GetComponent<DayCycle>().Set("secondsPerDay", secondsPerDay);
-        var spawner = act.AddComponent<AgentSpawner>()
-            .Set("minSpawnInterval", minSpawnInterval).Set("maxSpawnInterval", maxSpawnInterval);
+        var spawner = act.AddComponent<AgentSpawner>();
         act.AddComponent<GhostSpawner>();
         var navPath = act.Add<NavPath>("NavPath");
         navPath.path = new[] { new Vector3(0, 0, -12), new Vector3(0, 0, -8), new Vector3(0, 0, -4) }
@@ -87,16 +86,6 @@ public static partial class GameScenes
         var drawer = register.gameObject.Child("Drawer");
         drawer.AddComponent<RegisterTrigger>();
         return spawner;
-    }
-
-    // An empty wall slot for a painting (a child of its wall, as InteractablePainting gathers its wall's renderers).
-    public static InteractablePainting PaintingSlot(Vector3 position)
-    {
-        var wall = new GameObject("Wall");
-        wall.transform.position = position;
-        var slot = wall.Add<InteractablePainting>("PaintingSlot");
-        slot.transform.rotation = Quaternion.Euler(0, 180, 0);
-        return slot;
     }
 
     static partial void BuildSpeechTemplates(SpeechBubbleManager speech)

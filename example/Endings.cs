@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 
 public static partial class GameScenes
 {

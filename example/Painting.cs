@@ -150,9 +150,9 @@ public static partial class GameScenes
         go.tag = "Player";
         go.transform.position = position;
         go.GetComponent<NavMeshObstacle>().enabled = false;
-        CharacterModel(go.Add<Animator>("Model").gameObject);
-        var dresser = go.AddComponent<PirateDresser>();
-        dresser.pirateStuff = go.transform.Find("Model").gameObject.Child("PirateStuff");
+        var model = go.Add<Animator>("Model").gameObject;
+        CharacterModel(model);
+        go.AddComponent<PirateDresser>().pirateStuff = model.Child("PirateStuff");
         return go.AddComponent<MainCharacterController>();
     }
 
@@ -212,7 +212,7 @@ public static partial class GameScenes
         return go.AddComponent<PaintingPlacementBoundingBox>();
     }
 
-    // The gallery room of an act (build its game manager first): the camera (at (0, 1.6, -6), facing +z) with its image
+    // The gallery room of an act (build its ActManager first): the camera (at (0, 1.6, -6), facing +z) with its image
     // effects on a rail over the room, floor, easel at (2, 0, 0), two wall slots at z = 4, placement bounds, and the player at
     // (0, 0, -2).
     public static void GalleryRoom()

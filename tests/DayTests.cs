@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -40,10 +39,7 @@ public class DayTests
     static void Interact(AgentInteractable target, Func<bool> started)
     {
         Host.RunUntil(() => DayCycle.instance.currentDateTime.TimeOfDay > new TimeSpan(6, 11, 0), 10);
-        var cam = Camera.main.transform;
-        var local = Quaternion.Inverse(cam.rotation) * (target.transform.position + Vector3.up * 0.3f - cam.position);
-        float halfH = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad), halfW = halfH * Camera.main.aspect;
-        Host.SetMouse(new Vector2((local.x / local.z / halfW + 1) / 2 * Host.ScreenWidth, (local.y / local.z / halfH + 1) / 2 * Host.ScreenHeight));
+        Host.SetMouse(Game.ScreenOf(target.transform.position + Vector3.up * 0.3f));
         Host.PressButton("Fire1");
         Assert.True(Host.RunUntil(started, 10));
     }
@@ -73,13 +69,6 @@ public class DayTests
     static Button PanelButton(Component panel, string name) => panel.transform.Find(name).GetComponent<Button>();
     static string Field(Component c, string field) => ((Text)c.Get(field)).text;
 
-    static SaveData SavedData()
-    {
-        var storage = Galaxy.Api.GalaxyInstance.Storage();
-        var data = new byte[storage.GetFileSize(Player.GoGSaveFileName)];
-        storage.FileRead(Player.GoGSaveFileName, data, (uint)data.Length);
-        using (var stream = new MemoryStream(data)) return (SaveData)new BinaryFormatter().Deserialize(stream);
-    }
 
     [Fact]
     public void J21_TheClockFiresScheduledEventsAndTheBedSleepsSixHours()
@@ -133,7 +122,7 @@ public class DayTests
         Assert.Equal(250, Economy.LastWeekBudget.budgetItems["Sales"].Sum(b => b.amount));
 
         Assert.True(Host.RunUntil(() => !Player.IsSaving, 5));
-        Assert.Equal(left, SavedData().money);
+        Assert.Equal(left, Game.SavedData().money);
     }
 
     [Fact]

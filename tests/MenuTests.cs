@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -45,14 +44,6 @@ public class MenuTests
         Host.RunUntil(() => Host.ActiveScene == scene && ActManager.inst != null && ActManager.inst.gameObject.scene.name == scene && !Player.IsSaving
             && ((Animator)SceneTransitioner.Instance.Get("rCurtain")).GetBool("Open"), seconds);
 
-    static SaveData SavedData()
-    {
-        var storage = Galaxy.Api.GalaxyInstance.Storage();
-        uint size = storage.GetFileSize(Player.GoGSaveFileName);
-        var data = new byte[size];
-        storage.FileRead(Player.GoGSaveFileName, data, size);
-        using (var stream = new MemoryStream(data)) return (SaveData)new BinaryFormatter().Deserialize(stream);
-    }
 
     static Texture2D Filled(int w, int h, Color c)
     {
@@ -173,12 +164,12 @@ public class MenuTests
     public void J05_CancelPausesAndTheGameMenuResumesLeavesAndQuits()
     {
         var act = Act();
-        var stamp = SavedData().timeStamp;
+        var stamp = Game.SavedData().timeStamp;
         Host.PressButton("Cancel");
         Assert.True(act.paused);
         Assert.Equal(0, Time.timeScale);
         Assert.True(Host.RunUntil(() => !Player.IsSaving, 2));
-        Assert.True(SavedData().timeStamp > stamp);
+        Assert.True(Game.SavedData().timeStamp > stamp);
         var panel = UISystem.instance.GetPanelObject(UISystem.Panel.GAME_MENU);
         Assert.NotNull(panel);
 
@@ -199,10 +190,10 @@ public class MenuTests
         act = Act();
         act.Pause();
         int quits = Host.QuitCount;
-        stamp = SavedData().timeStamp;
+        stamp = Game.SavedData().timeStamp;
         Host.Click(MenuButton(panel.transform, "Exit"));
         Assert.True(Host.RunUntil(() => Host.QuitCount > quits, 2));
-        Assert.True(SavedData().timeStamp > stamp);
+        Assert.True(Game.SavedData().timeStamp > stamp);
         act.Unpause();
     }
 
@@ -268,7 +259,7 @@ public class MenuTests
         Assert.False(tree.gameObject.activeSelf);
         Assert.True(menu.buttonsPanel.gameObject.activeSelf);
 
-        var stamp = SavedData().timeStamp;
+        var stamp = Game.SavedData().timeStamp;
         try
         {
             Host.Click(MenuButton(menu, "Endless"));
@@ -282,7 +273,7 @@ public class MenuTests
             Player.SaveGame();
             Host.Step(5);
             Assert.False(Player.IsSaving);
-            Assert.Equal(stamp, SavedData().timeStamp);
+            Assert.Equal(stamp, Game.SavedData().timeStamp);
         }
         finally { Player.IsEndlessMode = false; }
     }

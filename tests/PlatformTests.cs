@@ -132,9 +132,7 @@ public class PlatformTests
             last = cam.position;
             return still && player.isIdle && DayCycle.instance.currentDateTime.TimeOfDay > new TimeSpan(6, 11, 0);
         }, 10);
-        var local = Quaternion.Inverse(cam.rotation) * (slot.transform.position - cam.position);
-        float halfH = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad), halfW = halfH * Camera.main.aspect;
-        Host.SetMouse(new Vector2((local.x / local.z / halfW + 1) / 2 * Host.ScreenWidth, (local.y / local.z / halfH + 1) / 2 * Host.ScreenHeight));
+        Host.SetMouse(Game.ScreenOf(slot.transform.position));
         Host.PressButton("Fire1");
         Assert.True(Host.RunUntil(() => UISystem.instance.panelStates == UISystem.Panel.PAINTING_INSPECTOR, 10));
         return UISystem.instance.GetPanel<PaintingInspectorUI>(UISystem.Panel.PAINTING_INSPECTOR, false);
