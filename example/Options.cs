@@ -102,6 +102,8 @@ public static partial class GameScenes
         looks.Add<CheckForTheme>("Garvivik").enableOnGarvivik = true;
         looks.Add<CheckForTheme>("Velrevia").enableOnVelrevia = true;
         looks.Add<CheckForTheme>("Spooky").enableOnHalloween = true;
+        looks.Add<CheckForTheme>("Christmas").enableOnChristmas = true;
+        looks.Add<CheckForTheme>("Pirate").enableOnPirate = true;
         var plain = looks.Add<CheckForTheme>("Plain");
         plain.disableOnGarvivik = plain.disableOnVelrevia = plain.disableOnPirate = plain.onIfNoTheme = true;
         return looks;

@@ -131,16 +131,20 @@ public static partial class GameScenes
     }
 
     // Returns the wall's PaintingSlotIndexer, holding one gallery slot (BuildGallerySlot: InteractablePainting, box collider on
-    // layer Interactable, camera view point) at each position, in order.
+    // layer Interactable, camera view point) with a switching frame at each position, in order.
     public static PaintingSlotIndexer WallSlots(params Vector3[] positions)
     {
         var wall = new GameObject("Wall");
-        var slots = positions.Select(p => BuildGallerySlot(p)).ToArray();
+        var slots = positions.Select(p => SwitchingFrame(BuildGallerySlot(p))).ToArray();
         foreach (var slot in slots) slot.transform.parent.SetParent(wall.transform, true);
         var indexer = wall.AddComponent<PaintingSlotIndexer>();
         indexer.containers = slots;
         return indexer;
     }
+
+    // The slot's frame follows the painting hung there (blank portrait and landscape frames); a landscape one hangs 0.28 higher.
+    static InteractablePainting SwitchingFrame(InteractablePainting slot) => slot.Set("switchFrame", true)
+        .Set("portraitFrame", slot.transform.parent.gameObject.Child("PortraitFrame")).Set("landscapeFrame", slot.transform.parent.gameObject.Child("LandscapeFrame"));
 
     // Returns the player (tag Player): MainCharacterController with its AgentActionSystem, NavMeshAgent and NavMeshObstacle
     // (off), the character model's Animator as a child (its head holding the hats) and the pirate dress PirateDresser shows.

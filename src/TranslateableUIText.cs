@@ -14,7 +14,10 @@ public class TranslateableUIText : TranslateableComponent
     
     private void Awake()
     {
-        defaultFont = GetComponent<Text>().font;
+        if (!defaultFont)
+        {
+            defaultFont = GetComponent<Text>().font;
+        }
     }
 
     public override string GetDefaultValue()

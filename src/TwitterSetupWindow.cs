@@ -28,6 +28,7 @@ public class TwitterSetupWindow : MonoBehaviour
 			{
                 if(success)
                 {
+                    closeButton.onClick.AddListener(Close);
                     sharer.gameObject.SetActive(true);
                     Close();
                 }

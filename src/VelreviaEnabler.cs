@@ -50,5 +50,6 @@ public class VelreviaEnabler : MonoBehaviour
     {
         MonoSingleton<TranslationStore>.Instance.LoadTranslation(translationName);
         ThemeKeeper.instance.matt = true;
+        ThemeKeeper.instance.garvivik = false;
     }
 }

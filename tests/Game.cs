@@ -49,7 +49,7 @@ public static class Game
         using (var stream = new MemoryStream(data)) return (SaveData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
     }
 
-    // Runs the start (example/) in its own process, as a second run of the game on the same save folder.
+    // Runs the start (example/) in its own process, as a second run of the game on the same save folder; returns what it printed.
     public static string RunExample(string saveDir)
     {
         var dll = typeof(Program).Assembly.Location;
@@ -57,9 +57,10 @@ public static class Game
         { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetDirectoryName(dll) };
         using (var p = System.Diagnostics.Process.Start(psi))
         {
+            var errors = p.StandardError.ReadToEndAsync();
             var output = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
-            return output;
+            return output + errors.Result;
         }
     }
 }

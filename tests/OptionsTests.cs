@@ -147,11 +147,15 @@ public class OptionsTests
             Assert.Same(japanese, start.font);
             Assert.False(share.activeSelf);
 
+            // A menu loaded in Japanese gives its texts their own font back in English.
+            dropdown = OpenOptions().GetComponentInChildren<LanguageDropdown>().GetComponent<Dropdown>();
+            start = Object.FindObjectOfType<MainMenuUI>().buttonsPanel.Find("Start/Label").GetComponent<Text>();
+            Assert.Same(japanese, start.font);
             choose("English");
             Assert.Equal("New Game", start.text);
             Assert.Equal("New Hat", wardrobe.Get("unlockHatNotifactionTitle"));
             Assert.Same(englishFont, start.font);
-            Assert.True(title.GetComponent<Image>().enabled);
+            Assert.True(Object.FindObjectOfType<TitleJazzer>().GetComponent<Image>().enabled);
         }
         finally { BackToEnglish(); }
     }
@@ -185,12 +189,22 @@ public class OptionsTests
 
             // The themed looks follow the guest when the menu loads again.
             Load("main");
-            Assert.True(GameObject.Find("Looks/Velrevia") != null && GameObject.Find("Looks/Plain") == null);
+            Assert.True(GameObject.Find("Looks/Velrevia") != null && GameObject.Find("Looks/Plain") == null && GameObject.Find("Looks/Garvivik") == null);
 
             BackToEnglish();
             ThemeKeeper.instance.halloween = true;
             Load("main");
             Assert.True(GameObject.Find("Looks/Spooky") != null && GameObject.Find("Looks/Plain") != null);
+            ThemeKeeper.instance.christmas = true;
+            Load("main");
+            Assert.True(GameObject.Find("Looks/Christmas") != null && GameObject.Find("Looks/Pirate") == null);
+            Store.LoadTranslation("pi-to");
+            ThemeKeeper.instance.CheckTheme();
+            ThemeKeeper.instance.christmas = false;
+            Load("main");
+            Assert.True(GameObject.Find("Looks/Pirate") != null && GameObject.Find("Looks/Plain") == null && GameObject.Find("Looks/Christmas") == null);
+            BackToEnglish();
+            ThemeKeeper.instance.halloween = true;
             // At Halloween the game plays the act's spooky scene, translated under the act's own ids, to Halloween music.
             SceneTransitioner.LoadScene("Act1.1");
             Assert.True(Host.RunUntil(() => Host.ActiveScene == "Act1.1_spook" && ActManager.inst != null, 15));

@@ -200,17 +200,30 @@ public class PlatformTests
             Assert.Equal(Color.blue, image.GetPixel(0, 0));
             Close(ui);
 
-            // The main menu's options: disconnect, and hide the tweet button.
-            Host.LoadScene("main");
-            Host.Step(2);
-            var menu = GameObject.Find("3DMainMenu").transform;
-            Host.Click(menu.Find("Buttons/Settings").GetComponent<Button>());
-            var disconnect = menu.Find("Settings/Options/Twitter/Disconnect").GetComponent<Button>();
+            // The main menu's options: disconnect; a tweet opens the setup window again, and its Close closes it.
+            Func<Transform> twitterOptions = () =>
+            {
+                Host.LoadScene("main");
+                Host.Step(2);
+                var menu = GameObject.Find("3DMainMenu").transform;
+                Host.Click(menu.Find("Buttons/Settings").GetComponent<Button>());
+                return menu.Find("Settings/Options/Twitter");
+            };
+            var disconnect = twitterOptions().Find("Disconnect").GetComponent<Button>();
             Assert.True(disconnect.interactable);
             Host.Click(disconnect);
             Assert.False(disconnect.interactable);
             Assert.False(twitter.isConnected || twitter.hasPrefsData);
-            var visible = menu.Find("Settings/Options/Twitter/TwitterVisible").GetComponent<Toggle>();
+            LoadAct();
+            ui = Inspect(Hang("Dawn", true));
+            Host.Click(Btn(ui, "Tweet"));
+            Assert.True(window.gameObject.activeSelf);
+            Host.Click(Btn(window, "Close"));
+            Assert.False(window.gameObject.activeSelf);
+            Close(ui);
+
+            // Hide the tweet button.
+            var visible = twitterOptions().Find("TwitterVisible").GetComponent<Toggle>();
             Assert.True(visible.isOn);
             Host.Click(visible);
             Assert.False(TwitterIntegration.TwitterButtonVisible);

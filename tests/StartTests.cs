@@ -35,5 +35,6 @@ public class StartTests
         Assert.Contains("Continue enabled: True", output);
         Assert.Contains("Pressing: Continue\nScene: Act1.1\nMoney: 500\n", output.Replace("\r", ""));
         Assert.Contains("Money after the 21:00 bills: " + (500 - GameScenes.ActExpenses().Sum(e => e.amount)), output);
+        Assert.DoesNotContain("NullReferenceException", output); // authoring validates components once their fields are set
     }
 }

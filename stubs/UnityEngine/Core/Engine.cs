@@ -36,8 +36,8 @@ namespace UnityEngine
         internal static void Register(GameObject go) => all.Add(go);
 
         // Runs build as the editor would: objects are authored into scene (null: prefab assets) and get no play message.
-        // When the outermost build ends, every component it authored gets OnValidate again, as the editor
-        // calls it when the saved scene or prefab loads (so references to components added later are found).
+        // When the outermost build ends, every component it authored gets OnValidate, as the editor calls it when the
+        // saved scene or prefab loads: once the builder has set its fields and added the components it refers to.
         internal static T Author<T>(SceneData scene, Func<T> build)
         {
             bool wasAuthoring = authoring; var wasScene = authoringScene;
@@ -178,7 +178,6 @@ namespace UnityEngine
             {
                 authored.Add(c);
                 Call(c, "Reset");
-                Call(c, "OnValidate");
             }
             else if (go.Playing && go.activeInHierarchy) Activate(go);
             return c;
