@@ -30,7 +30,7 @@ public class CustomerTests
         var store = MonoSingleton<TranslationStore>.Instance;
         if (store.currentKey != "en-gb") store.LoadTranslation("en-gb");
         MonoSingleton<SceneTransitioner>.Instance.StopAllCoroutines(); // no scene change that an earlier test left pending
-        Host.LoadScene("Act1.1");
+        Game.LoadScene("Act1.1");
         Host.Step(2);
         spawner = Object.FindObjectOfType<AgentSpawner>();
         return Object.FindObjectOfType<PaintingSlotIndexer>().containers;

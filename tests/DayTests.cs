@@ -19,7 +19,6 @@ public class DayTests
     {
         Game.Boot();
         Time.timeScale = 1;
-        if (!Player.IsSaving) Player.Set("lockRoutine", null); // a save that threw in an earlier test (outside an act) blocks later saves
         Player.IsEndlessMode = false;
         Player.ShouldInitializeFromSave = false;
         Player.Clear();
@@ -27,7 +26,7 @@ public class DayTests
         Painter.DisableExtraBrushes();
         UISystem.instance.speechManager.CancelAll(); // as SceneTransitioner does on a scene load
         UISystem.instance.Clear();
-        Host.LoadScene("Act1.1");
+        Game.LoadScene("Act1.1");
         known.Clear();
         known.UnionWith(UISystem.instance.speechManager.GetComponentsInChildren<NotificationInstance>()); // bubbles of earlier scenes
         Host.Step(2);

@@ -11,19 +11,11 @@ public class MenuTests
     static Player Player => MonoSingleton<Player>.Instance;
     static CanvasPainter Painter => UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL, false).painter;
 
-    // A save that throws (one taken in a scene without an easel, as a test may leave it) keeps Player.lockRoutine set, and no
-    // later save of the process runs; a new run of the game starts without it.
-    static void Boot()
-    {
-        Game.Boot();
-        if (!Player.IsSaving) Player.Set("lockRoutine", null);
-    }
-
     static MainMenuUI MainMenu()
     {
-        Boot();
+        Game.Boot();
         Time.timeScale = 1;
-        if (Host.ActiveScene != "main") Host.LoadScene("main");
+        if (Host.ActiveScene != "main") Game.LoadScene("main");
         Host.Step(3);
         return UnityEngine.Object.FindObjectOfType<MainMenuUI>();
     }
@@ -33,9 +25,9 @@ public class MenuTests
     // Loads an act at once (as a finished transition would) and lets its save on load end.
     static ActManager Act()
     {
-        Boot();
+        Game.Boot();
         Time.timeScale = 1;
-        Host.LoadScene("Act1.1");
+        Game.LoadScene("Act1.1");
         Host.RunUntil(() => ActManager.inst != null && !Player.IsSaving, 5);
         return ActManager.inst;
     }

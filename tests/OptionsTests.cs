@@ -15,7 +15,7 @@ public class OptionsTests
     static void Load(string scene)
     {
         Game.Boot();
-        Host.LoadScene(scene);
+        Game.LoadScene(scene);
         Host.Step(2);
     }
 

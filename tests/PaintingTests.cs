@@ -28,7 +28,7 @@ public class PaintingTests
         player.ShouldInitializeFromSave = false;
         Painter.DisableExtraBrushes();
         MonoSingleton<SceneTransitioner>.Instance.StopAllCoroutines(); // no scene change that an earlier test left pending
-        Host.LoadScene("Act1.1");
+        Game.LoadScene("Act1.1");
         Host.RunFor(2.5f);
     }
 
