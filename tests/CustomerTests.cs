@@ -20,8 +20,11 @@ public class CustomerTests
     static InteractablePainting[] LoadAct()
     {
         Game.Boot();
-        UISystem.instance.speechManager.CancelAll();
-        Assert.True(Host.RunUntil(() => Live<SpeechBubbleInstance>() == null && Live<BidInstance>() == null, 5));
+        Assert.True(Host.RunUntil(() =>
+        {
+            UISystem.instance.speechManager.CancelAll(); // also what a customer of the earlier test opens meanwhile
+            return Live<SpeechBubbleInstance>() == null && Live<BidInstance>() == null;
+        }, 5));
         UISystem.instance.Clear();
         var player = MonoSingleton<Player>.Instance;
         player.IsEndlessMode = false;
