@@ -15,6 +15,7 @@ public class AmbienceGenerator : MonoBehaviour
     private float effectMinVolume;
     private float minTime;
     private float maxTime;
+    private Coroutine loopFade;
 
     [SerializeField] [Range(1, 100)] private int intensity = 1;
     [SerializeField] [Range(1, 100)] private int size = 1;
@@ -35,7 +36,7 @@ public class AmbienceGenerator : MonoBehaviour
 
         loopSource.clip = loop;
         loopSource.panStereo = 0f;
-        StartCoroutine(LoopFade());
+        loopFade = StartCoroutine(LoopFade());
 
         StartCoroutine(PlayClip1(clipSource1, effectMinVolume, effectMaxVolume));
         StartCoroutine(PlayClip2(clipSource2, effectMinVolume, effectMaxVolume));
@@ -49,6 +50,7 @@ public class AmbienceGenerator : MonoBehaviour
 
     public void LoopFadeOut()
     {
+        StopCoroutine(loopFade);
         StartCoroutine(_LoopFadeOut());
     }
 

@@ -97,7 +97,8 @@ public class CameraController : MonoBehaviour
 		}
 		Vector3[] rail = railManager.GetRailPoints(transform.position, destPos);
 		float totLength = 0f;
-		System.Array.ForEach(rail, x => totLength += x.magnitude);
+		for (int i = 1; i < rail.Length; i++)
+			totLength += (rail[i] - rail[i - 1]).magnitude;
 
 		float travelTime = totLength / panSpeed;
 

@@ -57,7 +57,7 @@ public class DayCycle : MonoBehaviour
     private void Initialize()
     {
         currentTime = secondsPerDay / 4;
-        sceneStartDateTime = new DateTime(2007, 6, 3);
+        sceneStartDateTime = DateTime.Parse(sceneStartDate);
 
         foreach (DayCycleEvent item in dailyEvents)
         {
@@ -71,7 +71,7 @@ public class DayCycle : MonoBehaviour
             return;
         currentTime += Mathf.Min(Time.fixedDeltaTime, 1.0f);
 
-        timeOfDay = (TimeOfDay)(int)Mathf.Clamp((currentTime / secondsPerDay)*4, 0, 3);
+        timeOfDay = (TimeOfDay)(int)Mathf.Clamp((currentTime % secondsPerDay / secondsPerDay)*4, 0, 3);
 
         // perform scheduled daily events
         foreach (var ev in dailyEvents.FindAll(x => x.time.CompareTo(currentDateTime) <= 0))
@@ -109,7 +109,7 @@ public class DayCycle : MonoBehaviour
             initialized = true;
         }
         var newEvent = new DayCycleEvent(callback, inTime, false);
-        newEvent.time = currentDateTime.AddHours(inTime.Hours).AddMinutes(inTime.Minutes);
+        newEvent.time = currentDateTime.Add(inTime);
         dailyEvents.Add(newEvent);
     }
 

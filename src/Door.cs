@@ -63,6 +63,7 @@ public class Door : MonoBehaviour
         }
 
         doorHinge.transform.localRotation = Quaternion.Euler(0f, Mathf.LerpUnclamped(closedAngle, openAngle, openCurve.Evaluate(1f)), 0f);
+        doorState = 1;
     }
 
     IEnumerator _Close()
@@ -78,5 +79,6 @@ public class Door : MonoBehaviour
         }
 
         doorHinge.transform.localRotation = Quaternion.Euler(0f, Mathf.LerpUnclamped(openAngle, closedAngle, closeCurve.Evaluate(1f)), 0f);
+        doorState = -1;
     }
 }

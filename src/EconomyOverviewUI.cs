@@ -79,7 +79,7 @@ public class EconomyOverviewUI : MonoBehaviour
         int currentWeekSum = 0;
         foreach (var entry in sortedBalance)
         {
-            int curSum = entry.sum < 0 ? 0 : entry.sum;
+            int curSum = entry.sum;
             lastWeekSum += entry.lastSum;
             currentWeekSum += curSum;
 

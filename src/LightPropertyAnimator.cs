@@ -29,7 +29,7 @@ public class LightPropertyAnimator : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        float intens = intensity.Evaluate(Time.frameCount);
+        float intens = intensity.Evaluate(Time.time);
         li.intensity = origIntens + intens * intensityMult;
         li.range = origRange + intens * rangeMult;
 

@@ -78,6 +78,7 @@ public class DayTests
         var delayed = new List<DateTime>();
         day.AddScheduledDailyEvent(c => daily.Add(c.currentDate), new TimeSpan(7, 0, 0));
         day.AddDelayedEvent(c => delayed.Add(c.currentDate), new TimeSpan(2, 0, 0));
+        day.AddDelayedEvent(c => delayed.Add(c.currentDate), new TimeSpan(1, 0, 0, 0));
         day.paused = true; // as the critic's visit holds the day
         var held = day.currentDateTime;
         Host.RunFor(1);
@@ -94,7 +95,9 @@ public class DayTests
 
         Watch(60, () => daily.Count == 2, 50);
         Assert.Equal(held.Date.AddDays(1).AddHours(7), daily[1], TimeSpan.FromMinutes(1));
-        Assert.Single(delayed);
+        Assert.Equal(DayCycle.TimeOfDay.MORNING, day.timeOfDay);
+        Assert.Equal(2, delayed.Count);
+        Assert.Equal(held.AddDays(1), delayed[1], TimeSpan.FromMinutes(1));
     }
 
     [Fact]
@@ -134,12 +137,12 @@ public class DayTests
         Interact(register, () => UISystem.instance.panelStates == UISystem.Panel.ECONOMY_OVERVIEW);
         var ui = UISystem.instance.GetPanel<EconomyOverviewUI>(UISystem.Panel.ECONOMY_OVERVIEW);
         string[] Column(string parent) => ((RectTransform)ui.Get(parent)).Cast<Transform>().Select(t => t.GetComponent<Text>().text).ToArray();
-        // The act's daily expenses were booked as it started (into last week too, which was empty); this week shows income only.
+        // The act's daily expenses were booked as it started (into last week too, which was empty); the cash is what the bills leave.
         var expenses = GameScenes.ActExpenses();
         Assert.Equal(expenses.Select(e => e.name).Append("Sales"), Column("categoriesParent"));
         Assert.Equal(expenses.Select(e => "<color=#ff0000>-" + e.amount + "</color>").Append("-"), Column("lastWeekParent"));
-        Assert.Equal(expenses.Select(e => "-").Append("<color=#00ff00>250</color>"), Column("currentWeekParent"));
-        Assert.Equal("<color=#00ff00>" + (Economy.StartMoney + 250) + "</color>", Field(ui, "cashField"));
+        Assert.Equal(expenses.Select(e => "<color=#ff0000>-" + e.amount + "</color>").Append("<color=#00ff00>250</color>"), Column("currentWeekParent"));
+        Assert.Equal("<color=#00ff00>" + (Economy.StartMoney + 250 - expenses.Sum(e => e.amount)) + "</color>", Field(ui, "cashField"));
 
         Host.Click(PanelButton(ui, "Close"));
         Host.Step(8);

@@ -305,6 +305,7 @@ public class PaintingTests
         var rest = new Vector3(0, 2.5f, -8);
         Assert.Equal(rest, CameraController.main.Get("startPosition"));
         Assert.True(Vector3.Distance(cam.position, rest) < Vector3.Distance(new Vector3(0, 1.6f, -6), rest) - 0.05f);
+        Assert.True(Host.RunUntil(() => cam.position == rest, 7.5f)); // 2.2 m at 0.08 of 3 m/s: 9.1 s from the start
 
         var swap = Object.FindObjectsOfType<Camera>().First(c => c.name == "SwapCamera");
         Assert.False(swap.enabled);
