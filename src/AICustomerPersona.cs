@@ -150,10 +150,10 @@ public class AICustomerPersona : MonoBehaviour
       .Split(new string[] {" and ", " or ", "&&", "||"}, StringSplitOptions.RemoveEmptyEntries)
       .Select(v => "math.abs(" + v.Replace("<=", "-").Replace(">=", "-").Replace("==", "-").Replace("<", "-").Replace(">", "-") + ")")
       .ToArray();
-    string valueFunctionStr = "function(score) return " + string.Join(" + ", valueDivisors) + " / " + valueDivisors.Count() + " end";
+    string valueFunctionStr = "function(score) return (" + string.Join(" + ", valueDivisors) + ") / " + valueDivisors.Count() + " end";
 
     string testFunctionStr = "function(score) return " + criteria + " end";
-    string dialoguesListStr = "{ " + string.Join(", ", dialogues.Select(v => "\"" + v + "\"").ToArray()) + " }";
+    string dialoguesListStr = "{ " + string.Join(", ", dialogues.Select(v => "\"" + v.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"").ToArray()) + " }";
     paintingEvalScript.DoString("table.insert(criteria, { func = " + testFunctionStr + ", valueFunc = " + valueFunctionStr + ", dialogues = " + dialoguesListStr + " })");
   }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class AgentCoroutineState : AgentActionSystem.State
 {
-	private Coroutine routine;
+	private Coroutine routine, nested;
 	private bool finished;
     private System.Func<AgentActionSystem.State.Context, IEnumerator> action;
 
@@ -25,7 +25,7 @@ public class AgentCoroutineState : AgentActionSystem.State
 
     IEnumerator CoroutineHost(Context context)
     {
-        yield return context.stateMachine.StartCoroutine(action(context));
+        yield return nested = context.stateMachine.StartCoroutine(action(context));
         finished = true;
     }
 
@@ -44,5 +44,6 @@ public class AgentCoroutineState : AgentActionSystem.State
     {
         finished = true;
         context.stateMachine.StopCoroutine(routine);
+        context.stateMachine.StopCoroutine(nested);
     }
 }

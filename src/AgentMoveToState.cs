@@ -21,7 +21,7 @@ public class AgentMoveToState : AgentActionSystem.State
   public override bool LateUpdate(Context context)
   {
     var agent = context.navAgent;
-    return (agent.pathPending || agent.remainingDistance > agent.stoppingDistance + agent.radius || agent.velocity.sqrMagnitude != 0f) && agent.hasPath;
+    return agent.pathPending || (agent.remainingDistance > agent.stoppingDistance + agent.radius || agent.velocity.sqrMagnitude != 0f) && agent.hasPath;
   }
 
   public override void OnEnter(Context context)

@@ -137,7 +137,7 @@ public class BidInstance : NotificationInstance
 
 					GetComponent<Animator>().SetTrigger("Bid_Lowered");
 
-					if (nHaggles >= 2)
+					if (nHaggles >= maxHaggles)
 					{
 						haggleButton.interactable = false; 
 					}

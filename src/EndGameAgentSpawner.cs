@@ -54,6 +54,8 @@ public class EndGameAgentSpawner : MonoBehaviour
 
                 yield return new WaitForSeconds(UnityEngine.Random.Range(5f, 15f) * agentSpawnInterval);
             }
+
+            yield return null;
         }
     }
 

@@ -45,6 +45,8 @@ public class IdleSpotSelector : MonoBehaviour
                     openCells.Enqueue(gc);
                 closedCells.Clear();
             }
+            if (!openCells.Any())
+                break;
             var current = openCells.Dequeue();
             NavMeshHit hit;
 

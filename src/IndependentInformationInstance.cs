@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public class IndependentInformationInstance : InformationInstance {
 
 	void Start() {
-		StartCoroutine(PlaySequence(null));
+		StartCoroutine(Sequence());
 	}
 
 	public UnityEngine.Events.UnityAction onComplete { get; set; }

@@ -30,7 +30,7 @@ public class ProgressionAristocratController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-
+        agentActionSystem = GetComponent<AgentActionSystem>();
     }
 
     // Update is called once per frame

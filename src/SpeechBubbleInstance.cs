@@ -67,7 +67,7 @@ public class SpeechBubbleInstance : NotificationInstance
 
             if(inWorldLast != inWorld)
             {
-                worldBubble.gameObject.SetActive(false);
+                worldBubble.gameObject.SetActive(shouldShowWorldBubble);
                 inWorldLast = inWorld;
             }
 
