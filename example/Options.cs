@@ -43,7 +43,7 @@ public static partial class GameScenes
         return fx;
     }
 
-    // Audio (MusicVolume and MasterVolume sliders, -35..0 dB, each wired to its AudioOptions handler), graphics toggles
+    // Audio (MusicVolume and MasterVolume sliders, -35..0 dB, each wired to its AudioOptions handler, set by a click), graphics toggles
     // and the language dropdown.
     public static GameObject OptionsPanel(GameObject parent)
     {
@@ -53,7 +53,8 @@ public static partial class GameScenes
         music.onValueChanged.AddListener(_ => audio.ChangeMusicVolume(music));
         var master = audio.gameObject.Child("MasterVolume").Add<Slider>("Slider");
         master.onValueChanged.AddListener(_ => audio.ChangeMasterVolume(master));
-        foreach (var s in new[] { music, master }) { s.minValue = -35; s.maxValue = 0; }
+        master.transform.parent.localPosition = new Vector3(0, -120, 0); // the row below the music slider's
+        foreach (var s in new[] { music, master }) { s.minValue = -35; s.maxValue = 0; s.gameObject.AddComponent<SliderExtra>(); }
         var fx = panel.Add<cameraEffectsOption>("Graphics");
         fx.bloomButton = fx.gameObject.Add<Toggle>("Bloom");
         fx.AOButton = fx.gameObject.Add<Toggle>("AO");

@@ -107,7 +107,7 @@ public class MainMenuPainting : MonoBehaviour
 				? JsonUtility.FromJson<JsonImagePool>(File.ReadAllText(localInfoPath))
 				: null;
 
-			if (Application.isEditor || cache == null || cache.version < json.version)
+			if (json != null && (Application.isEditor || cache == null || cache.version < json.version))
 			{
 				// Delete all cached images.
 				foreach (string paintingPath in Directory.GetFiles(localImagePath)
@@ -148,7 +148,7 @@ public class MainMenuPainting : MonoBehaviour
 				artText.text = json.message;
 				artButton.onClick.AddListener(() => Application.OpenURL(json.link));
 			}
-			else
+			else if (cache != null)
 			{
 				SelectPaintingFromPool(cache);
 				artText.text = cache.message;
@@ -205,11 +205,14 @@ public class MainMenuPainting : MonoBehaviour
 		Material mat = new Material(Shader.Find("Hidden/ClearShader"));
 		mat.SetTexture("_PaintTex", this.canvasTexture);
 		Graphics.Blit(this.canvasTex, this.canvasRenderTex, mat, isPortrait ? 1 : 2);
+		Destroy(mat);
 		mesh.material.mainTexture = this.canvasRenderTex;
 	}
 
 	private void OnDestroy()
 	{
 		Destroy(canvasRenderTex);
+		Destroy(canvasTexture);
+		Destroy(mesh.material);
 	}
 }

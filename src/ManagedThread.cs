@@ -44,5 +44,6 @@ public class ManagedThread : MonoBehaviour
     {
         yield return op;
         onComplete.Invoke();
+        Destroy(gameObject);
     }
 }

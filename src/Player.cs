@@ -72,7 +72,7 @@ public class Player : MonoSingleton<Player>
         Debug.Log($"serializing");
         try
         {
-            if(arr != null || arr.Length == 0)
+            if(arr != null && arr.Length != 0)
             {
                 BinaryFormatter formatter = new BinaryFormatter();
                 using (MemoryStream stream = new MemoryStream(arr))
@@ -91,7 +91,7 @@ public class Player : MonoSingleton<Player>
                             using (FileStream fs = new FileStream(SaveFilePath, FileMode.Open))
                             {
                                 SaveData savedata = (SaveData)formatter.Deserialize(fs);
-                                if (DateTime.Compare(result.saveData.timeStamp, savedata.timeStamp) == 1)
+                                if (DateTime.Compare(result.saveData.timeStamp, savedata.timeStamp) < 0)
                                 {
                                     LoadFromDisk();
                                     SendSaveToCloud();
@@ -392,13 +392,12 @@ public class Player : MonoSingleton<Player>
 
             playerSaveData.timeStamp = System.DateTime.UtcNow;
             SaveToDisk();
-
-            lockRoutine = null;
         }
         catch (System.Exception afterPaintings)
         {
             Debug.LogWarning(afterPaintings);
         }
+        lockRoutine = null;
         IsSaving = false;
     }
 

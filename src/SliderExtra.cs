@@ -27,6 +27,7 @@ public class SliderExtra : MonoBehaviour {
 					Debug.Log (localCursor.y);
 					var canvas = GetComponentInParent<Canvas>();
 					Debug.Log(localCursor.y * rect.sizeDelta.y / canvas.scaleFactor);
+					localCursor -= rect.rect.min;
 					switch(slider.direction) {
 					case Slider.Direction.LeftToRight:
 						slider.value = Mathf.Lerp (slider.minValue, slider.maxValue, localCursor.x / rect.rect.width);

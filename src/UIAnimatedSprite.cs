@@ -50,7 +50,7 @@ public class UIAnimatedSprite : MonoBehaviour
         Transform hoverTransform;
         if((hoverTransform = transform.Find("HoverImage")) == null)
         {
-            hoverTransform = new GameObject("HoverImage").transform;
+            hoverTransform = new GameObject("HoverImage", typeof(RectTransform)).transform;
             hoverTransform.SetParent(transform);
             hoverTransform.transform.localScale = Vector3.one;
             hoverTransform.GetComponent<RectTransform>().sizeDelta = GetComponent<RectTransform>().sizeDelta;
@@ -123,7 +123,7 @@ public class UIAnimatedSprite : MonoBehaviour
     IEnumerator _Show()
     {
         hoverImage.enabled = false;
-        var start = Time.time - progress;
+        var start = Time.time - progress * duration;
         int last = -1;
         while((progress = (Time.time - start) / duration) < 1)
         {
@@ -140,11 +140,11 @@ public class UIAnimatedSprite : MonoBehaviour
 
     IEnumerator _Hide()
     {
-        var start = Time.time - (1f - progress);
+        var start = Time.time - (1f - progress) * duration;
         int last = -1;
-        while((progress = (Time.time - start) / duration) < 1)
+        while((progress = 1f - (Time.time - start) / duration) > 0)
         {
-            var n = progress;
+            var n = 1f - progress;
             var i = (int)(playbackCurve.Evaluate(1f - n) * (animation.Length - 1));
             if(i != last)
                 image.sprite = animation[i];

@@ -114,6 +114,8 @@ public class MenuTests
     [Fact]
     public void J04_ASaveComesBackAfterContinue()
     {
+        MainMenu();
+        SaveNow(); // a save that fails (the main menu holds no easel) leaves later saves free to run
         Act();
         var easel = UnityEngine.Object.FindObjectOfType<InteractableEasel>();
         var slots = UnityEngine.Object.FindObjectOfType<PaintingSlotIndexer>().containers;

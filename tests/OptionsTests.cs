@@ -56,6 +56,12 @@ public class OptionsTests
             AudioSlider(options, "MasterVolume").value = -35;
             Assert.Equal(-80f, Host.MixerValue(GameScenes.Mixer, "SoundVolume"));
             Assert.Equal(-35f, PlayerPrefs.GetFloat("SoundVolume"));
+            // A click at three quarters of the (centred) slider sets three quarters of its range.
+            var rect = (RectTransform)AudioSlider(options, "MusicVolume").transform;
+            Host.SetMouse(rect.position + Vector3.right * rect.rect.width / 4);
+            Host.PressButton("Fire1");
+            Assert.Equal(-8.75f, AudioSlider(options, "MusicVolume").value, 3);
+            AudioSlider(options, "MusicVolume").value = -20;
 
             // The main menu's MusicControl: its intro, then its song looping.
             Assert.Equal("MenuIntro", Music.clip.name);

@@ -389,6 +389,10 @@ public class PlatformTests
                 Assert.Equal(Color.red, Shown(menu).GetPixel(0, 0));
                 Assert.False(File.Exists(Path.Combine(cache, "meadow.png")));
             }
+            // Offline (the server gone, no answer): the cached painting shows.
+            menu = StartMenu();
+            Assert.Equal("Painting of week 2", ((Text)menu.Get("artText")).text);
+            Assert.Equal(Color.red, Shown(menu).GetPixel(0, 0));
         }
         finally
         {
