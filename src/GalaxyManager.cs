@@ -4,7 +4,7 @@
  * succeeds, the authentication listener's callback, reached through ProcessData in Update, records
  * the user's ID and adds the achievements, friends and (if logged on) storage components to the
  * same GameObject. Disabling destroys those feature components and disposes the listener, and
- * destruction shuts the SDK down and clears Instance. The query helpers catch SDK errors, log them
+ * destruction of the live manager shuts the SDK down and clears Instance. The query helpers catch SDK errors, log them
  * and return false or null instead.
  */
 using Galaxy.Api;
@@ -16,7 +16,7 @@ public class GalaxyManager
     #region Properties
     /// <summary>
     /// Set by the first instance to wake; later copies remove their own component in Awake, and
-    /// OnDestroy sets it back to null.
+    /// OnDestroy of that first instance sets it back to null.
     /// </summary>
     public static GalaxyManager Instance;
 
@@ -77,9 +77,13 @@ public class GalaxyManager
 
     void OnDestroy()
     {
-        GalaxyInstance.Shutdown( true );
+        // A duplicate removed in Awake leaves the SDK and Instance to the live manager.
+        if (Instance == this)
+        {
+            GalaxyInstance.Shutdown( true );
 
-        Instance = null;
+            Instance = null;
+        }
         Destroy(this);
     }
 
@@ -143,7 +147,7 @@ public class GalaxyManager
 
     private void ListenersInit()
     {
-        // Created only when absent, so enabling again keeps the existing listener object.
+        // Created only when absent; ListenersDispose clears it, so enabling again makes a new one.
         if (this.authListener == null)
         {
             this.authListener = new AuthenticationListener();
@@ -155,6 +159,7 @@ public class GalaxyManager
         if (this.authListener != null)
         {
             ((IGalaxyListener)(this.authListener)).Dispose();
+            this.authListener = null;
         }        
     }
 

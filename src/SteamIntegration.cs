@@ -177,8 +177,9 @@ public class SteamIntegration : MonoBehaviour
             if (sold >= 100 && GalaxyManager.Instance.StatsAndAchievements.GetAchievement(Sold100Paintings, out achievementAchieved) && !achievementAchieved)
             {
                 GalaxyManager.Instance.StatsAndAchievements.SetAchievement(Sold100Paintings);}
+            return true;
         }
-        return true;
+        return false;
     }
 
     public bool IncrementSoundClicks()
@@ -221,6 +222,8 @@ public class SteamIntegration : MonoBehaviour
         string dir = Application.persistentDataPath + "/screenshots/";
         System.IO.Directory.CreateDirectory(dir);
         System.IO.File.WriteAllBytes(dir + DateTime.Now.ToFileTimeUtc() + ".png", shot.EncodeToPNG());
+        if (shot != texture)
+            Destroy(shot);
     }
 
     public bool IncrementRejections()
@@ -247,10 +250,23 @@ public class SteamIntegration : MonoBehaviour
 
     public bool ReadFileFromCloud(string fileName, Action<byte[]> onComplete)
     {
-        uint filesize = GalaxyInstance.Storage().GetFileSize(fileName);
-        byte[] dataArray = new byte[filesize];
-        GalaxyInstance.Storage().FileRead(fileName, dataArray, filesize);
-        onComplete(dataArray);
+        if (!GalaxyManager.Instance.GalaxyFullyInitialized)
+        {
+            return false;
+        }
+
+        try
+        {
+            uint filesize = GalaxyInstance.Storage().GetFileSize(fileName);
+            byte[] dataArray = new byte[filesize];
+            GalaxyInstance.Storage().FileRead(fileName, dataArray, filesize);
+            onComplete(dataArray);
+        }
+        catch (GalaxyInstance.Error)
+        {
+            // No such file yet, or the storage is out of reach.
+            return false;
+        }
 
         return true;
     }
@@ -267,7 +283,19 @@ public class SteamIntegration : MonoBehaviour
 
     public bool WriteFileToCloud(string fileName, byte[] bytes)
     {
-        GalaxyInstance.Storage().FileWrite(fileName, bytes, (uint)bytes.Length);
+        if (!GalaxyManager.Instance.GalaxyFullyInitialized)
+        {
+            return false;
+        }
+
+        try
+        {
+            GalaxyInstance.Storage().FileWrite(fileName, bytes, (uint)bytes.Length);
+        }
+        catch (GalaxyInstance.Error)
+        {
+            return false;
+        }
         return true;
     }
 

@@ -20,8 +20,8 @@ public class TwitterIntegration : MonoSingleton<TwitterIntegration>
 	public const string consumerSecret = "YOUR_CONSUMER_SECRET";
 
 	/// <summary>
-	/// Only a successful GetCode sets this. SetCode reads its Token, so GetCode must have completed
-	/// first.
+	/// Only a successful GetCode sets this. SetCode reads its Token, and reports failure while it
+	/// is still null.
 	/// </summary>
 	private Twitter.RequestTokenResponse requestTokenResponse = null;
 	/// <summary>
@@ -73,7 +73,12 @@ public class TwitterIntegration : MonoSingleton<TwitterIntegration>
 	public void SetCode(string code, Twitter.AccessTokenCallback onComplete )
 	{
 	// Sends the request token saved by GetCode together with the PIN. The local handler stores the
-	// result before the caller's onComplete runs.
+	// result before the caller's onComplete runs. Without a fetched code it fails at once.
+	if (requestTokenResponse == null)
+	{
+		onComplete?.Invoke(false, null);
+		return;
+	}
 	StartCoroutine(Twitter.API.GetAccessToken(consumerKey, consumerSecret, requestTokenResponse.Token, code,
 	    (bool success, Twitter.AccessTokenResponse response) => 
 	    { 

@@ -61,6 +61,10 @@ public class TwitterPaintingSharer : MonoBehaviour
                 tweetButton.interactable = true;
                 closeButton.interactable = true;
                 closeButton.onClick.AddListener(Close);
+                if(texture != painting.source)
+                {
+                    Destroy(texture);
+                }
                 if(success)
                 {
                     Close();

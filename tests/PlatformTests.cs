@@ -64,6 +64,20 @@ public class PlatformTests
         Assert.True(steam.PaintingsSold(out int after) && after == sold + 1);
         Assert.True(steam.GetUserAchievement(SteamIntegration.Achivement.Sold10Paintings, out sold10) && sold10);
         Assert.Contains("achievement\tSold_10\t", File.ReadAllText(Path.Combine(Game.SaveDir, "galaxy", "stats.txt")));
+
+        // A cloud file not written yet fails to read; the manager disabled and enabled signs in again; a second one leaves it be.
+        Assert.False(steam.ReadFileFromCloud("unwritten.dat", data => { }));
+        var galaxy = GalaxyManager.Instance;
+        galaxy.enabled = false;
+        Host.Step();
+        galaxy.enabled = true;
+        Host.Step(2);
+        Assert.True(galaxy.StatsAndAchievements && steam.SetUserAchievement(SteamIntegration.Achivement.EconomyViewed));
+        var second = new GameObject("Second").AddComponent<GalaxyManager>();
+        Host.Step(2);
+        Assert.Same(galaxy, GalaxyManager.Instance);
+        Assert.True(galaxy.IsSignedIn(true));
+        UnityEngine.Object.Destroy(second.gameObject);
     }
 
     [Fact]
@@ -164,6 +178,13 @@ public class PlatformTests
             Host.Step();
             var pinInput = window.GetComponentInChildren<InputField>(true);
             Assert.False(Btn(window, "Apply").interactable);
+
+            // A PIN applied before a code was fetched fails, and Close still closes the window.
+            pinInput.text = "0000000";
+            Host.Click(Btn(window, "Apply"));
+            Host.Click(Btn(window, "Close"));
+            Assert.False(window.gameObject.activeSelf);
+            Assert.True(Host.Click(Btn(ui, "Tweet")));
 
             Host.Click(Btn(window, "GetCode"));
             Host.Step(2);
