@@ -20,6 +20,11 @@ public class LanguageAwareTextFont : MonoBehaviour
 
 	private void OnEnable()
 	{
+		// OnDisable stops listening: listen again on each later enable.
+		if (initialized)
+		{
+			MonoSingleton<TranslationStore>.Instance.onLanguageChanged.AddListener(OnLanguageChanged);
+		}
 		OnLanguageChanged();
 	}
 
@@ -34,6 +39,12 @@ public class LanguageAwareTextFont : MonoBehaviour
 
 	private void OnLanguageChanged()
 	{
+		// The original font and the listener are captured on the first check, before any
+		// "ja-jp" font is set.
+		if (!initialized)
+		{
+			Init();
+		}
 		string currentKey = MonoSingleton<TranslationStore>.Instance.currentKey;
 		if (currentKey == "ja-jp")
 		{
@@ -41,12 +52,6 @@ public class LanguageAwareTextFont : MonoBehaviour
 		}
 		else
 		{
-			// The original font and the listener are captured lazily, on the first check made
-			// under a key other than "ja-jp".
-			if (!initialized)
-			{
-				Init();
-			}
 			GetComponent<Text>().font = defaultFont;
 		}
 	}

@@ -1,6 +1,6 @@
 /*
  * Attaches a hat to a character's head. On enable it finds the object named "head_joint", adds a
- * PhysicsHatLink there that points back to this object, and reparents maskJoint1 under the head.
+ * PhysicsHatLink there that points back to this object (once), and reparents maskJoint1 under the head.
  * Every frame it detaches hatPrefab from any parent, keeping it at the root. Because maskJoint1
  * lives under the head, OnDestroy destroys it explicitly.
  */
@@ -28,9 +28,12 @@ public class PhysicsHatMover : MonoBehaviour
     private void OnEnable() {
         // Find joints to attach hat to
         pHead = GameObject.Find("head_joint");
+        if(pHead == null) {
+            return;
+        }
 
-        // Add hat link
-        var link = pHead.AddComponent<PhysicsHatLink>();
+        // Add hat link, once: a later enable finds the link it added before
+        var link = System.Array.Find(pHead.GetComponents<PhysicsHatLink>(), l => l.Link == gameObject) ?? pHead.AddComponent<PhysicsHatLink>();
         link.Link = gameObject;
 
         // Offset the position of the attached ragdoll with the hat relative to the head bone

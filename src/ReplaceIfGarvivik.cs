@@ -14,6 +14,11 @@ public class ReplaceIfGarvivik : MonoBehaviour
         MonoSingleton<TranslationStore>.Instance.onLanguageChanged.AddListener(UpdateSwap);
     }
 
+    void OnDestroy()
+    {
+        MonoSingleton<TranslationStore>.Instance.onLanguageChanged.RemoveListener(UpdateSwap);
+    }
+
     void OnEnable()
     {
         if(src != null)

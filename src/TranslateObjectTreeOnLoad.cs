@@ -126,7 +126,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
             field.SetValue(o, MonoSingleton<TranslationStore>.Instance[xml]);
         
         //Else if ITranslatable
-        else if (field.FieldType.IsSubclassOf(typeof(ITranslateable))) 
+        else if (typeof(ITranslateable).IsAssignableFrom(field.FieldType)) 
             (field.GetValue(o) as ITranslateable).Translate(xml);
         
         //Else if array
@@ -135,9 +135,11 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
             IList original = field.GetValue(o) as IList;
             // Creates a new collection of the field's own type through its single-int constructor,
             // passing the original count; for a string array of 3 this gives a fresh array of
-            // length 3.
+            // length 3. For a list that number is only its capacity, so it is filled with the
+            // original elements to be replaced.
             IList translated = field.FieldType.GetConstructor(new Type[]{typeof(int)})
                                                     .Invoke(new object[] {original.Count}) as IList;
+            if (!translated.IsFixedSize) foreach (object item in original) translated.Add(item);
             for (int i = 0; i < original.Count; i++)
             {
                 Type subtype = original[i].GetType();
@@ -155,7 +157,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
                 }
                 else
                 {
-                    // Elements of any other type are left unset in the new collection.
+                    // Elements of any other type are left unset in a new array (a list keeps them).
                     Debug.LogWarning("Cannot automatically translate arrays of complex types. Consider implementing the ITranslatableInterface");
                 }
             }
@@ -196,7 +198,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         }
 
         //Else if ITranslatable
-        else if (field.FieldType.IsSubclassOf(typeof(ITranslateable)))
+        else if (typeof(ITranslateable).IsAssignableFrom(field.FieldType))
             (field.GetValue(o) as ITranslateable).Translate(xml);
         
                 //Else if array
@@ -206,6 +208,7 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
             IList original = field.GetValue(o) as IList;
             IList translated = field.FieldType.GetConstructor(new Type[]{typeof(int)})
                                                     .Invoke(new object[] {original.Count}) as IList;
+            if (!translated.IsFixedSize) foreach (object item in original) translated.Add(item);
             for (int i = 0; i < original.Count; i++)
             {
                 Type subtype = original[i].GetType();

@@ -20,7 +20,7 @@ public class Ubbidubbify : MonoBehaviour {
 
 	/// <summary>
 	/// Holds the text parsed by the latest Translate call; TranslateFile reads it right after
-	/// waiting on that call, and it is only assigned when the reply contains the marker.
+	/// waiting on that call, and it keeps the string sent unless the reply contains the marker.
 	/// </summary>
 	string output;
 	// Use this for initialization
@@ -59,15 +59,17 @@ public class Ubbidubbify : MonoBehaviour {
                 // Only translate text calls
                 if( script.Current == '(' )
                 {
-                    while( script.MoveNext() && script.Current != ',' )
+                    // more is false once the text has ended, where there is no Current to copy.
+                    bool more;
+                    while( ( more = script.MoveNext() ) && script.Current != ',' )
                         translated += script.Current;
 
-                    translated += script.Current;
+                    if( more ) translated += script.Current;
 
-                    while( script.MoveNext() && script.Current != '{' )
+                    while( ( more = script.MoveNext() ) && script.Current != '{' )
                         translated += script.Current;
 
-                    translated += script.Current;
+                    if( more ) translated += script.Current;
 
                     bool proc = true;
                     while( proc && script.MoveNext() )
@@ -126,17 +128,19 @@ public class Ubbidubbify : MonoBehaviour {
                 // Only translate text calls
                 if( script.Current == '(' )
                 {
-                    while( script.MoveNext() && script.Current != ',' )
+                    // more is false once the text has ended, where there is no Current to copy.
+                    bool more;
+                    while( ( more = script.MoveNext() ) && script.Current != ',' )
                     {
                         translated += script.Current;
                     }
-                    translated += script.Current;
+                    if( more ) translated += script.Current;
 
-                    while( script.MoveNext() && script.Current != '{' )
+                    while( ( more = script.MoveNext() ) && script.Current != '{' )
                     {
                         translated += script.Current;
                     }
-                    translated += script.Current;
+                    if( more ) translated += script.Current;
 
                     bool proc = true;
                     // Read the arguments passed to the function call
@@ -169,6 +173,8 @@ public class Ubbidubbify : MonoBehaviour {
 
     IEnumerator Translate (string text)
     {
+        // A failed request or a reply without the marker leaves the string as it was.
+        output = text;
         WWWForm form = new WWWForm();
         form.AddField("text", text);
         form.AddField("into.x", 49);

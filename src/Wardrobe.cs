@@ -163,11 +163,11 @@ public class Wardrobe : MonoSingleton<Wardrobe>
             //Pirate mode means no other hats are allowed.
             if(TranslationStore.Instance.currentKey.Equals("pi-to"))
             {
-                selectedHat = Instantiate(hats[0]);
+                selectedHat = Instantiate(hats[HatCodeToId(HatCode.Pirate)]);
                 selectedHat.transform.SetParent(parent.transform, false);
-                // Pirate mode always wears hats[0] and resets the index, so the pirate mode choice
-                // is what gets saved.
-                currentHat = 0;
+                // Pirate mode always wears the pirate hat and sets the index to it, so the pirate
+                // mode choice is what gets saved.
+                currentHat = HatCodeToId(HatCode.Pirate);
                 Debug.Log("Wardrobe: Pirate mode means no other hats are allowed.");
 
             } //Yay, any hat is allowed
@@ -296,9 +296,9 @@ public class Wardrobe : MonoSingleton<Wardrobe>
                 var wardrobeData = (WardrobeData)formatter.Deserialize(stream);
 
                 // The new array is sized to the current hats list, and the saved flags are copied
-                // over it; hats not in the save start locked.
+                // over it; hats not in the save start locked, flags past the list are dropped.
                 unlockedHats = new bool[hats.Length];
-                for (int i=0; i < wardrobeData.unlockedHats.Length; ++i)
+                for (int i=0; i < unlockedHats.Length && i < wardrobeData.unlockedHats.Length; ++i)
                     unlockedHats[i] = wardrobeData.unlockedHats[i];
                             
                 currentHat = wardrobeData.currentHat;

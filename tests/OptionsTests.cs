@@ -281,8 +281,9 @@ public class OptionsTests
             Assert.True(Host.RunUntil(() => Host.ActiveScene == "Act1.1" && ActManager.inst != null, 15));
             Host.Step(2);
             Assert.True(Object.FindObjectOfType<PirateDresser>().pirateStuff.activeSelf);
-            // Pirates wear the first hat only.
-            Assert.Equal("NoHat(Clone)", GameObject.Find("head_joint").transform.GetChild(0).name);
+            // Pirates wear the pirate hat only, and it is the choice saved.
+            Assert.Equal("Pirate(Clone)", GameObject.Find("head_joint").transform.GetChild(0).name);
+            Assert.Equal((int)Wardrobe.HatCode.Pirate, ReadHats(Path.Combine(Game.SaveDir, "save", "hats.sav")).current);
             Assert.Equal("AffectPirateIntro-001", Music.clip.name);
         }
         finally

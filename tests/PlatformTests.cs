@@ -441,6 +441,17 @@ public class PlatformTests
                 Assert.True(Host.RunUntil(() => File.ReadAllText(script).Contains("hubej"), 10));
             }
             Assert.Equal("say(self, { \"hubej\", \"Ubannuba\" })\n", File.ReadAllText(script));
+
+            // With the form out of reach the strings stay as they were, not the last reply.
+            File.WriteAllText(script, "say(self, { \"hej\", \"Bra\" })\n");
+            var written = File.GetLastWriteTimeUtc(script);
+            using (new WebAddresses())
+            {
+                Platform.StartWebServer(TempDir(), TempDir()).Dispose();
+                Platform.RunContextMenu(ubbi, "Ubidubi");
+                Assert.True(Host.RunUntil(() => File.GetLastWriteTimeUtc(script) != written, 10));
+            }
+            Assert.Equal("say(self, { \"hej\", \"Bra\" })\n", File.ReadAllText(script));
             UnityEngine.Object.Destroy(ubbi.gameObject);
         }
         finally { Host.DataPath = dataPath; }

@@ -11,6 +11,11 @@ namespace IxsaBex
             TranslationStore.Instance.onLanguageChanged.AddListener(UpdateVisibility);
         }
 
+        private void OnDestroy()
+        {
+            TranslationStore.Instance.onLanguageChanged.RemoveListener(UpdateVisibility);
+        }
+
         private void OnEnable()
         {
             UpdateVisibility();
