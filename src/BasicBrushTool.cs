@@ -103,7 +103,8 @@ public class BasicBrushTool : BrushTool
 			}
 			wasInsideCanvas = false;
 		}
-		paintingSound.volume = Mathf.MoveTowards(paintingSound.volume, currentPaintVolume, 0.8f * Time.deltaTime);
+		if ((bool)paintingSound)
+			paintingSound.volume = Mathf.MoveTowards(paintingSound.volume, currentPaintVolume, 0.8f * Time.deltaTime);
 		Vector2 vector = canvasMousePos;
 		Rect rect = GetComponent<RectTransform>().rect;
 		if (!Input.GetButton("Fire1"))

@@ -27,13 +27,16 @@ public abstract class BrushTool : MonoBehaviour
     private Color defaultCursorColorNegative = new Color(0.9f, 0.9f, 0.9f);
     private void OnDestroy()
     {
+        if (cursorBuffers == null) return;
         foreach (var buffer in cursorBuffers)
         {
             buffer.Destroy();
         }
+        cursorBuffers = null;
     }
 
     private CanvasPainter canvasPainter;
+    private UnityEngine.Events.UnityAction<float> brushSizeListener;
 
     protected virtual void Start()
     {
@@ -62,7 +65,8 @@ public abstract class BrushTool : MonoBehaviour
     public void Activate(Animator passparnim)
     {
         canvasPainter.color.AddListener(new UnityEngine.Events.UnityAction<Color>(OnColorChange));
-        canvasPainter.brushSize.AddListener(s =>
+        if (brushSizeListener != null) canvasPainter.brushSize.RemoveListener(brushSizeListener);
+        canvasPainter.brushSize.AddListener(brushSizeListener = s =>
         {
             currentBuffer = GetBuffer((int)s);
             OnBrushSizeChange(s);
@@ -80,7 +84,7 @@ public abstract class BrushTool : MonoBehaviour
     public void Deactivate()
     {
         canvasPainter.color.RemoveListener(new UnityEngine.Events.UnityAction<Color>(OnColorChange));
-        canvasPainter.brushSize.RemoveListener(new UnityEngine.Events.UnityAction<float>(OnBrushSizeChange));
+        canvasPainter.brushSize.RemoveListener(brushSizeListener);
         OnDeactivate();
     }
 

@@ -97,9 +97,20 @@ public class CanvasEvaluator : IDisposable
         } else
         {
             histAccess.WaitOne();
-            var histograms = Directory.GetFiles(histSavePath, "*.hist").Concat(Directory.GetFiles(defaultHistSavePath, "*.hist"))
-                .ToArray().Select(v => HistogramEvaluator.Create(v)).ToArray();
-            histAccess.Release();
+            var histograms = new HistogramEvaluator[0];
+            try
+            {
+                histograms = Directory.GetFiles(histSavePath, "*.hist").Concat(Directory.GetFiles(defaultHistSavePath, "*.hist"))
+                    .ToArray().Select(v => HistogramEvaluator.Create(v)).ToArray();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            finally
+            {
+                histAccess.Release();
+            }
             evalScore.originality = Mathf.Min(histograms.Where(hist => !hist.Equals(histogram)).Select(hist => histogram.EvaluateSameness(hist)).ToArray());
         }
 

@@ -252,6 +252,7 @@ public class CanvasPainter : MonoBehaviour
     {
         Debug.Log("Making new painting!");
 
+        if (renderTex.Value != null) Destroy(renderTex.Value);
         renderTex.Value = new RenderTexture((int)GetComponent<RectTransform>().rect.width, (int)GetComponent<RectTransform>().rect.height, 24, RenderTextureFormat.ARGB32);
         renderTex.Value.wrapMode = TextureWrapMode.Repeat;
         rawImage.texture = renderTex.Value;
@@ -270,6 +271,7 @@ public class CanvasPainter : MonoBehaviour
     {
         Debug.Log("Making new painting!");
 
+        if (renderTex.Value != null) Destroy(renderTex.Value);
         renderTex.Value = new RenderTexture((int)GetComponent<RectTransform>().rect.width, (int)GetComponent<RectTransform>().rect.height, 24);
         renderTex.Value.wrapMode = TextureWrapMode.Repeat;
         rawImage.texture = renderTex.Value;

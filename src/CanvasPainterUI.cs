@@ -41,6 +41,7 @@ public class CanvasPainterUI : MonoBehaviour
     void OnDoneButtonPressed()
     {
         session.easel.painting.timeSpent += Time.time - openTime;
+        openTime = Time.time;
         if (FindObjectsOfType<InteractablePainting>().Any(x => !x.container.hasPainting))
           StartCoroutine(PaintingPlacer());
     }

@@ -37,7 +37,8 @@ public class ColorEvaluator
     {
         return new ColorEvaluator()
         {
-            sample = CreateSample(texture, 1)
+            sample = CreateSample(texture, 1),
+            source = texture
         };
     }
     private static ImageSample CreateSample(Texture2D texture, int stepSize = 4)
@@ -74,7 +75,8 @@ public class ColorEvaluator
                 if (array.map[y * array.width + x] < 0)
                 {
                     ColorResult result = FillFromPoint(ref array, x, y, colors);
-                    colorAmounts[result.colorIndex] += result.count;
+                    if (result.colorIndex < colors.Length)
+                        colorAmounts[result.colorIndex] += result.count;
                     if (result.count > 24)
                     {
                         colorIslandsCount += 1;
@@ -198,10 +200,16 @@ public class ColorEvaluator
 
         Texture2D lowresTexture = new Texture2D(source.width, source.height);
 
+        if (lowres == null)
+        {
+            lowres = CreateLowresTexture(source, pixelation);
+            Graphics.Blit(source, lowres);
+        }
+
         RenderTexture oldRT = RenderTexture.active;
 
         RenderTexture.active = lowres;
-        lowresTexture.ReadPixels(new Rect(0, 0, 512, 512), 0, 0);
+        lowresTexture.ReadPixels(new Rect(0, 0, lowres.width, lowres.height), 0, 0);
         lowresTexture.Apply();
 
         RenderTexture.active = oldRT;
@@ -220,6 +228,7 @@ public class ColorEvaluator
         for (int i = 0; i < colorCount; i++)
             counts[i] /= pixelationFactor * pixelationFactor;
 
+        Object.Destroy(lowresTexture);
         return counts;
     }
 

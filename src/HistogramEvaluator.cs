@@ -8,8 +8,8 @@ public class HistogramEvaluator
         public HistogramChunk[] chunks;
         public string id = "";
 
-        public readonly int bucketsPerChannel;
-        public readonly int pixelsInChunk;
+        public int bucketsPerChannel;
+        public int pixelsInChunk;
 
         public Histogram(Texture2D texture, int bucketsPerChannel = 8, int splitBy = 16)
         {
@@ -41,7 +41,7 @@ public class HistogramEvaluator
             {
                 for (int x = 0; x < texture.width; x++)
                 {
-                    int idx = x / regionWidth + (y / regionHeight) * recionCount;
+                    int idx = Mathf.Min(x / regionWidth, recionCount - 1) + Mathf.Min(y / regionHeight, recionCount - 1) * recionCount;
                     Color c = pixels[x + y * texture.width];
                     chunks[idx].r[(int)(c.r * (bucketsPerChannel - 1))]++;
                     chunks[idx].g[(int)(c.g * (bucketsPerChannel - 1))]++;

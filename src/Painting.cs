@@ -225,7 +225,7 @@ public class Painting : MonoBehaviour
         }
 		for (int i = 4; i < score.colorDominance.Length; i++)
         {
-			if (score.colorDominance[i] > score.colorDominance[secondHighestDominance] && score.colorDominance[i] != score.colorDominance[highestDominance])
+			if ((score.colorDominance[i] > score.colorDominance[secondHighestDominance] || secondHighestDominance == highestDominance) && score.colorDominance[i] != score.colorDominance[highestDominance])
             {
 				secondHighestDominance = i;
             }

@@ -36,7 +36,7 @@ public class PaintingPlacementBoundingBox : MonoBehaviour
         {
 			Transform node = nodes.First();
 			nodes.RemoveFirst();
-			nodes.OrderBy(a => 1 / (a.position - node.position).magnitude);
+			nodes = new LinkedList<Transform>(nodes.OrderBy(a => (a.position - node.position).magnitude));
 			
 			bounds.Add(new BoundsNode()
 			{
@@ -50,7 +50,8 @@ public class PaintingPlacementBoundingBox : MonoBehaviour
 		bounds.Add(new BoundsNode()
 		{
 			position = nodes.First.Value.position,
-			boundsNormal = Vector3.Cross((nodes.First.Value.position - bounds[0].position).normalized, Vector3.up)
+			boundsNormal = Vector3.Cross((nodes.First.Value.position - bounds[0].position).normalized, Vector3.up),
+			boundsDir = (nodes.First.Value.position - bounds[0].position).normalized
 		});
 	}
 

@@ -191,6 +191,7 @@ public class SprayBrushTool : BrushTool
     private void StopSpraySound()
     {
         spraySoundRunning = false;
+        StopAllCoroutines();
         sprayLoopSource.Stop();
         sprayEndSource.Play();
     }

@@ -85,7 +85,7 @@ public class StrokeRecorder
 				distance += stroke.distance;
 				time += stroke.time;
 			}
-			results.velocity = (distance/time);
+			results.velocity = time > 0 ? (distance/time) : 0;
 			strokes.Sort((x, y) => x.distance.CompareTo(y.distance));
 			results.medianLength = (strokes[(strokes.Count - 1)/2].distance + strokes[Mathf.CeilToInt(strokes.Count/2)].distance)/2;
 			strokes.Sort((x, y) => x.time.CompareTo(y.time));
