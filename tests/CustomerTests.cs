@@ -128,7 +128,8 @@ public class CustomerTests
         exit.locked = false;
         Host.RunFor(3);
         Assert.True(Vector3.Distance(spawner.agentSpawnPoint, customer.position) < 0.5f, "stayed at the door");
-        Assert.True(Host.RunUntil(() => Host.ActiveScene == "main", 30));
+        // until the curtains reopen: the next test's LoadAct stops what is left of the transition
+        Assert.True(Host.RunUntil(() => Host.ActiveScene == "main" && ((Animator)SceneTransitioner.Instance.Get("rCurtain")).GetBool("Open"), 30));
     });
 
     [Fact]
