@@ -6,20 +6,20 @@ public class GraphicalTrip : MonoBehaviour
     public Image whiteScreen;
     public Image whiteVignette;
     public float duration;
-    Color c;
-    Color c2;
+    Color screenColor;
+    Color vignetteColor;
     float totalTime = 0.0f;
     bool active = false;
 
     // Start is called before the first frame update
     void Start()
     {
-        c = whiteScreen.color; 
-        c2 = whiteVignette.color; 
-        c.a = 0; //rgb color's opacity set to 0
-        c2.a = 0;
-        whiteScreen.color = c;
-        whiteVignette.color = c2;
+        screenColor = whiteScreen.color; 
+        vignetteColor = whiteVignette.color; 
+        screenColor.a = 0; //rgb color's opacity set to 0
+        vignetteColor.a = 0;
+        whiteScreen.color = screenColor;
+        whiteVignette.color = vignetteColor;
         whiteScreen.CrossFadeAlpha(1, 30, false);
         whiteVignette.CrossFadeAlpha(1, 30, false);
     }
@@ -30,8 +30,8 @@ public class GraphicalTrip : MonoBehaviour
         while (active && totalTime < duration)
         {
             totalTime += Time.deltaTime;
-            c.a += Time.deltaTime * 0.01f;
-            c2.a += Time.deltaTime * 0.01f;
+            screenColor.a += Time.deltaTime * 0.01f;
+            vignetteColor.a += Time.deltaTime * 0.01f;
         }
     }
 }
