@@ -10,11 +10,9 @@ public class cameraEffectsReset : MonoBehaviour {
 
     void Awake()                                               //脚本会在Start之前运行一次           
     {
-        Bloom temp = this.GetComponent<Bloom>();               //获取到初始值保存
-        startBloom = temp.bloomIntensity;
+        startBloom = this.GetComponent<Bloom>().bloomIntensity;               //获取到初始值保存
 
-        ColorCorrectionCurves temp1 = this.GetComponent<ColorCorrectionCurves>();
-        startSaturation = temp1.saturation;
+        startSaturation = this.GetComponent<ColorCorrectionCurves>().saturation;
     }
 
     public void ResetWow()                                      //更新状态，把图像效果调回去
