@@ -25,7 +25,7 @@ public class PlayerEconomy : MonoBehaviour
     public PlayerBalance LastWeekBudget { get; private set; }
 
     public int paintingsSold { get; private set; }
-    public float averagePaintingPrice => paintingsSold == 0 ? 0f : (float)totalPaintingSoldValue / (float)paintingsSold;
+    public float averagePaintingPrice => paintingsSold == 0 ? 0f : (float)totalPaintingSoldValue / paintingsSold;
     
     public readonly UnityEvent<int> OnMoneyChange = new MoneyChangeEvent();
 
