@@ -57,10 +57,10 @@ namespace IxsaBex
                         is_shared = true;
 
                         Color32[] colors = QRCode.Encode(url, sizeQRCode, sizeQRCode);
-                        Texture2D texture = new Texture2D(sizeQRCode, sizeQRCode);
-                        texture.SetPixels32(colors);
-                        texture.Apply();
-                        panel.SetQrCode(texture);
+                        Texture2D qrTexture = new Texture2D(sizeQRCode, sizeQRCode);
+                        qrTexture.SetPixels32(colors);
+                        qrTexture.Apply();
+                        panel.SetQrCode(qrTexture);
                     },
                     error : str =>
                     {
