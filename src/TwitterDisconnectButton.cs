@@ -4,7 +4,7 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-[RequireComponent((typeof(Button)))]
+[RequireComponent(typeof(Button))]
 public class TwitterDisconnectButton : MonoBehaviour
 {
     void Awake()
