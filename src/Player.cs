@@ -43,7 +43,7 @@ public class Player : MonoSingleton<Player>
     static float endlessFame = 0;
     public static float EndlessFame
     {
-        get => MonoSingleton<Player>.Instance.IsEndlessMode ? endlessFame : 1;
+        get => Instance.IsEndlessMode ? endlessFame : 1;
         set => endlessFame = value;
     }
 
@@ -331,16 +331,16 @@ public class Player : MonoSingleton<Player>
                     var paintingContainer = paintingsIndexer.containers[i];
                     if (paintingContainer.container.hasPainting)
                     {
-                        Painting p = paintingContainer.container.GetPainting();
+                        Painting painting = paintingContainer.container.GetPainting();
                         Debug.Log($"Adding painting");
                         playerSaveData.scenePaintings[j] = new SerializedPainting
                         {
-                            bytes = p.source.EncodeToPNG(),
-                            height = p.source.height,
-                            width = p.source.width,
+                            bytes = painting.source.EncodeToPNG(),
+                            height = painting.source.height,
+                            width = painting.source.width,
                             index = i,
-                            score = p.score,
-                            isLandscape = !p.isPortrait
+                            score = painting.score,
+                            isLandscape = !painting.isPortrait
                         };
                         j++;
                     }
@@ -393,9 +393,9 @@ public class Player : MonoSingleton<Player>
             playerSaveData.timeStamp = System.DateTime.UtcNow;
             SaveToDisk();
         }
-        catch (System.Exception afterPaintings)
+        catch (System.Exception ex)
         {
-            Debug.LogWarning(afterPaintings);
+            Debug.LogWarning(ex);
         }
         lockRoutine = null;
         IsSaving = false;
@@ -426,9 +426,9 @@ public class Player : MonoSingleton<Player>
                     Debug.Log(paintingsIndexer.containers[playerSaveData.scenePaintings[i].index]);
                     Debug.Log(painting);
 
-                    InteractablePainting inter = paintingsIndexer.containers[playerSaveData.scenePaintings[i].index];
-                    inter.container.PutPainting(painting);
-                    inter.UpdateFrame(painting);
+                    InteractablePainting paintingContainer = paintingsIndexer.containers[playerSaveData.scenePaintings[i].index];
+                    paintingContainer.container.PutPainting(painting);
+                    paintingContainer.UpdateFrame(painting);
                 }
             }
 
