@@ -18,12 +18,12 @@ public static class Joins
         var innerLookup = inner.ToLookup( innerKeySelector );
         var outerLookup = outer.ToLookup( outerKeySelector );
         // E.g. outer keys 1, 2 and inner keys 2, 3 give (o1, null), (o2, i2), then (null, i3).
-        var innerjoin = from innerItem in inner where !outerLookup.Contains( innerKeySelector( innerItem ) ) select resultSelector( null, innerItem );
+        var unmatchedInner = from innerItem in inner where !outerLookup.Contains( innerKeySelector( innerItem ) ) select resultSelector( null, innerItem );
 
         return outer.SelectMany( outerItem =>
         {
-            var tmp = innerLookup[ outerKeySelector( outerItem ) ];
-            return tmp.Any() ? tmp : new TInner[] { null };
-        }, resultSelector ).Concat( innerjoin );
+            var matches = innerLookup[ outerKeySelector( outerItem ) ];
+            return matches.Any() ? matches : new TInner[] { null };
+        }, resultSelector ).Concat( unmatchedInner );
     }
 }

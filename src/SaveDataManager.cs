@@ -17,9 +17,9 @@ public class SerializedEaselPainting
 
     public Texture2D GetTexture()
     {
-        Texture2D texture2D = new Texture2D(width, height);
-        texture2D.LoadImage(bytes);
-        return texture2D;
+        Texture2D texture = new Texture2D(width, height);
+        texture.LoadImage(bytes);
+        return texture;
     }
 }
 
@@ -48,9 +48,9 @@ public class SerializedHistoricalPainting
 
     public Texture2D GetTexture()
     {
-        Texture2D texture2D = new Texture2D(width, height);
-        texture2D.LoadImage(bytes);
-        return texture2D;
+        Texture2D texture = new Texture2D(width, height);
+        texture.LoadImage(bytes);
+        return texture;
     }
 }
 
