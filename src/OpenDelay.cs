@@ -30,11 +30,10 @@ public class OpenDelay : MonoBehaviour
 
         // With the default delayAmt of 5, the trigger fires five seconds of scaled time after
         // Start.
-        IEnumerator wow = delayWow();
-        StartCoroutine(wow);
+        StartCoroutine(OpenAfterDelay());
     }
 
-    IEnumerator delayWow(){
+    IEnumerator OpenAfterDelay(){
         // At the animated time, start delay by this amount
         yield return new WaitForSeconds(delayAmt);
 
