@@ -55,7 +55,7 @@ public class  EndlessOptionTree : MonoBehaviour
         })
         {
             //if the player has the achivement we set the flag
-            if (MonoSingleton<Player>.Instance.steam.GetUserAchievement(check.ach, out var a) && a)
+            if (MonoSingleton<Player>.Instance.steam.GetUserAchievement(check.ach, out var achieved) && achieved)
             {
                 flags |= check.opt;
             }

@@ -176,20 +176,20 @@ public class MainMenuPainting : MonoBehaviour
 		if (!pool.paintings.Any())
 			return;
 
-		var r = pool.paintings[UnityEngine.Random.Range(0, pool.paintings.Length)];
+		var painting = pool.paintings[UnityEngine.Random.Range(0, pool.paintings.Length)];
 
 		string artFolder = Application.persistentDataPath + "/art/";
-		string imagePath = artFolder + r.uri;
+		string imagePath = artFolder + painting.uri;
 		if (!IsInsideFolder(artFolder, imagePath))
 			return;
 
-		canvasTexture = new Texture2D(r.width, r.height);
+		canvasTexture = new Texture2D(painting.width, painting.height);
 
 		var rawData = File.ReadAllBytes(imagePath);
         canvasTexture.LoadImage(rawData);
 
-        authorText.text = r.name;
-		this.isPortrait = r.isPortrait;
+        authorText.text = painting.name;
+		this.isPortrait = painting.isPortrait;
 	}
 
 	private static bool IsInsideFolder(string folder, string path)

@@ -21,8 +21,8 @@ public class SuperInputField : InputField
         var rect = transform.parent.GetComponent<RectTransform>();
         var height = Mathf.Clamp(gen.GetPreferredHeight(m_Text, settings), 80, 800);
         rect.sizeDelta = new Vector2(rect.sizeDelta.x, height * 2 + 10);
-        var p = rect.parent.GetComponent<RectTransform>();
-        p.sizeDelta = new Vector2(p.sizeDelta.x, (rect.sizeDelta.y) + parentPadding);
+        var parentRect = rect.parent.GetComponent<RectTransform>();
+        parentRect.sizeDelta = new Vector2(parentRect.sizeDelta.x, (rect.sizeDelta.y) + parentPadding);
         Debug.Log(height + " <<<");
     }
 }

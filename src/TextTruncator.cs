@@ -32,15 +32,15 @@ public class TextTruncator : Text
 
     IEnumerator WriteText()
     {
-        var t = text;
+        var fullText = text;
         text = "";
-        var e = t.GetEnumerator();
-        while(e.MoveNext())
+        var characters = fullText.GetEnumerator();
+        while(characters.MoveNext())
         {
-            var word = e.Current.ToString();
-            while(e.MoveNext() && e.Current != ' ')
+            var word = characters.Current.ToString();
+            while(characters.MoveNext() && characters.Current != ' ')
             {
-                word += e.Current.ToString();
+                word += characters.Current.ToString();
             }
             text += word + " ";
             yield return new WaitForSeconds(Random.Range(0.007f, 0.022f));

@@ -127,8 +127,7 @@ public class UIAnimatedSprite : MonoBehaviour
         int last = -1;
         while((progress = (Time.time - start) / duration) < 1)
         {
-            var n = progress;
-            var i = (int)(playbackCurve.Evaluate(n) * (animation.Length - 1));
+            var i = (int)(playbackCurve.Evaluate(progress) * (animation.Length - 1));
             if(i != last)
                 image.sprite = animation[i];
             last = i;

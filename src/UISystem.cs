@@ -203,9 +203,9 @@ public class UISystem : MonoBehaviour
                 if( panelArr[i].activeSelf || !onlyActive )
                 {
                     Debug.Log("GOT PANEL");
-                    T panelInspector = panelArr[i].GetComponent<T>();
-                    if( panelInspector != null )
-                        return panelInspector;
+                    T panelComponent = panelArr[i].GetComponent<T>();
+                    if( panelComponent != null )
+                        return panelComponent;
                 }
             }
         }
