@@ -150,9 +150,9 @@ public class AICustomerController : MonoBehaviour
         GetComponent<AgentAnimator>().enabled = false;
         agentActionSystem.enabled = false;
 
-        float angloid1 = UnityEngine.Random.Range(1, 4);
-        float angloid2 = UnityEngine.Random.Range(0.1f, 0.8f);
-        float angloid3 = UnityEngine.Random.Range(0.1f, 1.5f);
+        float walkFreq = UnityEngine.Random.Range(1, 4);
+        float middleSway = UnityEngine.Random.Range(0.1f, 0.8f);
+        float endSway = UnityEngine.Random.Range(0.1f, 1.5f);
 
         float speed = GetComponent<NavMeshAgent>().speed;
         float totDist = 0;
@@ -173,12 +173,11 @@ public class AICustomerController : MonoBehaviour
 
             float start = Time.time;
             float progress = 0;
-            Vector3 tracker = transform.position;
             while ((progress = (Time.time - start) * timeScale) < 1)
             {
                 float agentProgress = (Time.time - epoch) * speed / totDist;
                 Vector3 lerp = Vector3.Lerp(last, node.position, progress);
-                Vector3 fin = lerp + Vector3.Cross((node.position - last).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(agentProgress * angloid1 * Mathf.PI) * angloid2 * Mathf.PI) * angloid3 * Mathf.PI) * 0.13f;
+                Vector3 fin = lerp + Vector3.Cross((node.position - last).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(agentProgress * walkFreq * Mathf.PI) * middleSway * Mathf.PI) * endSway * Mathf.PI) * 0.13f;
                 transform.rotation = Quaternion.LookRotation((node.position - last - Vector3.Project(node.position - last, Vector3.up)).normalized, Vector3.up);   
                 transform.position = fin;
 
@@ -210,9 +209,9 @@ public class AICustomerController : MonoBehaviour
 
         this.GetComponentInChildren<Animator>().SetFloat("Speed", GetComponent<NavMeshAgent>().speed);
 
-        float angloid1 = UnityEngine.Random.Range(1, 4);
-        float angloid2 = UnityEngine.Random.Range(0.1f, 0.8f);
-        float angloid3 = UnityEngine.Random.Range(0.1f, 1.5f);
+        float walkFreq = UnityEngine.Random.Range(1, 4);
+        float middleSway = UnityEngine.Random.Range(0.1f, 0.8f);
+        float endSway = UnityEngine.Random.Range(0.1f, 1.5f);
 
         float speed = GetComponent<NavMeshAgent>().speed;
         float totDist = 0;
@@ -233,12 +232,11 @@ public class AICustomerController : MonoBehaviour
 
             float start = Time.time;
             float progress = 0;
-            Vector3 tracker = transform.position;
             while ((progress = (Time.time - start) * timeScale) < 1)
             {
                 float agentProgress = (Time.time - epoch) * speed / totDist;
                 Vector3 lerp = Vector3.Lerp(last, node.position, progress);
-                Vector3 fin = lerp + Vector3.Cross((node.position - last).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(agentProgress * angloid1 * Mathf.PI) * angloid2 * Mathf.PI) * angloid3 * Mathf.PI) * 0.13f;
+                Vector3 fin = lerp + Vector3.Cross((node.position - last).normalized, Vector3.up) * Mathf.Sin(Mathf.Sin(Mathf.Sin(agentProgress * walkFreq * Mathf.PI) * middleSway * Mathf.PI) * endSway * Mathf.PI) * 0.13f;
                 transform.rotation = Quaternion.LookRotation((node.position - last - Vector3.Project(node.position - last, Vector3.up)).normalized, Vector3.up);  
                 transform.position = fin;
 

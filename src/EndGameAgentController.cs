@@ -175,8 +175,8 @@ public class EndGameAgentController : MonoBehaviour
 		Vector3 last = transform.position;
 		foreach(Transform next in nav)
 		{
-			float fullTime = Vector3.Distance(last, next.position);
-			float timeScale = speed / fullTime;
+			float distance = Vector3.Distance(last, next.position);
+			float timeScale = speed / distance;
 			float startTime = Time.time;
 
 			float elapsedTime = 0;
@@ -232,8 +232,8 @@ public class EndGameAgentController : MonoBehaviour
 		Vector3 last = transform.position;
 		foreach(Transform next in nav)
 		{
-			float fullTime = Vector3.Distance(last, next.position);
-			float timeScale = speed / fullTime;
+			float distance = Vector3.Distance(last, next.position);
+			float timeScale = speed / distance;
 			float startTime = Time.time;
 
 			float elapsedTime = 0;

@@ -214,9 +214,9 @@ public class ProgressionAgentController : MonoBehaviour
 
             if (!dialogue.noDialogue)
             {
-                var ch = UISystem.instance.speechManager.CreateTimedBubble(MonoSingleton<TranslationStore>.Instance.currentKey.Equals("ja-jp") ? MonoSingleton<TranslationStore>.Instance["TheCritic.name"] : "The Critic", dialogue.line, dialogue.duration, sprite);
-                ch.SetPainting(target.container.GetPainting().source, target.container.GetPainting().isPortrait);
-                ch.StartCoroutine(ch.PlaySequence(transform));
+                var bubble = UISystem.instance.speechManager.CreateTimedBubble(MonoSingleton<TranslationStore>.Instance.currentKey.Equals("ja-jp") ? MonoSingleton<TranslationStore>.Instance["TheCritic.name"] : "The Critic", dialogue.line, dialogue.duration, sprite);
+                bubble.SetPainting(target.container.GetPainting().source, target.container.GetPainting().isPortrait);
+                bubble.StartCoroutine(bubble.PlaySequence(transform));
                 if (dialogue.iSeeSound != null)
                 {
                     criticVoiceSource.PlayOneShot(dialogue.iSeeSound);
@@ -262,7 +262,6 @@ public class ProgressionAgentController : MonoBehaviour
 
             float start = Time.time;
             float interp = 0.0f;
-            Vector3 origin = transform.position;
 
             while ((interp = (Time.time - start) * timeScale) < 1.0f)
             {
@@ -338,7 +337,6 @@ public class ProgressionAgentController : MonoBehaviour
 
             float start = Time.time;
             float interp = 0.0f;
-            Vector3 origin = transform.position;
 
             while ((interp = (Time.time - start) * timeScale) < 1.0f)
             {

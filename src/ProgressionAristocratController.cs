@@ -42,14 +42,14 @@ public class ProgressionAristocratController : MonoBehaviour
     IEnumerator ViewPainting(AgentActionSystem.State.Context context)
     {
         yield return new WaitForSeconds(1.0f);
-        var ch = UISystem.instance.speechManager.CreateTimedBubble(MonoSingleton<TranslationStore>.Instance.currentKey.Equals("ja-jp") ? MonoSingleton<TranslationStore>.Instance["TheCritic.name"] : "The Critic", "", 2f, sprite);
-        ch.SetPainting(target.container.GetPainting().source, target.container.GetPainting().isPortrait);
-        ch.StartCoroutine(ch.PlaySequence(transform));
+        var silentBubble = UISystem.instance.speechManager.CreateTimedBubble(MonoSingleton<TranslationStore>.Instance.currentKey.Equals("ja-jp") ? MonoSingleton<TranslationStore>.Instance["TheCritic.name"] : "The Critic", "", 2f, sprite);
+        silentBubble.SetPainting(target.container.GetPainting().source, target.container.GetPainting().isPortrait);
+        silentBubble.StartCoroutine(silentBubble.PlaySequence(transform));
 
         yield return new WaitForSeconds(3.0f);
-        var ka = UISystem.instance.speechManager.CreateTimedBubble(MonoSingleton<TranslationStore>.Instance.currentKey.Equals("ja-jp") ? MonoSingleton<TranslationStore>.Instance["TheCritic.name"] : "The Critic", "I see.", 5.0f, sprite);
-        ka.SetPainting(target.container.GetPainting().source, target.container.GetPainting().isPortrait);
-        ka.StartCoroutine(ka.PlaySequence(transform));
+        var iSeeBubble = UISystem.instance.speechManager.CreateTimedBubble(MonoSingleton<TranslationStore>.Instance.currentKey.Equals("ja-jp") ? MonoSingleton<TranslationStore>.Instance["TheCritic.name"] : "The Critic", "I see.", 5.0f, sprite);
+        iSeeBubble.SetPainting(target.container.GetPainting().source, target.container.GetPainting().isPortrait);
+        iSeeBubble.StartCoroutine(iSeeBubble.PlaySequence(transform));
         yield return new WaitForSeconds(2.0f);
     }
 
@@ -89,7 +89,6 @@ public class ProgressionAristocratController : MonoBehaviour
 
             float start = Time.time;
             float interp = 0.0f;
-            Vector3 origin = transform.position;
 
             while ((interp = (Time.time - start) * timeScale) < 1.0f)
             {
@@ -146,7 +145,6 @@ public class ProgressionAristocratController : MonoBehaviour
 
             float start = Time.time;
             float interp = 0.0f;
-            Vector3 origin = transform.position;
 
             while ((interp = (Time.time - start) * timeScale) < 1.0f)
             {
