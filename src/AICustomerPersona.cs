@@ -168,7 +168,7 @@ public class AICustomerPersona : MonoBehaviour
     {
       buying = (bool) res.Table["buying"],
       dialogue = (string) res.Table["dialogue"],
-      bid = (int) (res.Table.Get("bid").Number * (float) Player.EndlessFame * famePriceCurve.Evaluate(MonoSingleton<Player>.Instance.GetFame(faction)) * (isChinese ? ChinaMoneyGainMultiplier : 1f)),
+      bid = (int) (res.Table.Get("bid").Number * Player.EndlessFame * famePriceCurve.Evaluate(MonoSingleton<Player>.Instance.GetFame(faction)) * (isChinese ? ChinaMoneyGainMultiplier : 1f)),
       fameGain = (float) res.Table.Get("fameGain").Number * Mathf.Lerp(0.1f, 2f, Mathf.Clamp01(painting.score.timeSpent / 400f)) * (isChinese ? ChinaFameGainMultiplier : 1f)
     };
   }

@@ -10,10 +10,9 @@ public class AIInterestManager : MonoBehaviour
   {
     get
     {
-      if (AIInterestManager._inst == (UnityEngine.Object) null)
+      if (AIInterestManager._inst == null)
       {
-        GameObject gameObject = new GameObject("AI Interest Manager");
-        AIInterestManager._inst = gameObject.AddComponent<AIInterestManager>();
+        AIInterestManager._inst = new GameObject("AI Interest Manager").AddComponent<AIInterestManager>();
       }
       return AIInterestManager._inst;
     }
