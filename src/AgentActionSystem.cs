@@ -75,9 +75,9 @@ public class AgentActionSystem : MonoBehaviour
   {
     if (this.objectives.Count > 0)
     {
-      var x = this.objectives.Pop();
+      var state = this.objectives.Pop();
       if (byTheBook) {
-        x.OnLeave(this.stateContext);
+        state.OnLeave(this.stateContext);
         if (this.objectives.Count > 0)
         {
           this.objectives.Peek().OnEnter(this.stateContext);
@@ -91,9 +91,9 @@ public class AgentActionSystem : MonoBehaviour
   {
     while (this.objectives.Count > 0)
     {
-      var x = this.objectives.Pop();
+      var state = this.objectives.Pop();
       if (byTheBook) {
-        x.OnLeave(this.stateContext);
+        state.OnLeave(this.stateContext);
         if (this.objectives.Count > 0)
         {
           this.objectives.Peek().OnEnter(this.stateContext);

@@ -81,13 +81,13 @@ public class AgentSpawner : MonoBehaviour
       System.StringComparison.OrdinalIgnoreCase) || x.StartsWith("Customer." + secondCustomerCategory,
         System.StringComparison.OrdinalIgnoreCase));
 
-    var names = agentContainer.GetComponentsInChildren<AICustomerController>();
-    foreach (var n in names) {
-      Debug.Log(n.qualifiedName);
+    var existing = agentContainer.GetComponentsInChildren<AICustomerController>();
+    foreach (var customer in existing) {
+      Debug.Log(customer.qualifiedName);
     }
 
     var tList = from b in bases
-      join c in names on b equals c.qualifiedName into grp
+      join c in existing on b equals c.qualifiedName into grp
       where grp == null || !grp.Any()
       orderby (UnityEngine.Random.Range(0f, 1f))
       select b;
@@ -194,10 +194,10 @@ public class AgentSpawner : MonoBehaviour
       if (this.agentList.Count > 0 && this.agentContainer.childCount < this.customerCapacity) {
         this.nextCustomer.Value = this.agentList.Dequeue();
 
-        var t = this.storage.InstantiateAgent(this.nextCustomer.Value);
-        t.transform.parent = this.agentContainer.transform;
-        t.transform.position = this.agentSpawnLocation.position;
-        t.transform.rotation = this.agentSpawnLocation.rotation;
+        var customer = this.storage.InstantiateAgent(this.nextCustomer.Value);
+        customer.transform.parent = this.agentContainer.transform;
+        customer.transform.position = this.agentSpawnLocation.position;
+        customer.transform.rotation = this.agentSpawnLocation.rotation;
 
       }
 

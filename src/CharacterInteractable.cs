@@ -35,10 +35,10 @@ public class AgentInteractable : MonoBehaviour
 
 	protected virtual void RegenerateMaterialList()
 	{
-		var trans = this.transform;
-		while(trans.parent != null)
-			trans = trans.parent;
-		renderers = trans.GetComponentsInChildren<Renderer>();
+		var root = this.transform;
+		while(root.parent != null)
+			root = root.parent;
+		renderers = root.GetComponentsInChildren<Renderer>();
 		shaders = new System.Collections.Generic.List<Renderer>(renderers).ConvertAll((x) => x.material.shader).ToArray();
 	}
     

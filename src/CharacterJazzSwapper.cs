@@ -13,18 +13,18 @@ public class CharacterJazzSwapper : MonoBehaviour
 
     private void Awake()
     {
-        Vector3 orL = original.transform.localPosition;
-        Quaternion orLR = original.transform.localRotation;
+        Vector3 originalPosition = original.transform.localPosition;
+        Quaternion originalRotation = original.transform.localRotation;
 
-        Transform orP = original.transform.parent;
+        Transform originalParent = original.transform.parent;
 
         Object.Destroy(original);
 
-        Animator a = Object.Instantiate(prefab);
+        Animator replacement = Object.Instantiate(prefab);
 
-        a.transform.SetParent(orP);
-        a.transform.localPosition = orL;
-        a.transform.localRotation = orLR;
+        replacement.transform.SetParent(originalParent);
+        replacement.transform.localPosition = originalPosition;
+        replacement.transform.localRotation = originalRotation;
     }
 
     // Update is called once per frame

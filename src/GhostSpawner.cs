@@ -26,8 +26,8 @@ public class GhostSpawner : MonoBehaviour
                     string[] names = GetComponent<AIAgentStorage>().ListMatchingAgents(a => a.StartsWith("Special.Ghost_" + act))
                                                                     .Where(g => 
                                                                     {
-                                                                        int h = Resources.Load<CustomerGiveHatOnBuy>("AIAgents/" + g).Hat;
-                                                                        return !Wardrobe.instance.IsHatUnlocked(h) && !spawner.container.GetComponentsInChildren<AgentActionSystem>().Any(a => g.EndsWith(a.name));
+                                                                        int hat = Resources.Load<CustomerGiveHatOnBuy>("AIAgents/" + g).Hat;
+                                                                        return !Wardrobe.instance.IsHatUnlocked(hat) && !spawner.container.GetComponentsInChildren<AgentActionSystem>().Any(a => g.EndsWith(a.name));
                                                                     })
                                                                     .ToArray();
 

@@ -41,8 +41,8 @@ public class IdleSpotSelector : MonoBehaviour
         {
             if (!openCells.Any())
             {
-                foreach (var gc in closedCells.OrderBy(t => UnityEngine.Random.Range(0.0f, 1.0f)))
-                    openCells.Enqueue(gc);
+                foreach (var cell in closedCells.OrderBy(t => UnityEngine.Random.Range(0.0f, 1.0f)))
+                    openCells.Enqueue(cell);
                 closedCells.Clear();
             }
             if (!openCells.Any())

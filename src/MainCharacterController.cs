@@ -39,9 +39,9 @@ public class MainCharacterController : MonoBehaviour
 
         public void SetTarget(Transform target)
         {
-            var w = target.GetComponent<AgentInteractable>();
-            if (w != null)
-                this.target = w.interactionPoint;
+            var agentInteractable = target.GetComponent<AgentInteractable>();
+            if (agentInteractable != null)
+                this.target = agentInteractable.interactionPoint;
             else this.target = target.position;
             targetDirty = true;
             interactable = target;
@@ -54,9 +54,9 @@ public class MainCharacterController : MonoBehaviour
             UpdateInput();
             if (targetDirty)
             {
-                if (NavMesh.SamplePosition(target, out var p, 1, NavMesh.AllAreas))
+                if (NavMesh.SamplePosition(target, out var hit, 1, NavMesh.AllAreas))
                 {
-                    target = p.position;
+                    target = hit.position;
                     context.navAgent.SetDestination(target);
                 }
                 targetDirty = false;
