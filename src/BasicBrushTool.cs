@@ -74,13 +74,13 @@ public class BasicBrushTool : BrushTool
 	{
 		currentBrushSize = newSize;
 		float scaleFactor = GetComponentInParent<Canvas>().scaleFactor;
-		int num = (int)Mathf.Max(newSize * 2f * scaleFactor, 1f);
+		int cursorSize = (int)Mathf.Max(newSize * 2f * scaleFactor, 1f);
 		if (cursorBlitTexture != null)
 		{
 			Object.Destroy(cursorBlitTexture);
 		}
-		cursorBlitTexture = new RenderTexture(num, num, 24);
-		cursorTexture.Resize(num, num, TextureFormat.RGBA32, mipChain: false);
+		cursorBlitTexture = new RenderTexture(cursorSize, cursorSize, 24);
+		cursorTexture.Resize(cursorSize, cursorSize, TextureFormat.RGBA32, mipChain: false);
 	}
 
 	protected override void OnColorChange(Color newColor)
@@ -97,15 +97,14 @@ public class BasicBrushTool : BrushTool
 		if (Input.GetButtonUp("Fire1"))
 		{
 			strokeRecorder.DumpStroke();
-			if ((bool)paintingSound && paintingSound.isPlaying)
+			if (paintingSound && paintingSound.isPlaying)
 			{
 				currentPaintVolume = 0f;
 			}
 			wasInsideCanvas = false;
 		}
-		if ((bool)paintingSound)
+		if (paintingSound)
 			paintingSound.volume = Mathf.MoveTowards(paintingSound.volume, currentPaintVolume, 0.8f * Time.deltaTime);
-		Vector2 vector = canvasMousePos;
 		Rect rect = GetComponent<RectTransform>().rect;
 		if (!Input.GetButton("Fire1"))
 		{
@@ -114,40 +113,38 @@ public class BasicBrushTool : BrushTool
 		}
 		else
 		{
-			Rect rect2 = new Rect(rect);
-			rect2.max += Vector2.one * currentBrushSize;
-			rect2.min -= Vector2.one * currentBrushSize;
-			if (rect.Contains(vector))
+			Rect paddedRect = new Rect(rect);
+			paddedRect.max += Vector2.one * currentBrushSize;
+			paddedRect.min -= Vector2.one * currentBrushSize;
+			if (rect.Contains(canvasMousePos))
 			{
 				wasInsideCanvas = true;
 			}
-			if ((!rect2.Contains(vector) && (!(rect2.Contains(previous) && previous != Vector2.zero) || !wasInsideCanvas)) || !wasInsideCanvas)
+			if ((!paddedRect.Contains(canvasMousePos) && (!(paddedRect.Contains(previous) && previous != Vector2.zero) || !wasInsideCanvas)) || !wasInsideCanvas)
 			{
-				previous = vector;
+				previous = canvasMousePos;
 				return;
 			}
 			passparnim.SetBool("OnCanvas", true);
-			Vector2 vector2 = vector;
-			Vector2 vector3 = previous;
-			if (!rect.Contains(vector2))
+			Vector2 clampedCurrent = canvasMousePos;
+			Vector2 clampedPrevious = previous;
+			if (!rect.Contains(clampedCurrent))
 			{
-				Vector2 vector4 = Vector3.Project(new Vector2(rect.width, rect.height) - previous, vector2 - previous);
-				vector2 = previous + vector4;
+				Vector2 projection = Vector3.Project(new Vector2(rect.width, rect.height) - previous, clampedCurrent - previous);
+				clampedCurrent = previous + projection;
 			}
-			if (!rect.Contains(vector3))
+			if (!rect.Contains(clampedPrevious))
 			{
-				Vector2 vector5 = Vector3.Project(new Vector2(rect.width, rect.height) - vector, vector3 - vector);
-				vector3 = vector + vector5;
+				Vector2 projection = Vector3.Project(new Vector2(rect.width, rect.height) - canvasMousePos, clampedPrevious - canvasMousePos);
+				clampedPrevious = canvasMousePos + projection;
 			}
-			Vector3 vector6 = vector - previous;
-			float magnitude = vector6.magnitude;
-			magnitude /= Time.deltaTime;
-			magnitude = Mathf.Clamp(magnitude / 400f, 0f, 1f);
-			audioMouseSpeedVolume = Mathf.MoveTowards(audioMouseSpeedVolume, magnitude, (Mathf.Abs(audioMouseSpeedVolume - magnitude) + 1f) * Time.deltaTime);
-			Rect rect3 = new Rect(0f - currentBrushSize, 0f - currentBrushSize, rectSize.x + currentBrushSize * 2f, rectSize.y + currentBrushSize * 2f);
-			if (rect3.Contains(canvasMousePos))
+			float mouseSpeed = (canvasMousePos - previous).magnitude;
+			mouseSpeed /= Time.deltaTime;
+			mouseSpeed = Mathf.Clamp(mouseSpeed / 400f, 0f, 1f);
+			audioMouseSpeedVolume = Mathf.MoveTowards(audioMouseSpeedVolume, mouseSpeed, (Mathf.Abs(audioMouseSpeedVolume - mouseSpeed) + 1f) * Time.deltaTime);
+			if (new Rect(-currentBrushSize, -currentBrushSize, rectSize.x + currentBrushSize * 2f, rectSize.y + currentBrushSize * 2f).Contains(canvasMousePos))
 			{
-				if ((bool)paintingSound)
+				if (paintingSound)
 				{
 					currentPaintVolume = audioMouseSpeedVolume * paintVolume;
 				}
@@ -156,33 +153,33 @@ public class BasicBrushTool : BrushTool
 			{
 				currentPaintVolume = 0f;
 			}
-			if (vector != previous)
+			if (canvasMousePos != previous)
 			{
 				if (previous != Vector2.zero)
 				{
-					if ((vector - previous).magnitude > 16f)
+					if ((canvasMousePos - previous).magnitude > 16f)
 					{
-						DrawLine(vector, 1f);
+						DrawLine(canvasMousePos, 1f);
 					}
 					else
 					{
-						DrawLine(vector, 16f);
+						DrawLine(canvasMousePos, 16f);
 					}
-					RectTransform component = GetComponentInParent<Canvas>().GetComponent<RectTransform>();
-					strokeRecorder.UpdateStroke(new Vector2(vector.x * component.sizeDelta.x / (float)canvasTexture.width, vector.y * component.sizeDelta.y / (float)canvasTexture.height));
+					RectTransform canvasTransform = GetComponentInParent<Canvas>().GetComponent<RectTransform>();
+					strokeRecorder.UpdateStroke(new Vector2(canvasMousePos.x * canvasTransform.sizeDelta.x / canvasTexture.width, canvasMousePos.y * canvasTransform.sizeDelta.y / canvasTexture.height));
 				}
-				else if (rect.Contains(vector))
+				else if (rect.Contains(canvasMousePos))
 				{
-					DrawDot(vector);
+					DrawDot(canvasMousePos);
 				}
 			}
-			previous = vector;
+			previous = canvasMousePos;
 		}
 	}
 
 	private void LateUpdate()
 	{
-		if (Input.GetButtonUp("Fire1") && (bool)paintingSound && paintingSound.isPlaying)
+		if (Input.GetButtonUp("Fire1") && paintingSound && paintingSound.isPlaying)
 		{
 			paintingSound.volume = 0f;
 			currentPaintVolume = 0f;
@@ -195,17 +192,17 @@ public class BasicBrushTool : BrushTool
 		current.x = Mathf.Round(current.x);
 		current.y = Mathf.Round(current.y);
 		Rect rect = GetComponent<RectTransform>().rect;
-		Vector2 vector = current - previous;
-		Vector2 normalized = new Vector2(vector.y, 0f - vector.x).normalized;
+		Vector2 line = current - previous;
+		Vector2 perpendicular = new Vector2(line.y, -line.x).normalized;
 		painterShader.SetColor("_BrushColor", currentColor);
 		painterShader.SetFloat("_BrushSize", currentBrushSize + 0.5f);
 		painterShader.SetFloat("_PixelSize", 1f / (rect.height / uvMultiplier));
 		painterShader.SetFloat("_Scale", 1f);
 		painterShader.SetVector("_PointA", new Vector2(previous.x / (rect.height / uvMultiplier), previous.y / (rect.height / uvMultiplier)));
 		painterShader.SetVector("_PointB", new Vector2(current.x / (rect.height / uvMultiplier), current.y / (rect.height / uvMultiplier)));
-		painterShader.SetVector("_LineNorm", vector.normalized);
-		painterShader.SetVector("_LinePerpNorm", normalized);
-		painterShader.SetFloat("_LineLen", vector.magnitude / (rect.height / uvMultiplier));
+		painterShader.SetVector("_LineNorm", line.normalized);
+		painterShader.SetVector("_LinePerpNorm", perpendicular);
+		painterShader.SetFloat("_LineLen", line.magnitude / (rect.height / uvMultiplier));
 		painterShader.SetFloat("_ScaleRatio", rect.width / rect.height);
 		painterShader.SetFloat("_UVMultiplier", uvMultiplier);
 		if (passparnim.GetBool("Portrait"))
@@ -215,7 +212,7 @@ public class BasicBrushTool : BrushTool
 		}
 		else
 		{
-			passparnim.SetFloat("Horizontal", (0f - (current.y / rect.height - 0.5f)) * 2f);
+			passparnim.SetFloat("Horizontal", -(current.y / rect.height - 0.5f) * 2f);
 			passparnim.SetFloat("Vertical", (current.x / rect.width - 0.5f) * 2f);
 		}
 		RenderTexture temporary = GetTemporary();
@@ -244,11 +241,11 @@ public class BasicBrushTool : BrushTool
 	protected override Texture2D GetCursorImage(Vector2 size, Texture2D cursorSample)
 	{
 		Graphics.Blit(cursorSample, cursorBlitTexture, cursorShader, (cursorBlitTexture.width > 20) ? 0 : 1);
-		RenderTexture active = RenderTexture.active;
+		RenderTexture previousActive = RenderTexture.active;
 		RenderTexture.active = cursorBlitTexture;
 		cursorTexture.ReadPixels(new Rect(Vector2.zero, size), 0, 0);
 		cursorTexture.Apply(updateMipmaps: false);
-		RenderTexture.active = active;
+		RenderTexture.active = previousActive;
 		return cursorTexture;
 	}
 }
