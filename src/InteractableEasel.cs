@@ -5,13 +5,13 @@ public class InteractableEasel : AgentInteractable
 {
 	private class AgentInteractionState : AgentActionSystem.State
 	{
-		private class PayForwardState : global::AgentActionSystem.State
+		private class PayForwardState : AgentActionSystem.State
 		{
 			public InteractablePainting target;
 
 			public AgentInteractionContext iContext;
 
-			public override bool LateUpdate(global::AgentActionSystem.State.Context context)
+			public override bool LateUpdate(AgentActionSystem.State.Context context)
 			{
 				context.navAgent.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
 				context.navAgent.GetComponent<UnityEngine.AI.NavMeshObstacle>().enabled = true;
@@ -32,53 +32,53 @@ public class InteractableEasel : AgentInteractable
 			this.easel = easel;
 		}
 
-		public override bool LateUpdate(global::AgentActionSystem.State.Context context)
+		public override bool LateUpdate(AgentActionSystem.State.Context context)
 		{
 			return !finished;
 		}
 
-		public override void OnEnter(global::AgentActionSystem.State.Context context)
+		public override void OnEnter(AgentActionSystem.State.Context context)
 		{
 			CameraController.main.PanTowards(easel.camLookPoint.transform, CameraController.RotationBlendMode.BlendFromToOnly);
 			UISystem.instance.PushPanelState(UISystem.Panel.EASEL);
 			UISystem.instance.GetPanel<CanvasPainterUI>(UISystem.Panel.EASEL).BeginSession(iContext, easel, new System.Action<CompletionResult>(OnFinished));
 		}
 
-		public override void OnLeave(global::AgentActionSystem.State.Context context)
+		public override void OnLeave(AgentActionSystem.State.Context context)
 		{
 		}
 
 		private void OnFinished(CompletionResult result)
 		{
 			finished = true;
-			if ((bool)result.paintingPlacementLocation)
+			if (result.paintingPlacementLocation)
 			{
 				result.paintingPlacementLocation.SendMessage("OnAgentBeginInteract");
 				iContext.actionQueue.QueueAction(new AgentStateSequence(new AgentCustomState
 				{
 					onEnter = new Command
 					{
-						func = delegate(global::AgentActionSystem.State.Context ctx, object o)
+						func = delegate(AgentActionSystem.State.Context ctx, object o)
 						{
 							ctx.navAgent.avoidancePriority = 0;
 						}
 					},
 					onLateUpdate = new CommandB
 					{
-						func = (global::AgentActionSystem.State.Context ctx, object o) => false
+						func = (AgentActionSystem.State.Context ctx, object o) => false
 					}
 				}, new AgentMoveToState(result.paintingPlacementLocation.GetComponent<InteractablePainting>().interactionPoint), new AgentTurnToMatchRotation(result.paintingPlacementLocation.GetComponent<InteractablePainting>().GetInteractionRotation(iContext.agent)), new AgentCustomState
 				{
 					onEnter = new Command
 					{
-						func = delegate(global::AgentActionSystem.State.Context ctx, object o)
+						func = delegate(AgentActionSystem.State.Context ctx, object o)
 						{
 							ctx.navAgent.avoidancePriority = 50;
 						}
 					},
 					onLateUpdate = new CommandB
 					{
-						func = (global::AgentActionSystem.State.Context ctx, object o) => false
+						func = (AgentActionSystem.State.Context ctx, object o) => false
 					}
 				}, new PayForwardState
 				{
@@ -144,28 +144,28 @@ public class InteractableEasel : AgentInteractable
 	public void StartNewPainting()
 	{
 		onceInteracted = true;
-		Painting componentInChildren = GetComponentInChildren<Painting>();
-		if (componentInChildren != null)
+		Painting childPainting = GetComponentInChildren<Painting>();
+		if (childPainting != null)
 		{
-			Object.Destroy(componentInChildren.gameObject);
+			Object.Destroy(childPainting.gameObject);
 		}
 		if (!firstPainting)
 		{
 			firstPainting = true;
 		}
-		componentInChildren = Painting.Create(canvasMesh, canvasMaterial);
-		componentInChildren.transform.parent = base.transform;
-		componentInChildren.transform.localPosition = Vector3.zero;
-		componentInChildren.transform.localRotation = Quaternion.identity;
-		painting = componentInChildren;
+		childPainting = Painting.Create(canvasMesh, canvasMaterial);
+		childPainting.transform.parent = base.transform;
+		childPainting.transform.localPosition = Vector3.zero;
+		childPainting.transform.localRotation = Quaternion.identity;
+		painting = childPainting;
 	}
 
 	public void TrashCurrentPainting()
 	{
-		Painting componentInChildren = GetComponentInChildren<Painting>();
-		if (componentInChildren != null)
+		Painting childPainting = GetComponentInChildren<Painting>();
+		if (childPainting != null)
 		{
-			Object.Destroy(componentInChildren.gameObject);
+			Object.Destroy(childPainting.gameObject);
 		}
 	}
 

@@ -96,8 +96,7 @@ public class InteractablePainting : AgentInteractable
 
 	protected override void RegenerateMaterialList()
 	{
-		Transform parent = base.transform.parent;
-		base.renderers = parent.GetComponentsInChildren<Renderer>();
+		base.renderers = base.transform.parent.GetComponentsInChildren<Renderer>();
 		shaders = new System.Collections.Generic.List<Renderer>(base.renderers).ConvertAll((Renderer x) => x.material.shader).ToArray();
 	}
 
