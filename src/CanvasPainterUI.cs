@@ -69,12 +69,12 @@ public class CanvasPainterUI : MonoBehaviour
         Painting painting = session.easel.TakeCurrentPainting();
         while (true)
         {
-            RaycastHit ray;
-            if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out ray, Mathf.Infinity, LayerMask.GetMask("Interactable")))
+            RaycastHit hit;
+            if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, LayerMask.GetMask("Interactable")))
             {
                 if (snap != null && !Input.GetButton("Fire1"))
                     snap.UpdateFrame(null);
-                snap = ray.transform.GetComponent<InteractablePainting>();
+                snap = hit.transform.GetComponent<InteractablePainting>();
                 if (snap != null && snap.container.hasPainting)
                     snap = null;
             }

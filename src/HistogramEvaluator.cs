@@ -18,7 +18,7 @@ public class HistogramEvaluator
             pixelsInChunk = (texture.width / splitBy) * texture.height / splitBy;
 
             Color[] pixels = texture.GetPixels();
-            int recionCount = splitBy;
+            int regionCount = splitBy;
             chunks = new HistogramChunk[splitBy * splitBy];
 
             for (int i = 0; i < chunks.Length; i++)
@@ -41,7 +41,7 @@ public class HistogramEvaluator
             {
                 for (int x = 0; x < texture.width; x++)
                 {
-                    int idx = Mathf.Min(x / regionWidth, recionCount - 1) + Mathf.Min(y / regionHeight, recionCount - 1) * recionCount;
+                    int idx = Mathf.Min(x / regionWidth, regionCount - 1) + Mathf.Min(y / regionHeight, regionCount - 1) * regionCount;
                     Color c = pixels[x + y * texture.width];
                     chunks[idx].r[(int)(c.r * (bucketsPerChannel - 1))]++;
                     chunks[idx].g[(int)(c.g * (bucketsPerChannel - 1))]++;

@@ -147,7 +147,7 @@ public class SprayBrushTool : BrushTool
     protected override void OnBrushSizeChange(float newSize)
     {
         sprayShader.SetFloat("_BrushSize", newSize);
-        cursorShader.SetFloat("_Ratio", (newSize*2f)/(float)brushTexture.width);
+        cursorShader.SetFloat("_Ratio", (newSize*2f)/brushTexture.width);
 
         float scale = GetComponentInParent<Canvas>().scaleFactor;
         int brushSize = (int)Mathf.Max(newSize * 2 * scale, 1);
