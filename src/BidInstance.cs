@@ -88,7 +88,7 @@ public class BidInstance : NotificationInstance
 
 	public static BidInstance Create(BidInstance prefab, string header, string content, Sprite portrait, Texture painting, bool isPortrait, float duration, int bid, OnFinish onFinish)
 	{
-		BidInstance instance = (BidInstance)Instantiate(prefab);
+		BidInstance instance = Instantiate(prefab);
 		instance.Setup(header, content, portrait, painting, isPortrait, duration, bid, onFinish);
 		return instance;
 	}

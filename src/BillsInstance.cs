@@ -50,7 +50,7 @@ public class BillsInstance : NotificationInstance
 
 	public static BillsInstance Create(BillsInstance notificationPrefab, string header, string balance, string moneyLeft, float duration, NotificationType typeImage, Sprite contextImage, bool cancelable)
 	{
-		BillsInstance notificationInstance = (BillsInstance)Instantiate(notificationPrefab);
+		BillsInstance notificationInstance = Instantiate(notificationPrefab);
 		notificationInstance.Setup(header, balance, moneyLeft, typeImage, contextImage, duration, cancelable);
 		return notificationInstance;
 	}

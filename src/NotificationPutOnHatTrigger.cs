@@ -11,9 +11,9 @@ public class NotificationPutOnHatTrigger : MonoBehaviour
     /// <param name="hatToPutOn"> The hat to put on as an ID </param>
     public static void AddTriggerToNotification(InformationInstance notification, int hatToPutOn)
     {
-        var ref_ = notification.gameObject.AddComponent<NotificationPutOnHatTrigger>();
-        ref_.hatToPutOn = hatToPutOn;
-        notification.onCloseButtonPressed.AddListener(ref_.PutOnHat);
+        var trigger = notification.gameObject.AddComponent<NotificationPutOnHatTrigger>();
+        trigger.hatToPutOn = hatToPutOn;
+        notification.onCloseButtonPressed.AddListener(trigger.PutOnHat);
     }
 
     public void PutOnHat()

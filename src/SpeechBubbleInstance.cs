@@ -74,11 +74,10 @@ public class SpeechBubbleInstance : NotificationInstance
             worldBubble.localScale = new Vector3(normalizedScale, normalizedScale, 1);
             popupBubble.localScale = new Vector3(normalizedScale, normalizedScale, 1);
             popupBubble.anchoredPosition = new Vector2(popupBubble.anchoredPosition.x, Mathf.Lerp(popupBubble.anchoredPosition.y, feedDisplayTargetY, (Mathf.Abs(feedDisplayTargetY - popupBubble.anchoredPosition.y) * 0.03f + 5.0f)* Time.deltaTime));
-            var show = shouldShowWorldBubble;
             yield return null;
         }
 
-        base.SendMessageUpwards("OnBubbleLifeTimeEnd", this);
+        SendMessageUpwards("OnBubbleLifeTimeEnd", this);
     }
 
     public override void Cancel()

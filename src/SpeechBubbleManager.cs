@@ -40,21 +40,18 @@ public class SpeechBubbleManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        var spacing = feedBubbleSpacing;
-        var count = 0;
         var targetY = 0.0f;
-        foreach(var i in instances)
+        foreach(var instance in instances)
         {
-            if(i.IsBeingHeld)
+            if(instance.IsBeingHeld)
             {
-                targetY = -i.feedDisplayTargetY + i.height + feedBubbleSpacing;
+                targetY = -instance.feedDisplayTargetY + instance.height + feedBubbleSpacing;
             }
             else
             {
-                i.feedDisplayTargetY = -targetY;
-                targetY = targetY + i.height + feedBubbleSpacing;
+                instance.feedDisplayTargetY = -targetY;
+                targetY = targetY + instance.height + feedBubbleSpacing;
             }
-            count++;
         }
     }
 
@@ -146,9 +143,9 @@ public class SpeechBubbleManager : MonoBehaviour
 
     public void CancelAll()
     {
-        foreach(var i in instances)
+        foreach(var instance in instances)
         {
-            i.Cancel();
+            instance.Cancel();
         }
     }
 
