@@ -87,7 +87,7 @@ public class CreditsUI : MonoBehaviour
             epilogueText.CrossFadeAlpha(1f, part.duration, true);
             yield return new WaitForSeconds(part.duration);
             
-            epilogueText.CrossFadeAlpha(0f, 0.5f, true);
+            epilogueText.CrossFadeAlpha(0f, EndScreenTextSequencePart.FadeTime, true);
             yield return new WaitForSeconds(1f);
         }
     }
@@ -112,8 +112,8 @@ public class CreditsUI : MonoBehaviour
 
         yield return  new WaitForSeconds(beginScrollDelay);
 
-        float d = creditsScrollContent.sizeDelta.y + creditsScrollViewport.rect.height;
-        float duration = d / scrollPixelsPerSecond;
+        float scrollDistance = creditsScrollContent.sizeDelta.y + creditsScrollViewport.rect.height;
+        float duration = scrollDistance / scrollPixelsPerSecond;
         float endTime = Time.time + duration;
         
         while (Time.time - endTime < 0)

@@ -12,19 +12,19 @@ public class EndGamePaintingFiller : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        var painters = FindObjectsOfType<InteractablePainting>();
-        var paints = MonoSingleton<Player>.Instance.GetHistoricalPaintings()
+        var frames = FindObjectsOfType<InteractablePainting>();
+        var paintings = MonoSingleton<Player>.Instance.GetHistoricalPaintings()
             .OrderBy((v) => UnityEngine.Random.Range(0f, 1f));
 
-        foreach(var painter in painters.Zip(paints, (v, w) => (v, w)))
+        foreach(var pair in frames.Zip(paintings, (frame, saved) => (frame, saved)))
         {
-            var next = painter.w;
+            var next = pair.saved;
             Debug.Log($"Adding {next.score.name}");
             var p = Painting.Create(paintingMesh, paintingMaterial, next.GetTexture(), next.score);
             p.isPortrait = !next.isLandscape;
-            painter.v.container.PutPainting(p);
+            pair.frame.container.PutPainting(p);
         }
-        foreach(var remain in painters.Skip(paints.Count()).Cast<InteractablePainting>())
+        foreach(var remain in frames.Skip(paintings.Count()))
         {
             remain.isLocked = true;
         }
