@@ -58,11 +58,11 @@ public class BasicProgressionTracker : ProgressionTracker
         // base.Start hooks OnFameUpdate to the player's fame event, so it must run here.
         base.Start();
         agentSpawner = GetComponent<AgentSpawner>();
-        MonoSingleton<Player>.Instance.economy.OnMoneyChange.AddListener(m =>
+        MonoSingleton<Player>.Instance.economy.OnMoneyChange.AddListener(money =>
         {
             // For example, a balance of 0 triggers Lose; a later change to -5 finds lost already
             // set and does nothing.
-            if(!lost && m <= 0)
+            if(!lost && money <= 0)
             {
                 lost = true;
                 Lose();
@@ -220,10 +220,10 @@ public class BasicProgressionTracker : ProgressionTracker
         }
 
         Debug.Log("Priming for critic");
-        GameObject tar = new GameObject("LookTarget");
+        GameObject lookTargetObject = new GameObject("LookTarget");
         // The new object is used only from the next frame onward.
         yield return null;
-        Transform lookTarget = tar.transform;
+        Transform lookTarget = lookTargetObject.transform;
         // Agents start facing the look target at the spawn point; parenting it to the critic with
         // a zero local offset makes them keep facing the critic as it walks.
         PauseAllAgents(lookTarget);

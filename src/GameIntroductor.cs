@@ -95,12 +95,12 @@ public class GameIntroductor : MonoBehaviour
 
 		if(FindObjectOfType<InteractableRegister>().DoHighlight())
         {
-			NotificationInstance regisNotification = 
+			NotificationInstance registerNotification = 
                 UISystem.instance.speechManager.CreateTimedNotification(
                 registerIntroduction.title, registerIntroduction.text, registerIntroduction.text.Length * 0.31f, InformationInstance.NotificationType.Info, registerIntroduction.image, true);
 			// This coroutine runs on the GameIntroductor, while the other two hints run on their
 			// own notification objects.
-			StartCoroutine(regisNotification.PlaySequence(null));
+			StartCoroutine(registerNotification.PlaySequence(null));
 		}
 
 		yield return new WaitForSeconds(45f);

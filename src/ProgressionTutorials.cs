@@ -109,7 +109,7 @@ public class ProgressionTutorials : MonoSingleton<ProgressionTutorials>
     {
         if (MonoSingleton<Player>.Instance.IsEndlessMode) return;
 
-        var q = from v in Hints
+        var dueHints = from v in Hints
                 where !v.hintData.hasTriggered
                 where v.fame <= v.factions.Max(f => MonoSingleton<Player>.Instance.GetFame(f))
                 where v.acts == null || v.acts.Length == 0 || v.acts.Any(a => a.Equals(SceneManager.GetActiveScene().name))
@@ -117,7 +117,7 @@ public class ProgressionTutorials : MonoSingleton<ProgressionTutorials>
 
         // The query is copied to an array before the loop sets hasTriggered. Display time is 0.13
         // s per character plus 3 s, so a 100-character hint shows for 16 s.
-        foreach (ProgressionHintDefinition hint in q.ToArray())
+        foreach (ProgressionHintDefinition hint in dueHints.ToArray())
         {
             StartCoroutine(UISystem.instance.speechManager.CreateTimedNotification(hint.title, hint.text, hint.text.Length * 0.13f + 3f, InformationInstance.NotificationType.Info, hint.notificationImage, true)
                 .PlaySequence(null));
@@ -130,7 +130,7 @@ public class ProgressionTutorials : MonoSingleton<ProgressionTutorials>
 		// An inner join on GUID: hints whose GUID is missing from the given array drop out of
 		// Hints, a GUID that appears twice yields two copies, and each result gets a fresh
 		// SingleFireNotification with the saved flag.
-		Hints = Hints.Join(hints, v => v.hintData.guid, j => j.guid, (v, j) => new ProgressionHintDefinition
+		Hints = Hints.Join(hints, v => v.hintData.guid, saved => saved.guid, (v, saved) => new ProgressionHintDefinition
 		{
 			fame = v.fame,
 			factions = v.factions,
@@ -138,7 +138,7 @@ public class ProgressionTutorials : MonoSingleton<ProgressionTutorials>
 			notificationImage = v.notificationImage,
 			title = v.title,
 			text = v.text,
-			hintData = new SingleFireNotification { guid = v.hintData.guid, hasTriggered = j.hasTriggered }
+			hintData = new SingleFireNotification { guid = v.hintData.guid, hasTriggered = saved.hasTriggered }
 		}).ToArray();
 	}
 

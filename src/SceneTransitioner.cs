@@ -90,7 +90,6 @@ public class SceneTransitioner : MonoSingleton<SceneTransitioner>
     // Main menu
     IEnumerator OpenMainMenu()
     {
-	    _ = UISystem.instance.panelStates;
 	    UISystem.instance.PushPanelState(UISystem.Panel.NONE);
 		yield return StartCoroutine(CloseCurtains());
 		UISystem.instance.PopPanelState();
@@ -199,8 +198,6 @@ public class SceneTransitioner : MonoSingleton<SceneTransitioner>
         yield return StartCoroutine(CloseCurtains());
 
         yield return new WaitWhile(() => MonoSingleton<Player>.Instance.IsSaving || MonoSingleton<Player>.Instance.lockLevel > 0);
-
-        var scene = SceneManager.GetActiveScene();
 
         yield return new WaitForSeconds(0.5f);
 

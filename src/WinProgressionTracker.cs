@@ -48,9 +48,9 @@ public class WinProgressionTracker : ProgressionTracker
 	{
 		base.Start();
 
-		MonoSingleton<Player>.Instance.economy.OnMoneyChange.AddListener((int m) =>
+		MonoSingleton<Player>.Instance.economy.OnMoneyChange.AddListener((int money) =>
 		{
-			if (!lost && m <= 0)
+			if (!lost && money <= 0)
 			{
 				lost = true;
 				Lose();
