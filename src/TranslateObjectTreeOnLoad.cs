@@ -171,15 +171,15 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         {
             // For a nested object, each of its marked fields is handled under this key plus the
             // field name, recursing as deep as the marking goes.
-            object obj = field.GetValue(o);
-            foreach (FieldInfo fInfo in obj.GetType()
+            object nested = field.GetValue(o);
+            foreach (FieldInfo fInfo in nested.GetType()
                          .GetFields(BindingFlags.Public| BindingFlags.NonPublic| BindingFlags.Instance)
                          .Where(v=>v.GetCustomAttributes(typeof(TranslateableAttribute),false).Any()).ToArray()
                      )
             {
                 // For example, key "S.Root.Panel.Dialog.data" with marked field title becomes
                 // "S.Root.Panel.Dialog.data.title".
-                TranslateObjectPart(xml+"."+fInfo.Name, fInfo, obj);
+                TranslateObjectPart(xml+"."+fInfo.Name, fInfo, nested);
             }
         }
     }
@@ -231,13 +231,13 @@ public class TranslateObjectTreeOnLoad : MonoBehaviour
         
         else
         {
-            object obj = field.GetValue(o);
-            foreach (FieldInfo fInfo in obj.GetType()
+            object nested = field.GetValue(o);
+            foreach (FieldInfo fInfo in nested.GetType()
                          .GetFields(BindingFlags.Public| BindingFlags.NonPublic| BindingFlags.Instance)
                          .Where(v=>v.GetCustomAttributes(typeof(TranslateableAttribute),false).Any()).ToArray()
                      )
             {
-                TranslateObjectPart(xml+"."+fInfo.Name, fInfo, obj);
+                TranslateObjectPart(xml+"."+fInfo.Name, fInfo, nested);
             }
         }
     }

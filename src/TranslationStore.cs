@@ -82,16 +82,16 @@ public class TranslationStore : MonoSingleton<TranslationStore>
     {
         if (t.parent != null)//If second layer
         {
-            string s = t.name; //Object unit name
-            Transform t2 = t;
+            string path = t.name; //Object unit name
+            Transform ancestor = t;
             
-            while (t2.parent != null && t2.parent.parent != null)
+            while (ancestor.parent != null && ancestor.parent.parent != null)
             {
-                t2 = t2.parent;
-                s = t2.name + "." + s;
+                ancestor = ancestor.parent;
+                path = ancestor.name + "." + path;
                 
             }
-            return $"{sceneName}.{objectName}.{s}.{field.DeclaringType.Name}.{field.Name}";
+            return $"{sceneName}.{objectName}.{path}.{field.DeclaringType.Name}.{field.Name}";
         }
 
         return $"{sceneName}.{objectName}.{field.DeclaringType.Name}.{field.Name}";
