@@ -187,26 +187,26 @@ public class Ubbidubbify : MonoBehaviour {
             yield return request;
             // The reply must contain this marker exactly; the converted text is taken from just
             // after it up to the next '<'.
-            string sstr = "<textarea name=\"text\" rows=\"9\" cols=\"45\" wrap=\"virtual\" class=\"bgltgrn\" style=\"width:290px;\">";
+            string marker = "<textarea name=\"text\" rows=\"9\" cols=\"45\" wrap=\"virtual\" class=\"bgltgrn\" style=\"width:290px;\">";
             using( CharEnumerator response = request.text.GetEnumerator() )
             {
                 while( response.MoveNext() )
                 {
-                    bool fd = true;
-                    using( CharEnumerator search = sstr.GetEnumerator() )
+                    bool found = true;
+                    using( CharEnumerator search = marker.GetEnumerator() )
                     {
                         // Compares the reply character by character against the marker, advancing
                         // the reply on each match; a mismatch leaves the reply advanced past the
                         // compared characters, so scanning resumes there.
-                        while( fd && search.MoveNext() )
+                        while( found && search.MoveNext() )
                         {
                             if( response.Current == search.Current )
                                 response.MoveNext();
                             else
-                                fd = false;
+                                found = false;
                         }
                     }
-                    if( fd )
+                    if( found )
                     {
                         string str = response.Current.ToString();
                         while( response.MoveNext() && response.Current != '<' )
